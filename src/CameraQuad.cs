@@ -1,0 +1,89 @@
+using UnityEngine;
+
+/// <summary>
+/// Builds a quad from the origin that covers the main camera's view and is refit whenever the
+/// orthographic size or aspect changes.
+/// </summary>
+[RequireComponent(typeof(MeshFilter))]
+[RequireComponent(typeof(MeshRenderer))]
+public class CameraQuad : MonoBehaviour
+{
+  float lastCamW;
+  float lastCamH;
+  public bool keepRatio         = true;
+  Vector2[] UV_MaterialDisplay  = new Vector2[] { new Vector2(0,0), new Vector2(1,0), new Vector2(0,1), new Vector2(1,1) };
+  int[] Triangles               = new int[6];
+  void Start()
+  {
+    if (GetComponent<Renderer>()             == null
+     || GetComponent<Renderer>().material == null
+     || GetComponent<Renderer>().material.mainTexture == null)
+    {
+      // Disabled without a renderer, material or main texture, because forcedUpdate reads the
+      // texture size to compute the width.
+      enabled = false;
+      return;
+    }
+  }
+  void FixedUpdate()
+  {
+    Camera cam = Camera.main;
+    float camH = cam.orthographicSize;
+    float camW = cam.aspect * camH;
+    if (lastCamW != camW
+     || lastCamH != camH)
+    {
+      // Passes full width and height; forcedUpdate halves them again and stores the half sizes, so
+      // the comparison above uses the same units.
+      forcedUpdate(camW * 2, camH * 2);
+      Debug.Log("Recreate Background Meshs");
+    }
+  }
+
+  public void forcedUpdate(float camW, float camH)
+  {
+    float hh    = camH * 0.5f;
+    float hv    = camW * 0.5f;
+    lastCamW    = hv;
+    lastCamH    = hh;
+    float xv = hv * 2.0f;
+    float yv = hh * 2.0f;
+
+    float txw   = GetComponent<Renderer>().material.mainTexture.width;
+    float txh   = GetComponent<Renderer>().material.mainTexture.height;
+    if (keepRatio)
+    {
+      // With keepRatio the width follows the texture aspect, e.g. a 1024x512 texture at height 10
+      // gives width 20, so it may not match the camera width.
+      xv = yv * (txw / txh);
+    }
+
+    Vector3[] _v = new Vector3[]
+    {
+      new Vector3(0, 0, 0), new Vector3(xv, 0, 0),
+      new Vector3(0, yv, 0), new Vector3(xv, yv, 0)
+    };
+
+    // Two triangles 0-3-1 and 0-2-3 share the diagonal between corners 0 and 3; the index order
+    // sets the facing side.
+    Triangles[0] = 0;
+    Triangles[1] = 3;
+    Triangles[2] = 1;
+
+    Triangles[3] = 0;
+    Triangles[4] = 2;
+    Triangles[5] = 3;
+
+    if (transform.GetComponent<MeshFilter>().mesh == null)
+    {
+      transform.GetComponent<MeshFilter>().mesh = new Mesh();
+    }
+
+    Mesh mesh                 = transform.GetComponent<MeshFilter>().mesh;
+    mesh.name                 = "MyOwnObject";
+    mesh.vertices             = _v;
+    mesh.triangles            = Triangles;
+    mesh.uv                   = UV_MaterialDisplay;
+    mesh.RecalculateNormals();
+  }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class IntroRunningValnerel : MonoBehaviour 
+{
+
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+}

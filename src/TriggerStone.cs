@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class TriggerStone : MonoBehaviour {
+
+    void OnCollisionEnter2D(Collision2D collision)
+    {
+        if (collision.gameObject.name == "VeryBadGround")
+        {
+
+            GameObject group = GameObject.Find("SimpleKillerGroup");
+            var list = group.GetComponentsInChildren<MushroomSizer>();
+            foreach (var x in list)
+            {
+                // Mushrooms farther along x wait longer, 1500 units per second, e.g. 3000 units
+                // gives 2 s.
+                float distance = Mathf.Abs(this.transform.position.x - x.transform.position.x);
+                x.suspendTime = distance/1500f;
+                x.collisionWithValnerelObject(null);
+            }
+        }
+    }
+}
