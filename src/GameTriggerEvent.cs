@@ -12,7 +12,9 @@ public class GameTriggerEvent : MonoBehaviour {
     public GameObject triggerSound;
 
     public enum GameTrigger {
-        ValnerelTouch
+        ValnerelTouch,
+        Paused,
+        TriggerActivate
     }
 
     public void collisionWithValnerelObject(GameObject valnerel) {

@@ -617,6 +617,6 @@ public class MagicPathLine
         }
         Vector2 ignLineStart, ignLineEnd;
         this.getLastIgnoredLine(out ignLineStart, out ignLineEnd);
-        UtilDraw.drawLine(ignLineStart, ignLineEnd, Color.black, 5, 0);
+        UtilDraw.drawLine(ignLineStart, ignLineEnd, Color.black, 5);
     }
 }

@@ -53,7 +53,7 @@ public class MenuDeleteDialog : MonoBehaviour {
 		
 		// Texts are set and the hold timer reset only when the panel is opening; a second call
 		// while it is visible changes nothing.
-		if(elementPanelDeleteAll.getVisibleState() == TutorialElement.VisibleState.hidden) {
+		if(elementPanelDeleteAll.getVisibleState() == TutorialElementState.Hidden) {
 			GameObject yes = UtilEngine.findChild(elementPanelDeleteAll.go, "Yes");
 			yes.GetComponentInChildren<Text>().text = ValnerelI18N.instance.getTranslated(ValnerelI18N.Keys.menu_deletesavegame_yes);
 			buttonYes = yes.GetComponent<Button>();

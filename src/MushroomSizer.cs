@@ -253,7 +253,7 @@ public class MushroomSizer : MonoBehaviour
     }
 
 	public void onGameTriggerEvent( GameTriggerEvent trigger ) {
-		if(trigger.type == GameTriggerEvent.TriggerType.TriggerActivate && state == ResizeState.Init)
+		if(trigger.type == GameTriggerEvent.GameTrigger.TriggerActivate && state == ResizeState.Init)
 			startResizing();
 	}
     #endregion

@@ -146,7 +146,7 @@ public class MusicManager : MonoBehaviour {
     /// Ignored while a switch or suspend is in progress. switchDuration is split in half: for
     /// example, 2 gives 1 second of fade-out, then fade-in.
     /// </summary>
-    public void setSwitchClip(AudioClip nextClip, float switchDuration) {
+    public void setSwitchClip(AudioClip nextClip, float switchDuration = 2.0f) {
         // make shure, that a switch is not yet in progress
         if (switchState != ClipSwitchState.Play)
             return;

@@ -145,7 +145,7 @@ public class ObstacleFallDownBlock : MonoBehaviour, IXMachineObject
 	
 	public void onGameTriggerEvent(GameTriggerEvent trigger)
 	{
-		if(trigger.type == GameTriggerEvent.Type.Paused)
+		if(trigger.type == GameTriggerEvent.GameTrigger.Paused)
 		{
 			OnInit();
 		}

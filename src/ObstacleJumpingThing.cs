@@ -83,7 +83,7 @@ public class ObstacleJumpingThing : MonoBehaviour {
 		
 	public void onGameTriggerEvent(GameTriggerEvent trigger)
 	{
-		if(trigger.type == GameTriggerEvent.Type.Paused)
+		if(trigger.type == GameTriggerEvent.GameTrigger.Paused)
 		{
 			OnInit();
 		}

@@ -94,7 +94,7 @@ public class ObstacleMove : MonoBehaviour, IXMachineObject {
 	
 	public void onGameTriggerEvent(GameTriggerEvent trigger)
 	{
-		if(trigger.type == GameTriggerEvent.Type.Paused)
+		if(trigger.type == GameTriggerEvent.GameTrigger.Paused)
 		{
 			OnInit();
 		}

@@ -155,7 +155,7 @@ public class ObstacleMoveAll : MonoBehaviour, IXMachineObject {
 	
 	public void onGameTriggerEvent(GameTriggerEvent trigger)
 	{
-		if(trigger.type == GameTriggerEvent.Type.Paused)
+		if(trigger.type == GameTriggerEvent.GameTrigger.Paused)
 		{
 			OnInit();
 		}

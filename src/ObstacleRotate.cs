@@ -88,7 +88,7 @@ public class ObstacleRotate : MonoBehaviour, IXMachineObject {
 	
 	public void onGameTriggerEvent(GameTriggerEvent trigger)
 	{
-		if(trigger.type == GameTriggerEvent.Type.Paused)
+		if(trigger.type == GameTriggerEvent.GameTrigger.Paused)
 		{
 			OnInit();
 		}

@@ -112,7 +112,7 @@ public class ObstacleUpDown : MonoBehaviour, IXMachineObject {
 	
 	public void onGameTriggerEvent(GameTriggerEvent trigger)
 	{
-		if(trigger.type == GameTriggerEvent.Type.Paused)
+		if(trigger.type == GameTriggerEvent.GameTrigger.Paused)
 		{
 			OnInit();
 		}

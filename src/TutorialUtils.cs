@@ -378,6 +378,11 @@ public class ElementYSlider :  TutorialElement
         /// </summary>
         private float imageAlpha = (1.0f * 0x74)/256f;
 
+        public TutorialFadeInElement(GameObject go, float duration, float alpha) : this(go, duration, alpha, alpha)
+        {
+            
+        }
+
         public TutorialFadeInElement(GameObject go, float duration, float alpha, float imageAlpha) : this(go, duration, duration, alpha, imageAlpha)
         {
             

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 public class UtilEngine{
 
     
-	public static void BroadcastAll( string fun, object msg ){
+	public static void BroadcastAll( string fun, object msg = null ){
 		// Reaches only the root objects of the active scene and their children.
 		// DontRequireReceiver keeps objects without the method from raising an error.
 		GameObject[] roots = SceneManager.GetActiveScene().GetRootGameObjects();

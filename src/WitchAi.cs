@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Common.Math;
 
 /// <summary>
 /// Chasing enemy that trails the main character, switches between foreground and background when

@@ -15,12 +15,28 @@ public abstract class XEvent {
 	 **/
 	public abstract bool checkCondition(XMachinePlayer player);
 	
+	public XEvent() {
+
+	}
+
+	/// <summary>
+	/// A null target makes the event unable to move the machine, because the player treats null as
+	/// "stay".
+	/// </summary>
 	public XEvent(XState next) {
 		nextState = next;
 	}
 	
 	public XState NextState {
 		get{ return nextState; }
+	}
+
+	public XState getNext() {
+		return nextState;
+	}
+
+	public void setNext(XState state) {
+		nextState = state;
 	}
 	
 	

@@ -35,6 +35,8 @@ public class XEventTimeElapsed:XEvent {
 	/// Fires once the time spent in the state reaches the threshold. It never fires while disabled.
 	/// </summary>
 	public override bool checkCondition(XMachinePlayer player) {
+		// Compares against the player's accumulated seconds, which reset to zero on every state
+		// change.
 		return _enabled && player.TimeInState >= time;
 	}
 	

@@ -1,0 +1,7 @@
+// Hidden comes first, so a new element starts hidden.
+public enum TutorialElementState {
+	Hidden,
+	SlideIn,
+	Visible,
+	SlideOut
+}

@@ -1,0 +1,5 @@
+public enum TutorialSectionState {
+	Active,
+	Exiting,
+	Done
+}
