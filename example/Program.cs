@@ -1,7 +1,10 @@
 // The start: plays the host's part that Unity's player would. It registers the scenes as builders, loads the first one,
 // runs frames at 60 a second, feeds the input file's events and prints what the game logs.
 // Input file: one event per line, "<seconds> <verb> <args>", screen pixels from the bottom left (1280 x 720):
-//   1.5 tap 640 360 | 2.0 swipe 300 500 900 500 0.4 | 3.0 key Escape | 4.0 click <object name> | 5 pause | 6 resume | 60 quit
+//   1.5 tap 640 360 | 2.0 swipe 300 500 900 500 0.4 | 3.0 key Escape | 4.0 click <object name>[#n] | 4.5 press <object name> 5
+//   | 5 pause | 6 resume | 60 quit
+// click: a UI button's onClick, or flips a toggle; #n picks the n-th active object of that name (from 1).
+// press: pointer down on an object, up after the seconds given (what an EventTrigger on it would pass on).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,6 +17,9 @@ using UnityEngine.UI;
 public static class Program
 {
     const float Frame = 1 / 60f;
+
+    // Pointer down and up handlers on UI objects, as the scene's EventTrigger components would bind them.
+    public static readonly Dictionary<GameObject, (Action down, Action up)> PointerHandlers = new Dictionary<GameObject, (Action, Action)>();
 
     public static int Main(string[] args)
     {
@@ -39,8 +45,9 @@ public static class Program
     public static void Play(Queue<string[]> events)
     {
         float now = 0;
-        string scene = SceneManager.GetActiveScene().name;
+        Scene scene = SceneManager.GetActiveScene();
         Gesture gesture = null;
+        var releases = new List<(float at, GameObject target, Action up)>();
         while (!Host.QuitRequested)
         {
             while (events.Count > 0 && Number(events.Peek()[0]) <= now + 1e-4f)
@@ -53,27 +60,56 @@ public static class Program
                     case "swipe": gesture = new Gesture(new Vector2(Number(e[2]), Number(e[3])), new Vector2(Number(e[4]), Number(e[5])), Number(e[6])); break;
                     case "key": Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), e[2])); break;
                     case "click": Click(string.Join(" ", e.Skip(2))); break;
+                    case "press": Press(string.Join(" ", e.Skip(2).Take(e.Length - 3)), now + Number(e[e.Length - 1]), releases); break;
                     case "pause": Host.ApplicationPause(true); break;
                     case "resume": Host.ApplicationPause(false); break;
                     case "quit": return;
                     default: Console.WriteLine("unknown input: " + e[1]); break;
                 }
             }
+            foreach (var release in releases.Where(r => r.at <= now + 1e-4f).ToList())
+            {
+                releases.Remove(release);
+                if (release.target != null) release.up();
+            }
             if (gesture != null && !gesture.Feed()) gesture = null;
             Host.Frame(Frame);
             now += Frame;
-            string active = SceneManager.GetActiveScene().name;
-            if (active != scene) Console.WriteLine("[" + now.ToString("0.00", CultureInfo.InvariantCulture) + "] scene: " + (scene = active));
+            if (SceneManager.GetActiveScene() != scene)
+            {
+                scene = SceneManager.GetActiveScene();
+                Console.WriteLine("[" + now.ToString("0.00", CultureInfo.InvariantCulture) + "] scene: " + scene.name);
+            }
         }
     }
 
-    // A UI button's onClick, as a click on it would raise it.
+    static GameObject Named(string name)
+    {
+        int hash = name.LastIndexOf('#');
+        int n = hash > 0 ? int.Parse(name.Substring(hash + 1)) : 1;
+        if (hash > 0) name = name.Substring(0, hash);
+        GameObject found = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(go => go.name == name).Skip(n - 1).FirstOrDefault();
+        if (found == null) Console.WriteLine("no active object named " + name);
+        return found;
+    }
+
+    // A UI button's onClick, as a click on it would raise it; a toggle flips.
     static void Click(string name)
     {
-        GameObject go = GameObject.Find(name);
-        Button button = go != null ? go.GetComponent<Button>() : null;
-        if (button == null) Console.WriteLine("click: no active button named " + name);
-        else button.onClick.Invoke();
+        GameObject go = Named(name);
+        if (go == null) return;
+        if (go.GetComponent<Button>() != null) go.GetComponent<Button>().onClick.Invoke();
+        else if (go.GetComponent<Toggle>() != null) go.GetComponent<Toggle>().isOn = !go.GetComponent<Toggle>().isOn;
+        else Console.WriteLine(name + " is neither a button nor a toggle");
+    }
+
+    static void Press(string name, float until, List<(float, GameObject, Action)> releases)
+    {
+        GameObject go = Named(name);
+        if (go == null) return;
+        if (!PointerHandlers.TryGetValue(go, out var handlers)) { Console.WriteLine(name + " takes no pointer presses"); return; }
+        handlers.down();
+        releases.Add((until, go, handlers.up));
     }
 
     // A press that moves from one point to another over a duration, then lets go one frame later.

@@ -8,5 +8,10 @@ public static class Scenes
 
     public static void Register()
     {
+        Host.RegisterScene(BootScene.Name, BootScene.Build);
+        Host.RegisterScene(MenuScene.Name, MenuScene.Build);
+        Host.RegisterScene(DebugBootScene.Name, DebugBootScene.Build);
+        LevelScene.Register();
+        Host.RegisterScene(IntroScene.Name, IntroScene.Build);
     }
 }

@@ -191,7 +191,10 @@ public class BackgroundAttacker : MonoBehaviour, IXMachineObject {
 	void setCollisionEnabled(bool enable) {
 		Collider2D []cols = gameObject.GetComponentsInChildren<Collider2D>(true);
 		for(int i = 0; i < cols.Length; ++i) {
-			cols[i].enabled = enable;
+			// The activation trigger keeps its own state; it turns itself off once it fired.
+			if(cols[i].GetComponent<BackgroundAttackerActivation>() == null) {
+				cols[i].enabled = enable;
+			}
 		}
 	}
 

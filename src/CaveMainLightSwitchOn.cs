@@ -77,9 +77,8 @@ public class CaveMainLightSwitchOn : MonoBehaviour {
 				float intensity = 1.0f-Mathf.Clamp01((valnerelX-worldXBorder)/width);
 				lightOverlayRenderer.sharedMaterial.SetColor("_Color", new Color(1.0f, 1.0f, 1.0f, intensity));				
 				
-				// The third argument is used as the ease's progress, so the scale starts near 0 at
-				// the first border and reaches the darker's start scale only when that scale is 1.
-				CSTransform.SetScaleXY(globalDarker.transform, Interpolate2.ElasticEaseOut(0.0f, 1.0f, startGlobalDarkerScale*(1.0f-intensity)));
+				// The darker grows back from 0 at the first border to its start scale at the end.
+				CSTransform.SetScaleXY(globalDarker.transform, Interpolate2.ElasticEaseOut(0.0f, startGlobalDarkerScale, 1.0f-intensity));
 			}
 		}
 		

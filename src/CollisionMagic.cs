@@ -23,8 +23,8 @@ public class CollisionMagic : MonoBehaviour {
 		
 		collider = GetComponent<Collider2D>();
 		
-		// With includeChildren set and no collider of its own, Update and OnWillRenderObject still
-		// read collider.
+		// With includeChildren set and no collider of its own, the first child collider stands for
+		// the state that Update and OnWillRenderObject read.
 		if(collider == null)
 		{
 			if(!includeChildren)
@@ -33,6 +33,7 @@ public class CollisionMagic : MonoBehaviour {
 				Debug.Log("CollisionMagic should only be applied to game object with Collider. " + gameObject.name);
 				return;
 			}
+			collider = GetComponentInChildren<Collider2D>();
 		}
 		
 		if(includeChildren)

@@ -83,7 +83,9 @@ public class FallStones : MonoBehaviour {
         // Respawns at the original x and z, with y between respawnY and respawnY+respawnRandom.
         var newObj = Instantiate(respawnPrefab, new Vector3(pos.x, UnityEngine.Random.Range(respawnY, respawnY+respawnRandom), pos.z) , Quaternion.identity);
         newObj.transform.localScale = scale;
-        // Destroys only this component, so the old stone object stays in the scene.
+        // Destroys only this component, so the old stone object stays in the scene; disabled at
+        // once, so no other step of this frame spawns a second stone.
+        enabled = false;
         Destroy(this);
     }
 

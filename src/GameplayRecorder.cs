@@ -50,7 +50,7 @@ public class GameplayRecorder : MonoBehaviour {
                 path = findLastReplay(replaySession.getBasePath());
             }
             replaySession.load(path);
-            for (int i = 0; i < replaySession.elements.Length; ++i)
+            for (int i = 0; i < replaySession.used; ++i)
             {
                 if (replaySession.elements[i].what == GameplaySessionElementType.GAME_START)
                 {

@@ -22,8 +22,8 @@ public class GameplaySession {
         if (used >= elements.Length)
         {
             Array.Resize<GameplaySessionElement>(ref elements, elements.Length + 200);
-            // The logged size uses 33 bytes per entry.
-            Debug.Log("GameRecorder - changed storage to: " + (elements.Length * 33) + " bytes.");
+            // The logged size uses the 21 bytes an entry takes in the file.
+            Debug.Log("GameRecorder - changed storage to: " + (elements.Length * 21) + " bytes.");
         }
         var r = used;
         used++;

@@ -133,7 +133,6 @@ public class GroundWalker : MonoBehaviour, IXMachineObject
     		if (this.startTurnDir == this.dir && this.behavior.getTimeInStatePercent(turnDuration) > 0.5f)
     		{
     			this.dir = this.physicBody.getOppositDir (this.dir);
-    			this.doPhysics(false, _dt);
 
     			CSTransform.SetScaleXY (this.transform, -CSTransform.GetScaleX (this.transform), CSTransform.GetScaleY (this.transform));
 

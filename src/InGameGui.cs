@@ -392,8 +392,8 @@ public class InGameGui : MonoBehaviour
     lastBonusCount = gameOptions.levelCore.currentSession.collectedBonus;
     elementBonusBar.textValue   = string.Empty + lastBonusCount
                       + "/" + gameOptions.levelCore.currentSession.bonusCount;
-    // A level with zero bonuses gives 0/0 here, which in float is NaN, not an exception.
-    elementBonusBar.sliderValue = (float)lastBonusCount / (float)gameOptions.levelCore.currentSession.bonusCount;
+    // A level with zero bonuses shows an empty bar.
+    elementBonusBar.sliderValue = gameOptions.levelCore.currentSession.bonusCount > 0 ? (float)lastBonusCount / (float)gameOptions.levelCore.currentSession.bonusCount : 0;
   }
 
   public GameObject getGameObject()

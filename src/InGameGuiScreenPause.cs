@@ -140,6 +140,8 @@ public class InGameGuiScreenPause : MonoBehaviour
 			this.elementPauseLabel.setVisible(false);
 			this.elementBackground.setVisible(false);
 			this.elementStageLabel.setVisible(false);
+			this.elementCameraBlur.setVisible(false);
+			if (elementSocialButton != null) this.elementSocialButton.setVisible(false);
 		}
 
 		else if (s == InternState.Hidden)
@@ -421,7 +423,7 @@ public class InGameGuiScreenPause : MonoBehaviour
 
 	public void onButtonShareClick()
 	{
-		if (state==InternState.Visible)
+		if (state==InternState.Visible && screenshotTool != null)
 		{
 			setState (InternState.InShareScreen);
 		}

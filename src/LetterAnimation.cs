@@ -132,10 +132,9 @@ public class LetterAnimation : MonoBehaviour
 
             Vector2 offset = new Vector2();
             
-            // Operator precedence makes this time minus stateTime*10, not the elapsed time scaled
-            // by 10.
-            offset.x = Mathf.Sin(time - stateTime * 10) * 3.0f *positionFactorX();
-            offset.y = Mathf.Cos(time - stateTime * 10) * 3.0f *positionFactorY();
+            // The offset circles at 10 rad per second of fly-in time.
+            offset.x = Mathf.Sin((time - stateTime) * 10) * 3.0f *positionFactorX();
+            offset.y = Mathf.Cos((time - stateTime) * 10) * 3.0f *positionFactorY();
 
 
             

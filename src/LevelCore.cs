@@ -311,6 +311,7 @@ public class LevelCore : MonoBehaviour
 					break;
 				}
 			}
+			ls = ls.activeMetaData.lastLevelSession;
 		}
 		
 		if (numRetriesWithoutPerformance>10 && !levelSessionOverview.levelFinished)
@@ -444,7 +445,7 @@ public class LevelCore : MonoBehaviour
 	
 	public void returnToMainMenuAfterDeathOrFinish()
 	{
-		Application.LoadLevel(getMainSceneName());
+		Application.LoadLevel(core==null ? Application.loadedLevelName : getMainSceneName());
 	}
 	
 	public bool isPaused()
@@ -544,7 +545,7 @@ public class LevelCore : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Gives an empty name when no GameCore exists; the pause path then reloads the current scene.
+	/// Gives an empty name when no GameCore exists; the callers then reload the current scene.
 	/// </summary>
 	private string getMainSceneName()
 	{

@@ -65,8 +65,8 @@ internal class LevelIntroLabelAnimation : TutorialElement
             // staggers the start times, e.g. 0.4 gives 0.6 spread over the letters.
             float restTime = 1.0f - animationPartPerLetter; // the rest we distribute between the letters
             // With 5 letters and partPerLetterIn 0.4 the delay is 0.6/4 = 0.15, so the last letter
-            // starts at 0.6 and ends exactly at t = 1. A single letter divides by zero here.
-            float restDelayLetter = restTime / (numLetters - 1);
+            // starts at 0.6 and ends exactly at t = 1.
+            float restDelayLetter = restTime / Mathf.Max(1, numLetters - 1);
 
             int letter = 0;
             foreach (LevelIntroLabelLetterAnimation letterAnimation in currentLetter)
@@ -131,7 +131,7 @@ internal class LevelIntroLabelAnimation : TutorialElement
             int numLetters = currentLetter.Count;
             float animationPartPerLetter = partPerLetterOut;
             float restTime = 1.0f - animationPartPerLetter; // the rest we distribute between the letters
-            float restDelayLetter = restTime / (numLetters - 1);
+            float restDelayLetter = restTime / Mathf.Max(1, numLetters - 1);
 
             int letter = 0;
             foreach (LevelIntroLabelLetterAnimation letterAnimation in currentLetter)

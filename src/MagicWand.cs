@@ -274,7 +274,7 @@ public class MagicWand : MonoBehaviour, ITouchable {
                 if (gameOptions.options.LimitMagicPaths) { //show magic bar
                     // The bar shows paths left as a percentage; e.g. 3 of 10 used gives 100 - 30 =
                     // 70.
-                    valnerelController.magic = 100 - Mathf.FloorToInt(((float)numMagicLines / (float)numMaxMagicLines) * 100f);
+                    valnerelController.magic = 100 - Mathf.FloorToInt(((float)numMagicLines / (float)Mathf.Max(numMaxMagicLines, 1)) * 100f);
                 }
 
                 this.drawStart = true;
@@ -376,11 +376,10 @@ public class MagicWand : MonoBehaviour, ITouchable {
         // below.
         if (obj.transform.parent != null) obj = obj.transform.parent.gameObject;
 
-        // The line being drawn is only dropped from current and not freed; it stays in magicLines.
+        // The line being drawn is ended first, so the fairy and the listener hear of it, then freed.
         if (current != null && current.gameObject == obj) {
-            current = null;
+            onTouchSwipeEnd(lastPosition);
             drawingAborted = true;
-            return;
         }
 
         for (int i = 0; i < magicLines.Count; i++) {

@@ -269,7 +269,7 @@ public class MenuControl : MonoBehaviour
         this.elementSelectLanguagePanel = this.elements.add(new TutorialScaleX(this.panelSelectLanguage, 0.5f));
         this.elementSelectLanguagePanel.deactivateWhenHidden = true;
         this.elementSelectLanguagePanelOverlay = this.elements.add(new TutorialFadeInElement(this.panelSelectLanguageOverlay, 0.2f, 0.5f, 0.5f));
-        this.elementSelectLanguagePanel.deactivateWhenHidden = true;
+        this.elementSelectLanguagePanelOverlay.deactivateWhenHidden = true;
 
         // The quit button uses the same timing and distances as the game-center button. It takes
         // the place of that button, which is turned off below.

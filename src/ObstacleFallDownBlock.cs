@@ -76,12 +76,11 @@ public class ObstacleFallDownBlock : MonoBehaviour, IXMachineObject
 		inited = true;
 	}
 	
-	/// <summary>
-	/// Unlike the other obstacles this one never checks inited, so it moves even while waiting for
-	/// init.
-	/// </summary>
 	void Update ()
 	{
+		if(!inited)
+			return;
+		
 		float timeDelta = TimeEx.GameDeltaTime;
 		XState cur = smPlayer.update(timeDelta);
 		
@@ -90,14 +89,14 @@ public class ObstacleFallDownBlock : MonoBehaviour, IXMachineObject
 			float percent = smPlayer.getTimeInStatePercentClamped(moveDownTime);
 			// Ease runs 0 to 1 over the fall, so Y goes from startY to startY - distance; with
 			// distance 2 at half an ease of 0.5 Y is startY - 1.
-			CSTransform.SetY(transform, startY + easeFunctionPtrDown(0.0f, 1.0f, percent, moveDownTime) * -distance);
+			CSTransform.SetY(transform, startY + easeFunctionPtrDown(0.0f, 1.0f, percent, 1.0f) * -distance);
 		}
 		else if(cur == stateMoveUp)
 		{
 			float percent = smPlayer.getTimeInStatePercentClamped(moveUpTime);
 			// Mirror of the fall: starts at startY - distance and returns to startY as the ease
 			// reaches 1.
-			CSTransform.SetY(transform, startY + -distance - easeFunctionPtrUp(0.0f, 1.0f, percent, moveUpTime) * -distance);
+			CSTransform.SetY(transform, startY + -distance - easeFunctionPtrUp(0.0f, 1.0f, percent, 1.0f) * -distance);
 		}
 		else if(cur == stateMoveUpAfterBounce)
 		{
@@ -105,7 +104,7 @@ public class ObstacleFallDownBlock : MonoBehaviour, IXMachineObject
 			float percent = smPlayer.getTimeInStatePercentClamped(duration);
 			// afterBounceDistance is negative (below start), so Y goes from the stop point back to
 			// startY; stopped 1.5 below, it starts at startY - 1.5.
-			CSTransform.SetY(transform, startY + afterBounceDistance - easeFunctionPtrUp(0.0f, 1.0f, percent, duration) * afterBounceDistance);
+			CSTransform.SetY(transform, startY + afterBounceDistance - easeFunctionPtrUp(0.0f, 1.0f, percent, 1.0f) * afterBounceDistance);
 			
 			if(percent >= 1.0f)
 			{

@@ -26,7 +26,7 @@ public class OverlayGui : MonoBehaviour
     {
 
         if (lifebar_front != null)
-            lifebar_front.transform.localScale = new Vector3(valnerelController.life / 100, lifebar_front.transform.localScale.y, lifebar_front.transform.localScale.z);
+            lifebar_front.transform.localScale = new Vector3(valnerelController.life / 100f, lifebar_front.transform.localScale.y, lifebar_front.transform.localScale.z);
 
         if (magicbar_front != null)
             magicbar_front.transform.localScale = new Vector3(valnerelController.magic / 100, magicbar_front.transform.localScale.y, magicbar_front.transform.localScale.z);

@@ -196,9 +196,9 @@ public class PPhysicController : MonoBehaviour
 			}
 		}
 		
+		xTmp = transform.position.x - xTmp;
+		yTmp = transform.position.y - yTmp;
 		if (started) {
-			xTmp = transform.position.x - xTmp;
-			yTmp = transform.position.y - yTmp;
 			// Smoothed horizontal movement per frame. isSlow compares it to 0.1, and pushes pause
 			// that check for 0.3 s.
 			slownessDetectionDeltaX = UtilMath.SmoothValue(slownessDetectionDeltaX, xTmp, stopDetectionSmoothness);

@@ -278,9 +278,8 @@ public class SaveGame {
 		}
 		
 		if (overview.levelFinished) {
-			// Here s is the last session in the list, not the best one. For level 3 the maximum is
-			// 3*3*30 = 270, and half the bonus gives 135.
-			overview.score = Mathf.FloorToInt(Mathf.Clamp01((float)overview.maxCollectedBonus / (float)s.bonusCount) * (levelIndex * levelIndex * 30));
+			// For level 3 the maximum is 3*3*30 = 270, and half the bonus gives 135.
+			overview.score = Mathf.FloorToInt(Mathf.Clamp01(overview.getBonusPercent() / 100f) * (levelIndex * levelIndex * 30));
 		}
 		
 		return overview;

@@ -261,7 +261,7 @@ public class TutorialControl : MonoBehaviour
 
         aborted = true;
 
-        tutorialSkipButton.setVisible(true);
+        tutorialSkipButton.setVisible(false);
 
         if (currentSection != null)
         {

@@ -27,6 +27,10 @@ internal class TutorialObstacleManager
     /// fresh manager never reads as slow.
     /// </summary>
     public void update(float time) {
+        // No sample while game time stands still (pause), so a pause does not read as slow.
+        if (TimeEx.GameDeltaTime <= 0f) {
+            return;
+        }
         float x = CSTransform.GetX(context.valnerel.gameObject.transform);
         // A lastPosX of zero or less means no sample yet, so the first frame measures a step of 0
         // instead of the full x position.

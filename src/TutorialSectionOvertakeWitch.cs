@@ -147,9 +147,9 @@ class TutorialSectionOvertakeWitch : TutorialSection
 
     public override void onTryOvertakeValnerel()
     {
-        // While the section is exiting, a pass attempt only pushes the player 30 units forward
-        // instead of counting as a failure.
-        if (state == TutorialSectionState.Exiting)
+        // While the section is exiting or already won, a pass attempt only pushes the player 30
+        // units forward instead of counting as a failure.
+        if (state == TutorialSectionState.Exiting || done)
         {
             context.valnerel.gameObject.transform.SetX(context.valnerel.gameObject.transform.GetX() + 30);
             return;

@@ -199,7 +199,8 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 			physicController.platformVec = new Vector2(0, 0);
 		}
 		
-		if(valnerelCanRecoverMagic) {
+		// With limited paths magic counts the paths left, which do not come back.
+		if(valnerelCanRecoverMagic && !gameOptions.options.LimitMagicPaths) {
 			magic += gameOptions.options.MagicRecoverPerSecond * dt;
 		}
 		if(magic >= 100) {
@@ -551,7 +552,7 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 		}
 		// The collision shape must be rescaled after every localScale change, or the physics would
 		// keep the old size.
-		transform.localScale = new Vector3(facScale, facScale, 1);
+		CSTransform.SetScaleXY(transform, facScale * gameOptions.options.ValnerelScale);
 		physicBody.updateCollisionScale();
 		
 		if(affectsMoveSpeed) { 
@@ -562,8 +563,8 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 			if(affectsMoveSpeed) { 
 				physicController.targetSpeed = gameOptions.options.ValnerelRunSpeed;
 			}
-			// This resets to 1, not to the ValnerelScale applied in Awake.
-			transform.localScale = new Vector3(1, 1, 1);
+			// Back to the ValnerelScale applied in Awake.
+			CSTransform.SetScaleXY(transform, gameOptions.options.ValnerelScale);
 			physicBody.updateCollisionScale();
 		}
 	}

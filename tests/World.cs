@@ -5,12 +5,17 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts the engine stand-in afresh on its own temporary data folder.
+// Each test starts the engine stand-in afresh on its own temporary data folder, with the game's time scale back at 1
+// (a static that a level intro sets to 0 and a new process would start at 1).
 public abstract class World : IDisposable
 {
     protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
-    protected World() { Host.Reset(dataPath); }
+    protected World()
+    {
+        Host.Reset(dataPath);
+        TimeEx.gameScale = 1;
+    }
 
     protected static void Run(float seconds, float frame = 1 / 60f)
     {

@@ -105,9 +105,8 @@ namespace AnimRecorder
         }
         public void Apply( float time )
         {
-            // At least two frames are needed to interpolate. A time at or past Duration matches no
-            // interval, so nothing is applied. With timeline [0,0.5,1.5], time 1.0 gives
-            // ApplyWithTime(1, 0.5).
+            // At least two frames are needed to interpolate. A time at or past Duration holds the
+            // last frame. With timeline [0,0.5,1.5], time 1.0 gives ApplyWithTime(1, 0.5).
             if( timeline.Count <= 1 )
                 return;
             if (time < 0)
@@ -122,7 +121,7 @@ namespace AnimRecorder
                     return;
                 }
             }
-
+            ApplyWithTime( timeline.Count - 2, 1 );
         }
         private void ApplyWithTime( int index, float t )
         {

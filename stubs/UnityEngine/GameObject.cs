@@ -30,7 +30,9 @@ namespace UnityEngine
             ownerScene = Host.loadingScene;
             Host.Register(this);
             Type transformType = components.FirstOrDefault(t => typeof(Transform).IsAssignableFrom(t)) ?? typeof(Transform);
-            transformComponent = (Transform)AddComponent(transformType);
+            transformComponent = (Transform)Activator.CreateInstance(transformType, true);
+            transformComponent.gameObject = this;
+            this.components.Add(transformComponent);
             foreach (Type t in components)
                 if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
         }

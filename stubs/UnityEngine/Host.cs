@@ -29,6 +29,12 @@ namespace UnityEngine
         // Starts afresh: no objects, no scenes, time at zero, PlayerPrefs read from the given data folder.
         public static void Reset(string dataPath)
         {
+            // What the previous run left compares equal to null, like destroyed objects (the game keeps some in statics).
+            foreach (GameObject go in objects)
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             objects.Clear();
             pendingStart.Clear();
             coroutines.Clear();
@@ -46,6 +52,8 @@ namespace UnityEngine
             Input.Reset();
             Screen.Reset();
             PlayerPrefs.Load();
+            Random.InitState(1);
+            Physics2D.gravity = new Vector2(0, -9.81f);
             persistentScene = new Scene(++sceneHandles, "DontDestroyOnLoad");
             loadingScene = new Scene(++sceneHandles, "");
         }
@@ -54,6 +62,7 @@ namespace UnityEngine
         public static void RegisterResource(string path, Object asset) { resources[path] = asset; }
         public static void SetLayerName(int layer, string name) { layersByName[name] = layer; }
         public static void SetScreen(int width, int height) { Screen.Set(width, height); }
+        public static void SetGravity(Vector2 gravity) { Physics2D.gravity = gravity; }
         public static void SetMouse(Vector3 screenPosition, bool buttonDown) { Input.hostMouse = screenPosition; Input.hostButton = buttonDown; }
         public static void PressKey(KeyCode key) { Input.hostKeys.Add(key); }
 

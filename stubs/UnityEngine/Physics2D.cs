@@ -1,5 +1,5 @@
-// Stand-in for Unity's API: Physics2D queries (ray and circle casts), RaycastHit2D, Collision2D, and the fixed-step
-// simulation (gravity on dynamic bodies, trigger and collision enter messages). Not the engine; lets the game's scripts run.
+// Stand-in for Unity's API: Physics2D (ray and circle casts; the fixed step: gravity, trigger and collision enter messages),
+// RaycastHit2D and Collision2D. Not the engine; lets the game's scripts run.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -139,13 +139,13 @@ namespace UnityEngine
                 if (a.isTrigger || b.isTrigger)
                 {
                     a.gameObject.SendMessage("OnTriggerEnter2D", b, SendMessageOptions.DontRequireReceiver);
-                    if (b != null && a != null) b.gameObject.SendMessage("OnTriggerEnter2D", a, SendMessageOptions.DontRequireReceiver);
+                    b.gameObject.SendMessage("OnTriggerEnter2D", a, SendMessageOptions.DontRequireReceiver);
                     continue;
                 }
                 Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                 Vector2 va = ra != null ? ra.velocity : new Vector2(0, 0), vb = rb != null ? rb.velocity : new Vector2(0, 0);
                 a.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D(b, vb - va), SendMessageOptions.DontRequireReceiver);
-                if (b != null && a != null) b.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D(a, va - vb), SendMessageOptions.DontRequireReceiver);
+                b.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D(a, va - vb), SendMessageOptions.DontRequireReceiver);
             }
         }
     }

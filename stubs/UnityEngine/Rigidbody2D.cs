@@ -1,4 +1,4 @@
-// Stand-in for Unity's API: Rigidbody2D and ForceMode2D. Dynamic bodies fall under gravity; no collision response. Not the engine; lets the game's scripts run.
+// Stand-in for Unity's API: Rigidbody2D and ForceMode2D (dynamic bodies fall under gravity; no collision response). Not the engine; lets the game's scripts run.
 using System;
 
 namespace UnityEngine
@@ -31,18 +31,13 @@ namespace UnityEngine
 
         public bool IsSleeping() { return sleepTime >= TimeToSleep; }
 
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+        // Only the linear part: the body's rotation is not simulated. Kinematic bodies take no forces.
+        public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode)
         {
             if (m_IsKinematic) return;
             if (mode == ForceMode2D.Impulse) m_Velocity += force / m_Mass;
             else this.force += force;
             sleepTime = 0;
-        }
-
-        // Only the linear part: the body's rotation is not simulated.
-        public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode)
-        {
-            AddForce(force, mode);
         }
 
         // One fixed step, semi-implicit Euler as Box2D integrates: velocity first, then position.

@@ -33,4 +33,6 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.Rendering
 {
+    // MenuControl only names the namespace; an empty namespace is not visible from another assembly, so it holds one Unity type.
+    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
 }

@@ -1,0 +1,379 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Level play (J14-J20, J22, J26, J27) in the level scenes of example/LevelScene.cs, started through GameCore.
+public class LevelTests : World
+{
+    GameCore core;
+
+    public LevelTests()
+    {
+        TimeEx.gameScale = 1;
+        LevelScene.OptionFolder().selectedGameOptionIndex = 0;
+        Scenes.Register();
+    }
+
+    // Stage_1_<level> (level 2 up: level 1 first plays the story intro), opened the way the menu does.
+    LevelCore Play(int level, int optionSet = 0)
+    {
+        LevelScene.OptionFolder().selectedGameOptionIndex = optionSet;
+        Host.Build(() => core = new GameObject("GameCore").AddComponent<GameCore>());
+        core.startLevel(1, level, true);
+        Run(2 / 60f);
+        return GlobalGameOptions.getGlobalGameOptions().levelCore;
+    }
+
+    static void Click(string button) { GameObject.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); }
+
+    static GameObject Valnerel { get { return GameObject.Find("Valnerel"); } }
+
+    static void RunUntil(System.Func<bool> done, float maxSeconds)
+    {
+        for (float t = 0; t < maxSeconds && !done(); t += 1 / 60f) Host.Frame(1 / 60f);
+    }
+
+    // A finger drawn from one world point to another over the given time, through the engine's mouse input.
+    static void Swipe(Vector2 from, Vector2 to, float seconds = 0.3f)
+    {
+        Vector2 a = Camera.main.WorldToScreenPoint(from), b = Camera.main.WorldToScreenPoint(to);
+        for (float t = 0; t <= seconds; t += 1 / 60f)
+        {
+            Host.SetMouse(a + (b - a) * Mathf.Min(t / seconds, 1), true);
+            Host.Frame(1 / 60f);
+        }
+        Host.SetMouse(b, false);
+        Host.Frame(1 / 60f);
+    }
+
+    // Ground over the level's gap.
+    static void Bridge(LevelScene.Numbers n)
+    {
+        GameObject bridge = new GameObject("Bridge", typeof(BoxCollider2D));
+        bridge.transform.position = new Vector3(n.gapX + n.gapWidth / 2, LevelScene.GroundTop + LevelScene.StepHeight - 50, 0);
+        bridge.GetComponent<BoxCollider2D>().size = new Vector2(n.gapWidth + 20, 100);
+    }
+
+    // J14: the session holds the level's bonus total, finish and start positions; the intro overlay holds game time
+    // until it has zoomed open, then starts the physics.
+    [Fact]
+    public void J14_level_core_opens_the_session_and_the_intro_starts_the_physics()
+    {
+        LevelCore level = Play(3);
+        LevelScene.Numbers n = LevelScene.ForStage(3);
+
+        Assert.Same(core.currentSession, level.currentSession);
+        Assert.Equal("Stage_1_3", level.currentSession.levelName);
+        Assert.Equal(n.bonuses, level.currentSession.bonusCount);
+        Assert.Equal(n.finishX, level.currentSession.finishLinePosition);
+        Assert.Equal(LevelScene.StartX, level.currentSession.valnerelStartPositionX);
+        Assert.Equal("UNKNOWN", level.currentSession.endReason);
+
+        InGameGui gui = Object.FindObjectOfType<InGameGui>();
+        Run(1);
+        Assert.Equal(InGameGui.HudState.LevelIntro, gui.state);
+        Assert.Equal(0, TimeEx.gameScale);
+        Assert.Equal(LevelScene.StartX, Valnerel.transform.position.x);
+        RunUntil(() => gui.state == InGameGui.HudState.Game, 5);
+        Assert.Equal(1, TimeEx.gameScale);
+        Run(1);
+        Assert.True(Valnerel.transform.position.x > LevelScene.StartX + 100);
+        Assert.InRange(level.currentSession.avrgFPS, 59, 61);
+        Assert.Equal(0, Host.ErrorCount);
+    }
+
+    // J15: Valnerel runs by himself along the ground, up the step, and the camera follows him.
+    [Fact]
+    public void J15_valnerel_runs_along_the_ground_and_climbs_the_step()
+    {
+        Play(2);
+        LevelScene.Numbers n = LevelScene.ForStage(2);
+        RunUntil(() => Valnerel.transform.position.x > n.stepX + 100, 12);
+
+        Vector3 p = Valnerel.transform.position;
+        Assert.InRange(p.x, n.stepX + 100, n.gapX);
+        Assert.InRange(p.y, LevelScene.GroundTop + LevelScene.StepHeight, LevelScene.GroundTop + LevelScene.StepHeight + 1.3f * LevelScene.ValnerelRadius + 1);
+        Assert.True(Valnerel.GetComponent<PPhysicBody>().grounded);
+        Assert.InRange(Camera.main.transform.position.x, p.x, p.x + 600);
+        Assert.Equal(0, Host.ErrorCount);
+    }
+
+    // J16: a swipe across the gap draws a magic line that costs magic, and Valnerel runs over it.
+    [Fact]
+    public void J16_a_swipe_draws_a_magic_line_that_valnerel_runs_on()
+    {
+        Play(2);
+        LevelScene.Numbers n = LevelScene.ForStage(2);
+        ValnerelController valnerel = Valnerel.GetComponent<ValnerelController>();
+        RunUntil(() => Valnerel.transform.position.x > n.gapX - 350, 12);
+
+        float y = LevelScene.GroundTop + LevelScene.StepHeight;
+        Swipe(new Vector2(n.gapX - 60, y), new Vector2(n.gapX + n.gapWidth + 60, y));
+        MagicLine line = Object.FindObjectOfType<MagicLine>();
+        Assert.NotNull(line);
+        Assert.True(line.CompareTag("MagicWay"));
+        Assert.True(line.GetComponent<EdgeCollider2D>().points.Length > 2);
+        Assert.InRange(valnerel.magic, 50, 95);
+
+        RunUntil(() => Valnerel.transform.position.x > n.gapX + n.gapWidth + 100, 6);
+        Assert.True(Valnerel.transform.position.x > n.gapX + n.gapWidth + 100);
+        Assert.True(Valnerel.transform.position.y > y);
+        Assert.Equal("UNKNOWN", core.currentSession.endReason);
+        Assert.Equal(0, Host.ErrorCount);
+    }
+
+    // A press released where it started is a tap, not a swipe: near Valnerel it makes him jump and draws no line.
+    [Fact]
+    public void A_tap_near_valnerel_makes_him_jump_and_draws_no_line()
+    {
+        Play(2);
+        RunUntil(() => Object.FindObjectOfType<InGameGui>().state == InGameGui.HudState.Game, 5);
+        Run(0.5f);
+        float ground = Valnerel.transform.position.y;
+        Swipe(Valnerel.transform.position, Valnerel.transform.position, 1 / 60f);
+        float top = ground;
+        for (int i = 0; i < 30; i++) { Run(1 / 60f); top = Mathf.Max(top, Valnerel.transform.position.y); }
+
+        Assert.True(top > ground + 50);
+        Assert.Null(Object.FindObjectOfType<MagicLine>());
+        Assert.Equal(100, Valnerel.GetComponent<ValnerelController>().magic);
+        Assert.Equal(0, Host.ErrorCount);
+    }
+
+    // J17: touching a kill zone kills Valnerel: the session ends DIED and is saved, the death is broadcast.
+    [Fact]
+    public void J17_a_kill_zone_kills_valnerel()
+    {
+        Play(2);
+        Host.Build(() =>
+        {
+            GameObject thorns = new GameObject("Thorns", typeof(BoxCollider2D), typeof(DeadlyThrons));
+            thorns.transform.position = new Vector3(600, LevelScene.GroundTop + 10, 0);
+            thorns.GetComponent<BoxCollider2D>().size = new Vector2(40, 20);
+            thorns.GetComponent<BoxCollider2D>().isTrigger = true;
+        });
+        RunUntil(() => core.currentSession.endReason != "UNKNOWN", 8);
+
+        Assert.Equal("DIED", core.currentSession.endReason);
+        Assert.InRange(core.currentSession.diePositionX, 500, 600);
+        Assert.Equal(InGameGui.HudState.Dead, Object.FindObjectOfType<InGameGui>().state);
+        Assert.True(Camera.main.GetComponent<MainCamera>().DoNotFollow);
+        Assert.Equal(TouchCapture.None, Object.FindObjectOfType<MagicWand>().onTouchSwipeStart(new Vector2(0, 0)));
+        SaveGame.getCurrent().load();
+        Assert.Equal("DIED", SaveGame.getCurrent().getAllSessions().Last().endReason);
+        Assert.Equal(0, Host.ErrorCount);
+    }
+
+    // J18: reaching the finish line ends the level once: session FINISHED, saved, level finished in the overview.
+    [Fact]
+    public void J18_the_finish_line_ends_the_level()
+    {
+        Play(2);
+        LevelScene.Numbers n = LevelScene.ForStage(2);
+        Host.Build(() => Bridge(n));
+        RunUntil(() => core.currentSession.endReason != "UNKNOWN", 40);
+
+        Assert.Equal("FINISHED", core.currentSession.endReason);
+        Assert.InRange(Valnerel.transform.position.x, n.finishX - 60, n.finishX + 60);
+        Assert.Equal(InGameGui.HudState.Finished, Object.FindObjectOfType<InGameGui>().state);
+        Run(2);
+        Assert.Equal("FINISHED", core.currentSession.endReason);
+        Assert.True(Camera.main.GetComponent<MainCamera>().DoNotFollow);
+        SaveGame.getCurrent().load();
+        Assert.True(SaveGame.getCurrent().getLevelOverview("Stage_1_2", 2).levelFinished);
+        Assert.Equal(1, SaveGame.getCurrent().getAllSessions().Count(s => s.endReason == "FINISHED"));
+        Assert.Equal(0, Host.ErrorCount);
+    }
+
+    // J19: Escape pauses (time stands still), resume counts 3-2-1 and restarts time; retry from pause saves USER_RETRY.
+    [Fact]
+    public void J19_pause_resume_and_retry_from_pause()
+    {
+        LevelCore level = Play(2);
+        InGameGui gui = Object.FindObjectOfType<InGameGui>();
+        RunUntil(() => gui.state == InGameGui.HudState.Game, 5);
+        Host.PressKey(KeyCode.Escape);
+        Run(1);
+        float x = Valnerel.transform.position.x;
+        Run(1);
+        Assert.True(level.isPaused());
+        Assert.Equal(0, Time.timeScale);
+        Assert.Equal(x, Valnerel.transform.position.x);
+
+        Click("ButtonResume");
+        RunUntil(() => !level.isPaused(), 5);
+        Assert.Equal(1, Time.timeScale);
+        Run(0.5f);
+        Assert.True(Valnerel.transform.position.x > x);
+        Assert.Equal(1, core.currentSession.numPauses);
+
+        LevelSession first = core.currentSession;
+        RunUntil(() => gui.state == InGameGui.HudState.Game, 5);
+        Host.PressKey(KeyCode.Escape);
+        Run(1);
+        Click("ButtonRetry");
+        Run(2 / 60f);
+        Assert.Equal("USER_RETRY", first.endReason);
+        Assert.NotSame(first, core.currentSession);
+        Assert.Equal("Stage_1_2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal(1, Time.timeScale);
+        SaveGame.getCurrent().load();
+        Assert.Equal("USER_RETRY", SaveGame.getCurrent().getAllSessions().First().endReason);
+        Assert.Equal(0, Host.ErrorCount);
+    }
+
+    // J20: a bonus is counted; each power-up does what it says (faster, bigger, jumping).
+    [Fact]
+    public void J20_bonuses_count_and_power_ups_change_valnerel()
+    {
+        Play(3);
+        LevelScene.Numbers n = LevelScene.ForStage(3);
+        GameObject speed = GameObject.Find("PowerUp");
+        Assert.NotNull(speed.GetComponent<PowerUpSpeedChange>());
+        speed.transform.position = new Vector3(450, LevelScene.GroundTop + 40, 0);
+        GameObject resize = null, frog = null;
+        Host.Build(() =>
+        {
+            resize = Object.Instantiate(speed);
+            Object.DestroyImmediate(resize.GetComponent<PowerUpSpeedChange>());
+            resize.AddComponent<PowerUpResize>().newScale = 1.5f;
+            resize.GetComponent<PowerUpResize>().activeDuration = 1;
+            frog = Object.Instantiate(resize);
+            Object.DestroyImmediate(frog.GetComponent<PowerUpResize>());
+            frog.AddComponent<PowerUpFrogJump>().activeDuration = 1;
+            frog.GetComponent<PowerUpFrogJump>().jumpPower = 2.5f;
+            Bridge(n);
+        });
+        resize.transform.position = new Vector3(800, LevelScene.GroundTop + 40, 0);
+        frog.transform.position = new Vector3(1300, LevelScene.GroundTop + LevelScene.StepHeight + 40, 0);
+
+        PPhysicController physics = Valnerel.GetComponent<PPhysicController>();
+        float run = GlobalGameOptions.getGlobalGameOptions().options.ValnerelRunSpeed;
+        RunUntil(() => Valnerel.transform.position.x > 520, 12);
+        Assert.Equal(1, core.currentSession.collectedBonus);
+        Assert.Equal(n.bonuses, core.currentSession.bonusCount);
+        Run(0.2f);
+        Assert.Equal(run * 1.5f, physics.targetSpeed, 1);
+
+        RunUntil(() => Valnerel.transform.position.x > 800, 6);
+        Run(0.6f);
+        Assert.Equal(1.5f, Valnerel.transform.localScale.x, 2);
+
+        RunUntil(() => Valnerel.transform.position.x > 1300, 6);
+        float top = float.MinValue;
+        for (int i = 0; i < 60; i++) { Run(1 / 60f); top = Mathf.Max(top, Valnerel.transform.position.y); }
+        Assert.True(top > LevelScene.GroundTop + 150);
+
+        // The speed change, picked up first, lasts 4 s.
+        Run(1.5f);
+        Assert.Equal("UNKNOWN", core.currentSession.endReason);
+        Assert.Equal(1, Valnerel.transform.localScale.x, 2);
+        Assert.Equal(run, physics.targetSpeed, 1);
+        Assert.Equal(0, Host.ErrorCount);
+    }
+
+    // J22: a level trigger touched by Valnerel starts an obstacle that waits for it.
+    [Fact]
+    public void J22_a_trigger_starts_an_obstacle()
+    {
+        Play(2);
+        ObstacleMove obstacle = null;
+        Host.Build(() =>
+        {
+            obstacle = new GameObject("Block", typeof(InitOnValnerelBorder), typeof(ObstacleMove)).GetComponent<ObstacleMove>();
+            obstacle.transform.position = new Vector3(1400, 200, 0);
+            obstacle.distances = new float[] { 100 };
+            obstacle.GetComponent<InitOnValnerelBorder>().border = -10000;
+            GameObject trigger = new GameObject("Trigger", typeof(BoxCollider2D), typeof(DetectValnerel), typeof(GameTriggerEvent));
+            trigger.transform.position = new Vector3(800, 0, 0);
+            trigger.GetComponent<BoxCollider2D>().size = new Vector2(20, 600);
+            trigger.GetComponent<BoxCollider2D>().isTrigger = true;
+            trigger.GetComponent<GameTriggerEvent>().type = GameTriggerEvent.GameTrigger.Paused;
+            trigger.GetComponent<GameTriggerEvent>().triggerReceiver = new[] { obstacle.gameObject };
+        });
+
+        RunUntil(() => Valnerel.transform.position.x > 700, 10);
+        Assert.Equal(1400, obstacle.transform.position.x);
+        Assert.False(obstacle.inited);
+        RunUntil(() => Valnerel.transform.position.x > 820, 3);
+        Run(0.5f);
+        Assert.True(obstacle.inited);
+        Assert.True(obstacle.transform.position.x > 1400);
+        Assert.Equal(0, Host.ErrorCount);
+    }
+
+    // J26: the fairy follows Valnerel; with limited paths the last path exhausts her: she falls and warns.
+    [Fact]
+    public void J26_the_fairy_follows_and_is_exhausted_by_the_last_path()
+    {
+        Play(2, 1);
+        GameObject fairy = GameObject.Find("Fairy");
+        Run(4);
+        Assert.InRange(fairy.transform.position.x - Valnerel.transform.position.x, -60, 60);
+
+        ValnerelController valnerel = Valnerel.GetComponent<ValnerelController>();
+        float y = Valnerel.transform.position.y + 100;
+        for (int i = 0; i < 20 && valnerel.magic > 0; i++)
+        {
+            float x = Valnerel.transform.position.x + 200;
+            Swipe(new Vector2(x, y), new Vector2(x + 80, y), 0.1f);
+        }
+        Assert.Equal(0, valnerel.magic);
+        float fairyY = fairy.transform.position.y;
+        Run(1);
+        Assert.True(fairy.transform.position.y < fairyY - 200);
+        Assert.Null(Object.FindObjectOfType<MagicLine>());
+        GameObject warning = Object.FindObjectOfType<InGameGui>().warningText;
+        Assert.True(warning.activeInHierarchy);
+        Assert.Equal(ValnerelI18N.instance.getTranslated(ValnerelI18N.Keys.fairy_exhausted), warning.GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(0, Host.ErrorCount);
+    }
+
+    // J27: InitOnValnerelBorder keeps its object waiting until Valnerel comes within its border.
+    [Fact]
+    public void J27_init_on_valnerel_border_wakes_its_object()
+    {
+        Play(2);
+        ObstacleMove obstacle = null;
+        Host.Build(() =>
+        {
+            obstacle = new GameObject("Block", typeof(InitOnValnerelBorder), typeof(ObstacleMove)).GetComponent<ObstacleMove>();
+            obstacle.transform.position = new Vector3(1000, 200, 0);
+            obstacle.distances = new float[] { 100 };
+            obstacle.GetComponent<InitOnValnerelBorder>().border = 300;
+        });
+
+        RunUntil(() => Valnerel.transform.position.x > 650, 10);
+        Assert.False(obstacle.inited);
+        Assert.Equal(1000, obstacle.transform.position.x);
+        RunUntil(() => Valnerel.transform.position.x > 720, 3);
+        Run(0.5f);
+        Assert.True(obstacle.inited);
+        Assert.True(obstacle.transform.position.x > 1000);
+        Assert.Equal(0, Host.ErrorCount);
+    }
+
+    // WaitForValnerelElement puts its object to sleep until the camera's right edge comes near, then wakes it.
+    [Fact]
+    public void Wait_for_valnerel_element_sleeps_until_the_camera_comes_near()
+    {
+        Play(2);
+        ObstacleMove obstacle = null;
+        Host.Build(() =>
+        {
+            obstacle = new GameObject("Block", typeof(WaitForValnerelElement), typeof(ObstacleMove)).GetComponent<ObstacleMove>();
+            obstacle.transform.position = new Vector3(1600, 200, 0);
+            obstacle.distances = new float[] { 100 };
+        });
+        Run(0.1f);
+        Assert.False(obstacle.enabled);
+
+        Camera cam = Camera.main;
+        RunUntil(() => cam.transform.position.x + cam.aspect * cam.orthographicSize + 100 > 1600, 10);
+        Assert.Equal(1600, obstacle.transform.position.x);
+        Run(0.5f);
+        Assert.True(obstacle.enabled);
+        Assert.True(obstacle.transform.position.x > 1600);
+        Assert.Equal(0, Host.ErrorCount);
+    }
+}
