@@ -1,14 +1,16 @@
 // The level scenes Stage_1_1..Stage_1_18 and Bonus_1_1..Bonus_1_3. They share one builder that lays out, from a few
 // numbers per level, the objects a level scene holds with the inspector fields its scripts bind (blank placeholder
-// art): the level core with the options hub, ground with a step and a gap, Valnerel, the camera, the magic wand and its
-// line prefab, the fairy, a witch, bonuses, a power-up and the finish line; then the level's GUI.
+// art): the level core with the options hub, ground with a step and a gap, Valnerel, the camera, a background, the magic
+// wand and its line prefab, the fairy, a witch, bonuses, a power-up, the finish line, the music; then the level's GUI.
 // World units are pixels: the ground's top is at y = -150, the abyss below y = -200 (PPhysics.AbyssPosition).
 using UnityEngine;
 
 public static class LevelScene
 {
     public const float GroundTop = -150, StartX = 200, StepHeight = 20, ValnerelRadius = 30;
-    public const int ValnerelLayer = 8, MagicPathLayer = 9;
+    // Bonuses, the power-up and the finish line lie on their own layer: Valnerel touches them, the witch's and the
+    // tutorial's ground scans pass through them.
+    public const int ValnerelLayer = 8, MagicPathLayer = 9, ItemLayer = 10;
 
     // One level's numbers: where the step and the gap are, how wide the gap is, where the finish is, how many bonuses
     // lie before it, which power-up (0 speed, 1 resize, 2 frog jump, -1 none) waits where.
@@ -58,6 +60,7 @@ public static class LevelScene
             GameOptionSet limited = new GameOptionSet();
             limited.name = "Limited paths";
             limited.LimitMagicPaths = true;
+            limited.MagicRecoverPerSecond = 0; // the paths left do not come back
             optionFolder.availableOptionSets.Add(unlimited);
             optionFolder.availableOptionSets.Add(limited);
         }
@@ -68,6 +71,7 @@ public static class LevelScene
     {
         Host.SetLayerName(ValnerelLayer, "Valnerel");
         Host.SetLayerName(MagicPathLayer, "MagicPath");
+        Host.SetLayerName(ItemLayer, "Items");
         LayerMask ground = 1 << 0;
 
         new GameObject("PPhysics", typeof(PPhysics));
@@ -83,7 +87,7 @@ public static class LevelScene
         valnerel.layer = ValnerelLayer;
         valnerel.transform.position = new Vector3(StartX, GroundTop + ValnerelRadius, 0);
         valnerel.GetComponent<CircleCollider2D>().radius = ValnerelRadius;
-        valnerel.GetComponent<PPhysicBody>().collisionMask = ground | (1 << MagicPathLayer);
+        valnerel.GetComponent<PPhysicBody>().collisionMask = ground | (1 << MagicPathLayer) | (1 << ItemLayer);
         // Up to full run speed within half a second, so the witch (who flies at run speed) stays behind.
         valnerel.GetComponent<PPhysicController>().acceleration = 600;
         ValnerelController controller = valnerel.GetComponent<ValnerelController>();
@@ -101,6 +105,18 @@ public static class LevelScene
         // him and she overtakes him even at full speed.
         follow.doOverwriteDistanceFactor = true;
         follow.overwriteDistanceFactor = 0.25f;
+
+        // Background: a sky filling the view, a scrolling texture, and a parallax layer of tiles that repeat.
+        new GameObject("Sky", typeof(SpriteRenderer), typeof(FilledBackground)).GetComponent<SpriteRenderer>().sprite = Blank();
+        new GameObject("Clouds", typeof(MeshFilter), typeof(MeshRenderer), typeof(TextureScroller));
+        GameObject hills = new GameObject("Hills", typeof(LayerMover));
+        hills.GetComponent<LayerMover>().scrollFactor = 0.5f;
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject hill = new GameObject("Hill", typeof(SpriteRenderer), typeof(RepeatGround));
+            hill.transform.SetParent(hills.transform, false);
+            hill.transform.position = new Vector3(i * 500, GroundTop + 100, 0);
+        }
 
         // The wand turns swipes into magic lines (TouchListener registers it with the touch detection).
         GameObject line = LevelEnemies.Prefab("MagicLine", typeof(MeshFilter), typeof(MeshRenderer), typeof(EdgeCollider2D), typeof(MagicLine));
@@ -134,7 +150,7 @@ public static class LevelScene
         LevelInit init = core.AddComponent<LevelInit>();
         GameObject marker = LevelEnemies.Prefab("FarestGameMarker", typeof(SpriteRenderer), typeof(ValnerelCorps));
         marker.GetComponent<ValnerelCorps>().groundMask = ground;
-        marker.GetComponent<ValnerelCorps>().ghost = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 1);
+        marker.GetComponent<ValnerelCorps>().ghost = Blank();
         init.FarestGameMarker = marker;
 
         LevelEnemies.Witch(100, StartX + 200, ground);
@@ -145,6 +161,7 @@ public static class LevelScene
             float x = StartX + 300 + i * (n.finishX - StartX - 400) / n.bonuses;
             if (x > n.gapX - 60 && x < n.gapX + n.gapWidth + 60) x = n.gapX + n.gapWidth + 80;
             GameObject bonus = new GameObject("Bonus", typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(Bonus));
+            bonus.layer = ItemLayer;
             bonus.transform.position = new Vector3(x, GroundTop + StepHeight + 40, 0);
             bonus.GetComponent<CircleCollider2D>().radius = 20;
             bonus.GetComponent<CircleCollider2D>().isTrigger = true;
@@ -152,6 +169,7 @@ public static class LevelScene
         if (n.powerUp >= 0) PowerUp(n.powerUp, new Vector3(n.powerUpX, GroundTop + StepHeight + 40, 0));
 
         GameObject finish = new GameObject("Finishline", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Finishline));
+        finish.layer = ItemLayer;
         finish.transform.position = new Vector3(n.finishX, 0, 0);
         finish.GetComponent<BoxCollider2D>().size = new Vector2(40, 1000);
         finish.GetComponent<BoxCollider2D>().isTrigger = true;
@@ -178,6 +196,11 @@ public static class LevelScene
         LevelGui.Build(ground);
     }
 
+    static Sprite Blank()
+    {
+        return Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f), 1);
+    }
+
     // A block of ground from x0 to x1 whose top is at top.
     static void Ground(string name, float x0, float x1, float top)
     {
@@ -186,35 +209,17 @@ public static class LevelScene
         go.GetComponent<BoxCollider2D>().size = new Vector2(x1 - x0, 100);
     }
 
-    static BasePowerUp PowerUp(int kind, Vector3 position)
+    static void PowerUp(int kind, Vector3 position)
     {
         GameObject go = new GameObject("PowerUp", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(DetectValnerel));
+        go.layer = ItemLayer;
         go.transform.position = position;
         go.GetComponent<BoxCollider2D>().size = new Vector2(40, 40);
         go.GetComponent<BoxCollider2D>().isTrigger = true;
-        BasePowerUp powerUp;
-        if (kind == 0)
-        {
-            PowerUpSpeedChange speed = go.AddComponent<PowerUpSpeedChange>();
-            speed.speedFactor = 1.5f;
-            powerUp = speed;
-        }
-        else if (kind == 1)
-        {
-            PowerUpResize resize = go.AddComponent<PowerUpResize>();
-            resize.newScale = 1.5f;
-            powerUp = resize;
-        }
-        else
-        {
-            PowerUpFrogJump frog = go.AddComponent<PowerUpFrogJump>();
-            frog.jumpPower = 2.5f;
-            frog.fixedAngle = 60;
-            powerUp = frog;
-        }
+        System.Type type = kind == 0 ? typeof(PowerUpSpeedChange) : kind == 1 ? typeof(PowerUpResize) : typeof(PowerUpFrogJump);
+        BasePowerUp powerUp = (BasePowerUp)go.AddComponent(type);
         powerUp.initDuration = 0.5f;
         powerUp.activeDuration = 3;
         powerUp.exitDuration = 0.5f;
-        return powerUp;
     }
 }

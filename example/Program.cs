@@ -2,9 +2,10 @@
 // runs frames at 60 a second, feeds the input file's events and prints what the game logs.
 // Input file: one event per line, "<seconds> <verb> <args>", screen pixels from the bottom left (1280 x 720):
 //   1.5 tap 640 360 | 2.0 swipe 300 500 900 500 0.4 | 3.0 key Escape | 4.0 click <object name>[#n] | 4.5 press <object name> 5
-//   | 5 pause | 6 resume | 60 quit
+//   | 5 pause | 6 resume | 0 load <scene> | 60 quit
 // click: a UI button's onClick, or flips a toggle; #n picks the n-th active object of that name (from 1).
 // press: pointer down on an object, up after the seconds given (what an EventTrigger on it would pass on).
+// load: loads a scene by name, as a build that starts with another scene (the debug boot menu "DebugBoot") would.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -63,6 +64,7 @@ public static class Program
                     case "press": Press(string.Join(" ", e.Skip(2).Take(e.Length - 3)), now + Number(e[e.Length - 1]), releases); break;
                     case "pause": Host.ApplicationPause(true); break;
                     case "resume": Host.ApplicationPause(false); break;
+                    case "load": Host.LoadScene(e[2]); break;
                     case "quit": return;
                     default: Console.WriteLine("unknown input: " + e[1]); break;
                 }

@@ -13,7 +13,7 @@ public class PowerUpFrogJump : BasePowerUp
 		Automatic
 	}
 
-	public float jumpPower = 1.0f;
+	public float jumpPower = 2.5f;
 	public JumpDirectionMode jumpMode = JumpDirectionMode.Fixed;
 	// degrees
 	public float fixedAngle = 60.0f;

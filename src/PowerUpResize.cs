@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class PowerUpResize : BasePowerUp
 {
-	public float newScale = 2.0f;
+	public float newScale = 1.5f;
 	public bool scaleRunSpeed;
 
 	public override void performVisit(IPowerUpVisitor visitor)

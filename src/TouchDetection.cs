@@ -17,7 +17,7 @@ public class TouchDetection : MonoBehaviour
 	private static TouchDetection instance;
 
 	// Screen pixels the pointer must move before a press counts as a swipe.
-	public float swipeThreshold = 10.0f;
+	private const float swipeThreshold = 10.0f;
 
 	private List<ITouchable> listeners = new List<ITouchable>();
 

@@ -199,8 +199,7 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 			physicController.platformVec = new Vector2(0, 0);
 		}
 		
-		// With limited paths magic counts the paths left, which do not come back.
-		if(valnerelCanRecoverMagic && !gameOptions.options.LimitMagicPaths) {
+		if(valnerelCanRecoverMagic) {
 			magic += gameOptions.options.MagicRecoverPerSecond * dt;
 		}
 		if(magic >= 100) {

@@ -88,13 +88,15 @@ public class LevelTests : World
     {
         Play(2);
         LevelScene.Numbers n = LevelScene.ForStage(2);
-        RunUntil(() => Valnerel.transform.position.x > n.stepX + 100, 12);
+        RunUntil(() => Valnerel.transform.position.x > n.stepX + 400, 12);
 
         Vector3 p = Valnerel.transform.position;
-        Assert.InRange(p.x, n.stepX + 100, n.gapX);
+        Assert.InRange(p.x, n.stepX + 400, n.gapX);
         Assert.InRange(p.y, LevelScene.GroundTop + LevelScene.StepHeight, LevelScene.GroundTop + LevelScene.StepHeight + 1.3f * LevelScene.ValnerelRadius + 1);
         Assert.True(Valnerel.GetComponent<PPhysicBody>().grounded);
         Assert.InRange(Camera.main.transform.position.x, p.x, p.x + 600);
+        // The background tiles left behind came round ahead of the view.
+        Assert.True(GameObject.Find("Hills").transform.GetChild(0).position.x > Camera.main.transform.position.x);
         Assert.Equal(0, Host.ErrorCount);
     }
 
@@ -231,21 +233,12 @@ public class LevelTests : World
         GameObject speed = GameObject.Find("PowerUp");
         Assert.NotNull(speed.GetComponent<PowerUpSpeedChange>());
         speed.transform.position = new Vector3(450, LevelScene.GroundTop + 40, 0);
-        GameObject resize = null, frog = null;
         Host.Build(() =>
         {
-            resize = Object.Instantiate(speed);
-            Object.DestroyImmediate(resize.GetComponent<PowerUpSpeedChange>());
-            resize.AddComponent<PowerUpResize>().newScale = 1.5f;
-            resize.GetComponent<PowerUpResize>().activeDuration = 1;
-            frog = Object.Instantiate(resize);
-            Object.DestroyImmediate(frog.GetComponent<PowerUpResize>());
-            frog.AddComponent<PowerUpFrogJump>().activeDuration = 1;
-            frog.GetComponent<PowerUpFrogJump>().jumpPower = 2.5f;
+            PowerUp<PowerUpResize>(800, LevelScene.GroundTop + 40);
+            PowerUp<PowerUpFrogJump>(1300, LevelScene.GroundTop + LevelScene.StepHeight + 40);
             Bridge(n);
         });
-        resize.transform.position = new Vector3(800, LevelScene.GroundTop + 40, 0);
-        frog.transform.position = new Vector3(1300, LevelScene.GroundTop + LevelScene.StepHeight + 40, 0);
 
         PPhysicController physics = Valnerel.GetComponent<PPhysicController>();
         float run = GlobalGameOptions.getGlobalGameOptions().options.ValnerelRunSpeed;
@@ -264,12 +257,21 @@ public class LevelTests : World
         for (int i = 0; i < 60; i++) { Run(1 / 60f); top = Mathf.Max(top, Valnerel.transform.position.y); }
         Assert.True(top > LevelScene.GroundTop + 150);
 
-        // The speed change, picked up first, lasts 4 s.
+        // The speed change, picked up first, lasts 4 s; the others 1 s each.
         Run(1.5f);
         Assert.Equal("UNKNOWN", core.currentSession.endReason);
         Assert.Equal(1, Valnerel.transform.localScale.x, 2);
         Assert.Equal(run, physics.targetSpeed, 1);
         Assert.Equal(0, Host.ErrorCount);
+    }
+
+    static void PowerUp<T>(float x, float y) where T : BasePowerUp
+    {
+        GameObject go = new GameObject("PowerUp", typeof(BoxCollider2D), typeof(DetectValnerel), typeof(T));
+        go.transform.position = new Vector3(x, y, 0);
+        go.GetComponent<BoxCollider2D>().size = new Vector2(40, 40);
+        go.GetComponent<BoxCollider2D>().isTrigger = true;
+        go.GetComponent<T>().activeDuration = 1;
     }
 
     // J22: a level trigger touched by Valnerel starts an obstacle that waits for it.
@@ -283,6 +285,7 @@ public class LevelTests : World
             obstacle = new GameObject("Block", typeof(InitOnValnerelBorder), typeof(ObstacleMove)).GetComponent<ObstacleMove>();
             obstacle.transform.position = new Vector3(1400, 200, 0);
             obstacle.distances = new float[] { 100 };
+            // It waits for OnInit: its border lies out of reach, so only the trigger can start it.
             obstacle.GetComponent<InitOnValnerelBorder>().border = -10000;
             GameObject trigger = new GameObject("Trigger", typeof(BoxCollider2D), typeof(DetectValnerel), typeof(GameTriggerEvent));
             trigger.transform.position = new Vector3(800, 0, 0);

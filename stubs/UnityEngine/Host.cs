@@ -100,8 +100,11 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 var tree = go.Subtree().Select(g => (g, g.activeInHierarchy)).ToList();
+                // As in Unity, every component gets OnDisable before any is destroyed, so OnDisable still finds its siblings.
                 foreach (var (g, active) in tree)
-                    foreach (Component c in g.components.ToArray()) EndComponent(c, active);
+                    if (active) foreach (Component c in g.components.ToArray()) if (!c.destroyed) Activation.Sleep(c);
+                foreach (var (g, _) in tree)
+                    foreach (Component c in g.components.ToArray()) EndComponent(c, false);
                 foreach (var (g, _) in tree) { g.destroyed = true; objects.Remove(g); }
                 go.transform.Link(null);
             }
