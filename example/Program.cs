@@ -3,7 +3,8 @@
 // Input file: one event per line, "<seconds> <verb> <args>", screen pixels from the bottom left (1280 x 720):
 //   1.5 tap 640 360 | 2.0 swipe 300 500 900 500 0.4 | 3.0 key Escape | 4.0 click <object name>[#n] | 4.5 press <object name> 5
 //   | 5 pause | 6 resume | 0 load <scene> | 60 quit
-// click: a UI button's onClick, or flips a toggle; #n picks the n-th active object of that name (from 1).
+// click: a UI button's onClick, or flips a toggle; #n picks the n-th active object of that name (from 1). A click given
+// with a tap is raised in the frame the tap lets go, as a button's click comes with the pointer's release.
 // press: pointer down on an object, up after the seconds given (what an EventTrigger on it would pass on).
 // load: loads a scene by name, as a build that starts with another scene (the debug boot menu "DebugBoot") would.
 using System;
@@ -48,6 +49,7 @@ public static class Program
         float now = 0;
         Scene scene = SceneManager.GetActiveScene();
         Gesture gesture = null;
+        var clicks = new List<string>();
         var releases = new List<(float at, GameObject target, Action up)>();
         while (!Host.QuitRequested)
         {
@@ -60,7 +62,7 @@ public static class Program
                     case "tap": gesture = new Gesture(new Vector2(Number(e[2]), Number(e[3])), new Vector2(Number(e[2]), Number(e[3])), Frame); break;
                     case "swipe": gesture = new Gesture(new Vector2(Number(e[2]), Number(e[3])), new Vector2(Number(e[4]), Number(e[5])), Number(e[6])); break;
                     case "key": Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), e[2])); break;
-                    case "click": Click(string.Join(" ", e.Skip(2))); break;
+                    case "click": if (gesture != null && gesture.IsTap) clicks.Add(string.Join(" ", e.Skip(2))); else Click(string.Join(" ", e.Skip(2))); break;
                     case "press": Press(string.Join(" ", e.Skip(2).Take(e.Length - 3)), now + Number(e[e.Length - 1]), releases); break;
                     case "pause": Host.ApplicationPause(true); break;
                     case "resume": Host.ApplicationPause(false); break;
@@ -74,7 +76,12 @@ public static class Program
                 releases.Remove(release);
                 if (release.target != null) release.up();
             }
-            if (gesture != null && !gesture.Feed()) gesture = null;
+            if (gesture != null && !gesture.Feed())
+            {
+                gesture = null;
+                foreach (string name in clicks) Click(name);
+                clicks.Clear();
+            }
             Host.Frame(Frame);
             now += Frame;
             if (SceneManager.GetActiveScene() != scene)
@@ -122,6 +129,8 @@ public static class Program
         float elapsed = -1;
 
         public Gesture(Vector2 from, Vector2 to, float duration) { this.from = from; this.to = to; this.duration = Math.Max(duration, Frame); }
+
+        public bool IsTap { get { return from.x == to.x && from.y == to.y; } }
 
         public bool Feed()
         {
