@@ -112,11 +112,9 @@ public class DropPlatform : MonoBehaviour
 			}
         } else {
             touchTime = Time.fixedTime + dropAfterTime;
+			prepareDropped = true;
 
 			if (touchSound != null) {
-				// prepareDropped is set only inside the touchSound check, so without a touch sound
-				// the platform keeps moving during the delay.
-				prepareDropped = true;
                 Instantiate(touchSound);
 				touchSound = null;
 			}

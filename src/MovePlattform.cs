@@ -80,10 +80,7 @@ public class MovePlattform : MonoBehaviour
     if (valnerelController == null)
       return;
 
-    // The delta is cleared after handing it over, so a second contact in the same frame carries
-    // the player by zero.
     valnerelController.setPlatformMovement(lastMoveDelta);
-    lastMoveDelta = new Vector2();
   }
 
 

@@ -5,13 +5,13 @@ public class OnInitDeinit : MonoBehaviour
     public GameObject objectToDeinit;
 
     /// <summary>
-    /// Only sends OnDeInit when objectToDeinit is set, and sends it to this GameObject.
+    /// Sends OnDeInit to objectToDeinit, when it is set.
     /// </summary>
     public void OnInit()
     {
         if (objectToDeinit)
         {
-            gameObject.SendMessage("OnDeInit", SendMessageOptions.DontRequireReceiver);
+            objectToDeinit.SendMessage("OnDeInit", SendMessageOptions.DontRequireReceiver);
         }
     }
 }

@@ -11,7 +11,8 @@ public class WaitForValnerelElement : MonoBehaviour, IInitComponent
 
 	private Dictionary<MonoBehaviour, bool> sleepState = new Dictionary<MonoBehaviour, bool>();
 
-	void Start()
+	// In Awake, so the queue sleeps the object (and drops a SleepTillOnRender) before its scripts start.
+	void Awake()
 	{
 		WaitForValnerelQueue.getLevelInstance().Add(gameObject);
 	}

@@ -5,8 +5,6 @@ using Xunit;
 // Enemies and paths: the chasing witch (J21), path and ground walkers (J23), the boss (J24), the cave lights (J25).
 public class EnemyTests : World
 {
-    public EnemyTests() { TimeEx.gameScale = 1; }
-
     static PathWalker Walker(GameObject path, PathWalker.Behavior behavior)
     {
         GameObject go = new GameObject("Broom", typeof(Animator), typeof(BroomPatrolAnim));
@@ -170,6 +168,84 @@ public class EnemyTests : World
         Run(1 / 60f);
     }
 
+    // A fire switch at x: when the witch passes it she charges and shoots a fireball at Valnerel.
+    static void ShotSwitch(float x)
+    {
+        GameObject fireball = LevelEnemies.Prefab("Fireball", typeof(CircleCollider2D), typeof(DetectValnerel), typeof(Rigidbody2D), typeof(WitchFireball));
+        fireball.GetComponent<CircleCollider2D>().radius = 15;
+        fireball.GetComponent<CircleCollider2D>().isTrigger = true;
+        fireball.GetComponent<Rigidbody2D>().isKinematic = true;
+
+        WitchSwitchShot shot = new GameObject("WitchSwitchShot").AddComponent<WitchSwitchShot>();
+        shot.transform.position = new Vector3(x, 0, 0);
+        shot.shootSpeed = 600;
+        shot.projectile = fireball;
+        shot.projectileLoad = LevelEnemies.Prefab("FireballLoad", typeof(SpriteRenderer));
+    }
+
+    // A hide switch at x: hide sends the flying witch into hiding (its hide sound plays), otherwise she comes back (its
+    // show sound plays).
+    static void HideSwitch(float x, bool hide)
+    {
+        WitchSwitchHide sw = new GameObject("WitchSwitchHide").AddComponent<WitchSwitchHide>();
+        sw.transform.position = new Vector3(x, 0, 0);
+        sw.hide = hide;
+        sw.hideSound = LevelEnemies.Prefab("HideSound", typeof(AudioSource));
+        sw.showSound = LevelEnemies.Prefab("ShowSound", typeof(AudioSource));
+    }
+
+    // The boss: the level's witch takes witchLife hits from the fairies Valnerel knocks into her, then falls, the outro
+    // text (on the level's canvas) scrolls and the level is finished.
+    static BossWitch Boss(int witchLife)
+    {
+        GameObject text = new GameObject("OutroText", typeof(RectTransform), typeof(Text));
+        text.transform.SetParent(GameObject.Find("Canvas").transform, false);
+        text.SetActive(false);
+
+        BossWitch boss = GameObject.Find("Witch").AddComponent<BossWitch>();
+        boss.witchLife = witchLife;
+        boss.outroText = text.GetComponent<Text>();
+        boss.hitSound = new GameObject[0];
+        return boss;
+    }
+
+    // A boss fairy at x: touched by Valnerel it flies into the witch and hits her.
+    static void BossFairy(float x)
+    {
+        GameObject go = new GameObject("BossFairy", typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(DetectValnerel));
+        go.GetComponent<CircleCollider2D>().radius = 30;
+        go.GetComponent<CircleCollider2D>().isTrigger = true;
+        go.transform.position = new Vector3(x, -120, 0);
+        go.AddComponent<BossFairy>();
+    }
+
+    // A cave: it darkens while Valnerel runs from darkFrom to darkTo and lights up again from lightFrom to lightTo.
+    static CaveMainLightSwitchOn Cave(float darkFrom, float darkTo, float lightFrom, float lightTo)
+    {
+        GameObject overlay = new GameObject("LightOverlay", typeof(CameraQuad));
+        overlay.GetComponent<MeshRenderer>().material.mainTexture = new Texture2D(4, 4);
+        GameObject darker = new GameObject("GlobalDarker", typeof(SpriteRenderer));
+
+        CaveMainLightSwitch dark = new GameObject("CaveLightSwitch").AddComponent<CaveMainLightSwitch>();
+        dark.lightOverlayRenderer = overlay.GetComponent<MeshRenderer>();
+        dark.lightOverlayQuad = overlay.GetComponent<CameraQuad>();
+        dark.globalDarker = darker;
+        dark.worldXBorder = darkFrom;
+        dark.worldXBorderEnd = darkTo;
+        dark.swapBGOff = new GameObject[0];
+        dark.swapBGOn = new GameObject[0];
+
+        CaveMainLightSwitchOn light = new GameObject("CaveLightSwitchOn").AddComponent<CaveMainLightSwitchOn>();
+        light.lightOverlayRenderer = dark.lightOverlayRenderer;
+        light.lightOverlayQuad = dark.lightOverlayQuad;
+        light.globalDarker = darker;
+        light.worldXBorder = lightFrom;
+        light.worldXBorderEnd = lightTo;
+        light.swapBGOff = new GameObject[0];
+        light.swapBGOn = new GameObject[0];
+        return light;
+    }
+
     [Fact]
     public void J21_the_witch_follows_valnerel_and_kills_him_when_she_overtakes_him()
     {
@@ -191,6 +267,40 @@ public class EnemyTests : World
         Assert.True(witch.position.x > valnerel.position.x - 60);
         Run(0.5f);
         Assert.Equal("DIED", session.endReason);
+
+        // She carries him off, up and out of the view to the left.
+        Run(3);
+        Transform caught = GameObject.Find("ValnerelCaught(Clone)").transform;
+        Assert.True(caught.position.x < valnerel.position.x - 400 && caught.position.y > 200);
+    }
+
+    [Fact]
+    public void J21_switches_make_the_witch_shoot_at_valnerel_and_hide_until_the_next_one()
+    {
+        Level(() =>
+        {
+            ShotSwitch(100);
+            HideSwitch(1500, true);
+            HideSwitch(2200, false);
+            GameObject bridge = new GameObject("Bridge", typeof(BoxCollider2D));
+            bridge.GetComponent<BoxCollider2D>().size = new Vector2(400, 100);
+            bridge.transform.position = new Vector3(1700, -180, 0);
+        });
+        Transform valnerel = GameObject.Find("Valnerel").transform, witch = GameObject.Find("Witch").transform;
+        ValnerelController controller = valnerel.GetComponent<ValnerelController>();
+
+        // Shown past the shot switch, she charges and shoots; the fireball flies into Valnerel ahead of her.
+        for (int i = 0; i < 600 && controller.life == 2; i++) Run(1 / 60f);
+        Assert.Equal(1, controller.life);
+        Assert.InRange(Object.FindObjectOfType<WitchFireball>().transform.position.x, valnerel.position.x - 60, valnerel.position.x + 30);
+        Assert.True(witch.position.x < valnerel.position.x - 300);
+
+        // She hid at the first hide switch and comes back at the next one.
+        Assert.NotNull(GameObject.Find("HideSound(Clone)"));
+        Assert.Null(GameObject.Find("ShowSound(Clone)"));
+        for (int i = 0; i < 300 && GameObject.Find("ShowSound(Clone)") == null; i++) Run(1 / 60f);
+        Assert.NotNull(GameObject.Find("ShowSound(Clone)"));
+        Assert.InRange(witch.position.x, 2200, 2230);
     }
 
     [Fact]
@@ -222,8 +332,8 @@ public class EnemyTests : World
         BossWitch boss = null;
         LevelSession session = Level(() =>
         {
-            boss = LevelEnemies.Boss(GameObject.Find("Witch").GetComponent<WitchAi>(), GameObject.Find("Canvas").transform, 3);
-            foreach (float x in new[] { 450f, 550f, 700f }) LevelEnemies.BossFairy(new Vector3(x, -120, 0));
+            boss = Boss(3);
+            foreach (float x in new[] { 450f, 550f, 700f }) BossFairy(x);
         });
         Transform bar = GameObject.Find("ProgressPanel").transform;
 
@@ -252,7 +362,7 @@ public class EnemyTests : World
         CaveMainLightSwitchOn light = null;
         Level(() =>
         {
-            light = LevelEnemies.Cave(300, 450, 500, 800);
+            light = Cave(300, 450, 500, 800);
             light.globalDarker.transform.localScale = new Vector3(2, 2, 1);
         });
         Transform valnerel = GameObject.Find("Valnerel").transform;

@@ -9,7 +9,6 @@ public class LevelTests : World
 
     public LevelTests()
     {
-        TimeEx.gameScale = 1;
         LevelScene.OptionFolder().selectedGameOptionIndex = 0;
         Scenes.Register();
     }

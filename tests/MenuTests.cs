@@ -8,9 +8,6 @@ public class MenuTests : World
 {
     const float Frame = 1 / 60f;
 
-    // A level another test left in its intro keeps the game's clock stopped; a new start runs it.
-    public MenuTests() { TimeEx.gameScale = 1; }
-
     static MenuControl BootToMenu()
     {
         Scenes.Register();

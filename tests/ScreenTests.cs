@@ -17,7 +17,6 @@ public class ScreenTests : World
     {
         // The data folder one level down, so the developer screenshots' "<dataPath>/../screenshots" stays in this test's folder.
         Host.Reset(Path.Combine(dataPath, "Data"));
-        TimeEx.gameScale = 1;
         LevelScene.OptionFolder().selectedGameOptionIndex = 0;
         Scenes.Register();
         Host.Build(() => core = new GameObject("GameCore").AddComponent<GameCore>());
