@@ -78,13 +78,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Host.AllObjects())
-                if (go.activeInHierarchy && go.tag == tag) return go;
-            return null;
-        }
-
         public Component GetComponent(Type type)
         {
             foreach (Component c in components)
@@ -122,12 +115,6 @@ namespace UnityEngine
         {
             return Subtree().Where(go => includeInactive || go.activeInHierarchy)
                 .SelectMany(go => go.GetComponents<T>()).ToArray();
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            T[] all = GetComponentsInParent<T>();
-            return all.Length > 0 ? all[0] : default(T);
         }
 
         public T[] GetComponentsInParent<T>(bool includeInactive = false)

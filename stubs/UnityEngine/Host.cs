@@ -13,7 +13,7 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Component> pendingStart = new List<Component>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
+        static readonly List<Object> destroyQueue = new List<Object>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, int> layersByName = new Dictionary<string, int>();
         internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
@@ -92,7 +92,7 @@ namespace UnityEngine
             return objects.Where(go => go.transform.parent == null && go.ownerScene == scene).ToArray();
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay = 0) { destroyQueue.Add((obj, Time.time + delay)); }
+        internal static void ScheduleDestroy(Object obj) { destroyQueue.Add(obj); }
 
         internal static void DestroyNow(Object obj)
         {
@@ -195,12 +195,9 @@ namespace UnityEngine
             }
             Time.rendered++;
             RunCoroutines(Coroutine.Wait.EndOfFrame);
-            foreach (var entry in destroyQueue.ToArray())
-            {
-                if (entry.at > Time.time) continue;
-                destroyQueue.Remove(entry);
-                DestroyNow(entry.obj);
-            }
+            Object[] doomed = destroyQueue.ToArray();
+            destroyQueue.Clear();
+            foreach (Object obj in doomed) DestroyNow(obj);
             if (pendingScene != null)
             {
                 string name = pendingScene;

@@ -35,7 +35,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return mouse; } }
         public static bool GetMouseButton(int button) { return button == 0 && Input.button; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && Input.button && !buttonBefore; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && !Input.button && buttonBefore; }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 
         public static bool GetKeyDown(string name)

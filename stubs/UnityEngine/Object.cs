@@ -37,11 +37,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { if (!ReferenceEquals(obj, null)) Host.ScheduleDestroy(obj); }
 
-        public static void Destroy(Object obj, float t) { if (!ReferenceEquals(obj, null)) Host.ScheduleDestroy(obj, t); }
-
         public static void DestroyObject(Object obj) { Destroy(obj); }
-
-        public static void DestroyImmediate(Object obj) { if (!ReferenceEquals(obj, null)) Host.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -56,19 +52,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Instantiation.Copy(original, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Instantiation.Copy(original, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            T copy = (T)Instantiation.Copy(original, null, null);
-            GameObject go = copy as GameObject ?? (copy as Component).gameObject;
-            go.transform.SetParent(parent, false);
-            return copy;
         }
 
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }

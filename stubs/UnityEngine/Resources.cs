@@ -4,6 +4,5 @@ namespace UnityEngine
     public static class Resources
     {
         public static Object Load(string path) { return Host.resources.TryGetValue(path, out Object asset) ? asset : null; }
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
     }
 }

@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public static int width { get { return w; } }
         public static int height { get { return h; } }
-        public static bool fullScreen { get; set; }
-        public static Resolution currentResolution { get { return new Resolution { width = w, height = h, refreshRate = 60 }; } }
         public static Resolution[] resolutions { get; set; } = new Resolution[0];
 
         internal static void Reset()
@@ -27,10 +25,6 @@ namespace UnityEngine
 
         internal static void Set(int width, int height) { w = width; h = height; }
 
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Set(width, height);
-            fullScreen = fullscreen;
-        }
+        public static void SetResolution(int width, int height, bool fullscreen) { Set(width, height); }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float unscaledTime { get { return unscaledNow; } }
         public static float unscaledDeltaTime { get { return unscaledDelta; } }
-        public static float realtimeSinceStartup { get { return unscaledNow; } }
         public static float timeScale { get { return scale; } set { scale = value < 0 ? 0 : value; } }
         public static int frameCount { get { return frames; } }
         public static int renderedFrameCount { get { return rendered; } }
