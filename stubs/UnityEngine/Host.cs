@@ -62,7 +62,6 @@ namespace UnityEngine
         public static void RegisterResource(string path, Object asset) { resources[path] = asset; }
         public static void SetLayerName(int layer, string name) { layersByName[name] = layer; }
         public static void SetScreen(int width, int height) { Screen.Set(width, height); }
-        public static void SetGravity(Vector2 gravity) { Physics2D.gravity = gravity; }
         public static void SetMouse(Vector3 screenPosition, bool buttonDown) { Input.hostMouse = screenPosition; Input.hostButton = buttonDown; }
         public static void PressKey(KeyCode key) { Input.hostKeys.Add(key); }
 

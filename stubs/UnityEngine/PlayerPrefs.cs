@@ -23,7 +23,6 @@ namespace UnityEngine
                 if (parts.Length != 3) continue;
                 string key = Uri.UnescapeDataString(parts[0]), value = Uri.UnescapeDataString(parts[2]);
                 if (parts[1] == "i") values[key] = int.Parse(value, CultureInfo.InvariantCulture);
-                else if (parts[1] == "f") values[key] = float.Parse(value, CultureInfo.InvariantCulture);
                 else values[key] = value;
             }
         }
@@ -31,7 +30,7 @@ namespace UnityEngine
         public static void Save()
         {
             File.WriteAllLines(FilePath, values.Select(kv => Uri.EscapeDataString(kv.Key) + "\t"
-                + (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t"
+                + (kv.Value is int ? "i" : "s") + "\t"
                 + Uri.EscapeDataString(Convert.ToString(kv.Value, CultureInfo.InvariantCulture))));
         }
 
@@ -39,10 +38,8 @@ namespace UnityEngine
         static void Set(string key, object value) { values[key] = value; Save(); }
 
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0) { return Get(key, defaultValue); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void DeleteAll() { values.Clear(); Save(); }

@@ -12,7 +12,7 @@ namespace UnityEngine
 
         bool m_IsKinematic;
         Vector2 m_Velocity;
-        float m_Mass = 1f;
+        readonly float m_Mass = 1f;
         float m_GravityScale = 1f;
         [NonSerialized] Vector2 force;
         [NonSerialized] float sleepTime;
@@ -26,7 +26,6 @@ namespace UnityEngine
         }
 
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; if (value.sqrMagnitude > 0) sleepTime = 0; } }
-        public float mass { get { return m_Mass; } set { m_Mass = value; } }
         public float gravityScale { get { return m_GravityScale; } set { m_GravityScale = value; } }
 
         public bool IsSleeping() { return sleepTime >= TimeToSleep; }

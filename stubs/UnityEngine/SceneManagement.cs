@@ -14,7 +14,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle, string name) { this.handle = handle; sceneName = name; }
 
         public string name { get { return sceneName; } }
-        public bool IsValid() { return handle != 0; }
         public GameObject[] GetRootGameObjects() { return Host.RootsOf(this).ToArray(); }
 
         public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
