@@ -23,27 +23,7 @@ public class LevelTests : World
         return GlobalGameOptions.getGlobalGameOptions().levelCore;
     }
 
-    static void Click(string button) { GameObject.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); }
-
     static GameObject Valnerel { get { return GameObject.Find("Valnerel"); } }
-
-    static void RunUntil(System.Func<bool> done, float maxSeconds)
-    {
-        for (float t = 0; t < maxSeconds && !done(); t += 1 / 60f) Host.Frame(1 / 60f);
-    }
-
-    // A finger drawn from one world point to another over the given time, through the engine's mouse input.
-    static void Swipe(Vector2 from, Vector2 to, float seconds = 0.3f)
-    {
-        Vector2 a = Camera.main.WorldToScreenPoint(from), b = Camera.main.WorldToScreenPoint(to);
-        for (float t = 0; t <= seconds; t += 1 / 60f)
-        {
-            Host.SetMouse(a + (b - a) * Mathf.Min(t / seconds, 1), true);
-            Host.Frame(1 / 60f);
-        }
-        Host.SetMouse(b, false);
-        Host.Frame(1 / 60f);
-    }
 
     // Ground over the level's gap.
     static void Bridge(LevelScene.Numbers n)

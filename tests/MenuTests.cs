@@ -19,9 +19,6 @@ public class MenuTests : World
 
     static GameCore Core { get { return GameObject.Find("GameCore").GetComponent<GameCore>(); } }
 
-    // What a click on a UI button raises.
-    static void Click(string name) { GameObject.Find(name).GetComponent<Button>().onClick.Invoke(); }
-
     static void Swipe(float fromX, float toX)
     {
         for (int i = 0; i <= 10; i++)

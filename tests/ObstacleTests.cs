@@ -21,11 +21,6 @@ public class ObstacleTests : World
 
     static Transform Valnerel { get { return GameObject.Find("Valnerel").transform; } }
 
-    static void RunUntil(System.Func<bool> done, float maxSeconds)
-    {
-        for (float t = 0; t < maxSeconds && !done(); t += 1 / 60f) Host.Frame(1 / 60f);
-    }
-
     static GameObject Box(string name, float x, float y, float w, float h, bool trigger, params System.Type[] types)
     {
         GameObject go = new GameObject(name, new[] { typeof(BoxCollider2D) }.Concat(types).ToArray());

@@ -26,11 +26,6 @@ public class ScreenTests : World
     static GameObject Valnerel { get { return GameObject.Find("Valnerel"); } }
     static string Scene { get { return SceneManager.GetActiveScene().name; } }
 
-    static void RunUntil(Func<bool> done, float maxSeconds)
-    {
-        for (float t = 0; t < maxSeconds && !done(); t += 1 / 60f) Host.Frame(1 / 60f);
-    }
-
     // Stage_1_<level>, opened the way the menu does, played until the level intro has handed over to the game.
     InGameGui Play(int level)
     {
@@ -38,14 +33,6 @@ public class ScreenTests : World
         RunUntil(() => Hud != null && Hud.state == InGameGui.HudState.Game, 5);
         Assert.Equal(InGameGui.HudState.Game, Hud.state);
         return Hud;
-    }
-
-    // A UI button's onClick, as a tap on it raises it.
-    static void Click(string name)
-    {
-        GameObject go = GameObject.Find(name);
-        Assert.True(go != null, "no active object " + name);
-        go.GetComponent<Button>().onClick.Invoke();
     }
 
     // Puts Valnerel on the ground after the gap, just before x.
@@ -310,19 +297,6 @@ public class ScreenTests : World
             bridge.GetComponent<BoxCollider2D>().size = new Vector2(20000, 100);
         });
         return GameObject.Find("TutorialSection").GetComponent<Text>();
-    }
-
-    // Draws a line from one world point to another with the mouse.
-    static void Swipe(Vector2 from, Vector2 to)
-    {
-        Vector2 a = Camera.main.WorldToScreenPoint(from), b = Camera.main.WorldToScreenPoint(to);
-        for (float t = 0; t <= 0.3f; t += 1 / 60f)
-        {
-            Host.SetMouse(a + (b - a) * Mathf.Min(t / 0.3f, 1), true);
-            Host.Frame(1 / 60f);
-        }
-        Host.SetMouse(b, false);
-        Host.Frame(1 / 60f);
     }
 
     // The drawing section's goal: three lines, drawn once its hint is up.

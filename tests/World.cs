@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -20,6 +21,32 @@ public abstract class World : IDisposable
     protected static void Run(float seconds, float frame = 1 / 60f)
     {
         for (float t = 0; t < seconds; t += frame) Host.Frame(frame);
+    }
+
+    protected static void RunUntil(Func<bool> done, float maxSeconds)
+    {
+        for (float t = 0; t < maxSeconds && !done(); t += 1 / 60f) Host.Frame(1 / 60f);
+    }
+
+    // A UI button's onClick, as a tap on it raises it.
+    protected static void Click(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        Assert.True(go != null, "no active object " + name);
+        go.GetComponent<Button>().onClick.Invoke();
+    }
+
+    // A finger drawn from one world point to another over the given time, through the engine's mouse input.
+    protected static void Swipe(Vector2 from, Vector2 to, float seconds = 0.3f)
+    {
+        Vector2 a = Camera.main.WorldToScreenPoint(from), b = Camera.main.WorldToScreenPoint(to);
+        for (float t = 0; t <= seconds; t += 1 / 60f)
+        {
+            Host.SetMouse(a + (b - a) * Mathf.Min(t / seconds, 1), true);
+            Host.Frame(1 / 60f);
+        }
+        Host.SetMouse(b, false);
+        Host.Frame(1 / 60f);
     }
 
     public virtual void Dispose()
