@@ -98,22 +98,12 @@ public static class LevelGui
         UnityAction onRetry, UnityAction onExit, UnityAction onShare)
     {
         retry = Button("ButtonRetry", screen.transform, onRetry).gameObject;
-        sound = SoundToggle(screen.transform);
+        sound = MenuScene.SoundToggle(screen.transform);
         exit = Button("ButtonExit", screen.transform, onExit).gameObject;
         exit.transform.localPosition = new Vector3(169, 0, 0);
         GameObject share = Button("ButtonShare", screen.transform, onShare).gameObject;
         UI("RawImage", share.transform, typeof(RawImage));
         return share;
-    }
-
-    // The sound button cycles On, Off, Bgm and Sfx, as in the menu.
-    static GameObject SoundToggle(Transform parent)
-    {
-        GameObject toggle = UI("ButtonSound", parent, typeof(Image), typeof(Button), typeof(UIToggleButton), typeof(SwitchMusic));
-        toggle.GetComponent<UIToggleButton>().textElement = UI("Label", toggle.transform, typeof(Text)).GetComponent<Text>();
-        toggle.GetComponent<SwitchMusic>().buttonImage = toggle.GetComponent<Image>();
-        toggle.GetComponent<Button>().onClick.AddListener(toggle.GetComponent<UIToggleButton>().toggle);
-        return toggle;
     }
 
     static GameObject Label(string name, Transform parent, InGameGuiText.TextType type)

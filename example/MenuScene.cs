@@ -149,7 +149,7 @@ public static class MenuScene
     }
 
     // The sound button cycles On, Off, Bgm and Sfx; its label shows the toggle's state.
-    static GameObject SoundToggle(Transform parent)
+    public static GameObject SoundToggle(Transform parent)
     {
         var toggle = UI("ButtonSound", parent, typeof(Image), typeof(Button), typeof(UIToggleButton), typeof(SwitchMusic));
         toggle.GetComponent<UIToggleButton>().textElement = UI("Label", toggle.transform, typeof(Text)).GetComponent<Text>();
