@@ -23,8 +23,8 @@ public class InitOnValnerelBorder : MonoBehaviour, IInitComponent
 		}
 		waited += TimeEx.GameDeltaTime;
 		if (waited >= timeOffset) {
-			enabled = false;
 			SendMessage("OnInit", SendMessageOptions.DontRequireReceiver);
+			enabled = false;
 		}
 	}
 }

@@ -311,28 +311,44 @@ public class LevelTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J27: InitOnValnerelBorder keeps its object waiting until Valnerel comes within its border.
+    // J27: InitOnValnerelBorder keeps its sleeping object waiting until Valnerel comes within its border, then sends
+    // OnInit once; an object with a renderer sleeps until the camera's view reaches it.
     [Fact]
-    public void J27_init_on_valnerel_border_wakes_its_object()
+    public void J27_init_on_valnerel_border_and_the_camera_wake_sleeping_objects()
     {
         Play(2);
         ObstacleMove obstacle = null;
+        ObstacleUpDown far = null;
         Host.Build(() =>
         {
-            obstacle = new GameObject("Block", typeof(InitOnValnerelBorder), typeof(ObstacleMove)).GetComponent<ObstacleMove>();
+            obstacle = new GameObject("Block", typeof(InitOnValnerelBorder), typeof(SleepTillOnRender), typeof(ObstacleMove), typeof(InitCount)).GetComponent<ObstacleMove>();
             obstacle.transform.position = new Vector3(1000, 200, 0);
             obstacle.distances = new float[] { 100 };
             obstacle.GetComponent<InitOnValnerelBorder>().border = 300;
+            far = new GameObject("Far", typeof(SpriteRenderer), typeof(SleepTillOnRender), typeof(ObstacleUpDown)).GetComponent<ObstacleUpDown>();
+            far.transform.position = new Vector3(1600, 200, 0);
         });
 
         RunUntil(() => Valnerel.transform.position.x > 650, 10);
-        Assert.False(obstacle.inited);
+        Assert.False(obstacle.enabled);
         Assert.Equal(1000, obstacle.transform.position.x);
+        Assert.False(far.enabled);
         RunUntil(() => Valnerel.transform.position.x > 720, 3);
         Run(0.5f);
         Assert.True(obstacle.inited);
         Assert.True(obstacle.transform.position.x > 1000);
+        Assert.Equal(1, obstacle.GetComponent<InitCount>().count);
+
+        Camera cam = Camera.main;
+        RunUntil(() => far.enabled, 10);
+        Assert.InRange(cam.transform.position.x + cam.aspect * cam.orthographicSize, 1600, 1620);
         Assert.Equal(0, Host.ErrorCount);
+    }
+
+    class InitCount : MonoBehaviour
+    {
+        public int count;
+        void OnInit() { count++; }
     }
 
     // WaitForValnerelElement puts its object to sleep until the camera's right edge comes near, then wakes it.

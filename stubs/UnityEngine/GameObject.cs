@@ -14,7 +14,6 @@ namespace UnityEngine
         [NonSerialized] internal Scene ownerScene;
         [NonSerialized] Transform transformComponent;
         [NonSerialized] bool active = true;
-        [NonSerialized] internal bool seenActive;
 
         public int layer;
         public string tag = "Untagged";

@@ -185,12 +185,18 @@ namespace UnityEngine
             Broadcast("Update");
             RunCoroutines(Coroutine.Wait.NextFrame);
             Broadcast("LateUpdate");
+            Camera[] cameras = Camera.allCameras;
             foreach (GameObject go in objects.ToArray())
             {
-                if (go.seenActive || !go.activeInHierarchy) continue;
-                go.seenActive = true;
                 Renderer r = go.GetComponent<Renderer>();
-                if (r != null && r.enabled) Messages.Send(go, "OnBecameVisible", null);
+                if (r == null) continue;
+                Bounds b = r.bounds;
+                bool seen = r.enabled && go.activeInHierarchy && Array.Exists(cameras, c =>
+                    Math.Abs(b.center.x - c.transform.position.x) <= b.extents.x + c.orthographicSize * c.aspect &&
+                    Math.Abs(b.center.y - c.transform.position.y) <= b.extents.y + c.orthographicSize);
+                if (seen == r.visible) continue;
+                r.visible = seen;
+                Messages.Send(go, seen ? "OnBecameVisible" : "OnBecameInvisible", null);
             }
             Time.rendered++;
             RunCoroutines(Coroutine.Wait.EndOfFrame);

@@ -8,6 +8,7 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
+        internal bool visible;
 
         // One material per renderer, made on first use, as a renderer in a scene always has one.
         public Material material { get { return sharedMaterial; } set { materialValue = value; } }
