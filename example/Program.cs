@@ -34,11 +34,19 @@ public static class Program
             .Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#"))
             .Select(l => l.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)));
         string dataPath = args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "game-example-" + Guid.NewGuid().ToString("N"));
-        Host.Reset(dataPath);
+        Reset(dataPath);
         Scenes.Register();
         Host.LoadScene(Scenes.First);
         Play(events);
         return 0;
+    }
+
+    // Starts the host on the data folder, with the developer screenshots folder beside the game's Assets folder, as in
+    // the game's project folder.
+    public static void Reset(string dataPath)
+    {
+        Host.Reset(dataPath);
+        Directory.CreateDirectory(Path.Combine(dataPath, "screenshots"));
     }
 
     static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }

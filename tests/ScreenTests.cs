@@ -15,8 +15,6 @@ public class ScreenTests : World
 
     public ScreenTests()
     {
-        // The data folder one level down, so the developer screenshots' "<dataPath>/../screenshots" stays in this test's folder.
-        Host.Reset(Path.Combine(dataPath, "Data"));
         LevelScene.OptionFolder().selectedGameOptionIndex = 0;
         Scenes.Register();
         Host.Build(() => core = new GameObject("GameCore").AddComponent<GameCore>());
@@ -262,13 +260,12 @@ public class ScreenTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J35: the developer screenshot keys write PNG files next to the data folder.
+    // J35: the developer screenshot keys write PNG files into the data folder's screenshots folder.
     [Fact]
     public void J35_screenshot_key_writes_a_png()
     {
         Play(2);
         string folder = Path.Combine(dataPath, "screenshots");
-        Directory.CreateDirectory(folder);
         Host.PressKey(KeyCode.K);
         Run(0.1f);
         Host.PressKey(KeyCode.I);

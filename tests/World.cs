@@ -14,7 +14,7 @@ public abstract class World : IDisposable
 
     protected World()
     {
-        Host.Reset(dataPath);
+        Program.Reset(dataPath);
         TimeEx.gameScale = 1;
     }
 

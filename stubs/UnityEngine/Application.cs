@@ -8,7 +8,7 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-        public static string dataPath { get { return Host.DataPath; } }
+        public static string dataPath { get { return System.IO.Path.Combine(Host.DataPath, "Assets"); } }
         public static string persistentDataPath { get { return Host.DataPath; } }
         public static int targetFrameRate { get; set; } = -1;
         public static bool isShowingSplashScreen { get { return false; } }

@@ -26,7 +26,8 @@ namespace UnityEngine
         public static readonly List<string> OpenedUrls = new List<string>();
         public static int ErrorCount { get; internal set; }
 
-        // Starts afresh: no objects, no scenes, time at zero, PlayerPrefs read from the given data folder.
+        // Starts afresh: no objects, no scenes, time at zero, PlayerPrefs read from the given data folder, the game's
+        // Assets folder (Application.dataPath) made inside it.
         public static void Reset(string dataPath)
         {
             // What the previous run left compares equal to null, like destroyed objects (the game keeps some in statics).
@@ -47,7 +48,7 @@ namespace UnityEngine
             QuitRequested = false;
             ErrorCount = 0;
             DataPath = dataPath;
-            Directory.CreateDirectory(dataPath);
+            Directory.CreateDirectory(Path.Combine(dataPath, "Assets"));
             Time.Reset();
             Input.Reset();
             Screen.Reset();
