@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public class GameplayRecorder : MonoBehaviour {
@@ -61,9 +63,10 @@ public class GameplayRecorder : MonoBehaviour {
         }
     }
 
+    // The newest recording in the folder, the one GameplaySession.save wrote last; empty when there is none.
     private string findLastReplay(string path)
     {
-        return string.Empty;
+        return Directory.GetFiles(path, "*.nrec").OrderBy(File.GetLastWriteTimeUtc).LastOrDefault() ?? string.Empty;
     }
 
     private bool internRegister()

@@ -172,6 +172,7 @@ public class MusicManager : MonoBehaviour {
             if (mixValue >= 1) {
                 // next state
                 switchState = ClipSwitchState.FadeIn;
+                switchStartTime = Time.time;
                 // The new clip starts only once fade-out reaches silence.
                 audioSrc.clip = nextClip;
 

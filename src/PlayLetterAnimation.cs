@@ -31,9 +31,11 @@ public class PlayLetterAnimation : MonoBehaviour, ResolveStructure
 
 		using (FileLoader fileLoader = new FileLoader(this.path))
 		{
-			this.animManager = new AnimationRecorder();
-			// Load calls generateElement for each recorded name, which also sets rootPotition.
-			this.animManager.Load(fileLoader, this);
+			AnimationRecorder loaded = new AnimationRecorder();
+			// Load calls generateElement for each recorded name, which also sets rootPotition; a refused
+			// file throws, leaving animManager unset.
+			loaded.Load(fileLoader, this);
+			this.animManager = loaded;
 		}
 	}
 

@@ -295,6 +295,12 @@ public class CoreTests : World
         AudioSource music = GameObject.Find("BackgroundMusic").GetComponent<AudioSource>();
         Assert.Same(collection.Stage_1_3, music.clip);
         Assert.True(music.isPlaying);
+        // A switch fades the clip out over half its time, then the next one in over the other half.
+        AudioClip next = AudioClip.Create("Next", 44100, 1, 44100, false);
+        UnityEngine.Object.FindObjectOfType<MusicManager>().setSwitchClip(next);
+        Run(1.5f);
+        Assert.Same(next, music.clip);
+        Assert.InRange(music.volume, 0.2f, 0.8f);
 
         toggle.onUiToggleButton();
         Assert.Equal(GameCore.MusicState.Off, core.musicEnabled);

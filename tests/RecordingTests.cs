@@ -63,6 +63,13 @@ public class RecordingTests : World
         Assert.Equal(expected.y, target.transform.localPosition.y, 3);
         Assert.Equal(endColor.a, target.spriteRenderer.color.a, 3);
         Assert.Equal(0, Host.ErrorCount);
+
+        // A file of another version is refused once, and the letter is left alone after it.
+        string other = Path.Combine(dataPath, "other.anim.binary");
+        File.WriteAllBytes(other, new byte[] { 2, 0, 0, 0 });
+        source.gameObject.AddComponent<PlayLetterAnimation>().path = other;
+        Run(1);
+        Assert.Equal(1, Host.ErrorCount);
     }
 
     // Gets a recorder past its Start, which always switches it off, with the session and replay start Start would set up.
@@ -111,12 +118,19 @@ public class RecordingTests : World
         recorder.OnGlobalStopGameLogic();
         string[] files = Directory.GetFiles(Application.persistentDataPath, "Stage_1_1_*.nrec");
         Assert.Single(files);
+        // ReplayLast takes the newest recording, here not the last by name.
+        string older = Path.Combine(Application.persistentDataPath, "Stage_1_9_20250101-000000.nrec");
+        File.Copy(files[0], older);
+        File.SetLastWriteTimeUtc(older, File.GetLastWriteTimeUtc(files[0]).AddHours(-1));
+        string last = (string)typeof(GameplayRecorder).GetMethod("findLastReplay", BindingFlags.NonPublic | BindingFlags.Instance)
+            .Invoke(recorder, new object[] { new GameplaySession().getBasePath() });
+        Assert.Equal(files[0], last);
 
         Host.LoadScene("Stage_1_1");
         Run(0.1f);
         wand = GameObject.Find("MagicWand").GetComponent<MagicWand>();
         var replay = new GameplaySession();
-        replay.load(files[0]);
+        replay.load(last);
         Assert.Equal(17u, replay.used);
         Recorder(GameplayRecorder.RecordMode.Replay, replay);
         Assert.Null(UnityEngine.Object.FindObjectOfType<MagicLine>());
