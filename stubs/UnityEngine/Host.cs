@@ -186,15 +186,15 @@ namespace UnityEngine
             Broadcast("Update");
             RunCoroutines(Coroutine.Wait.NextFrame);
             Broadcast("LateUpdate");
-            Camera[] cameras = Camera.allCameras;
+            // Each active camera's view this frame, between its viewport's lower left and upper right corners.
+            var views = Camera.allCameras.Select(c => (low: c.ViewportToWorldPoint(Vector3.zero), high: c.ViewportToWorldPoint(Vector3.one))).ToArray();
             foreach (GameObject go in objects.ToArray())
             {
                 Renderer r = go.GetComponent<Renderer>();
                 if (r == null) continue;
                 Bounds b = r.bounds;
-                bool seen = r.enabled && go.activeInHierarchy && Array.Exists(cameras, c =>
-                    Math.Abs(b.center.x - c.transform.position.x) <= b.extents.x + c.orthographicSize * c.aspect &&
-                    Math.Abs(b.center.y - c.transform.position.y) <= b.extents.y + c.orthographicSize);
+                bool seen = r.enabled && go.activeInHierarchy && Array.Exists(views, v =>
+                    b.max.x >= v.low.x && b.min.x <= v.high.x && b.max.y >= v.low.y && b.min.y <= v.high.y);
                 if (seen == r.visible) continue;
                 r.visible = seen;
                 Messages.Send(go, seen ? "OnBecameVisible" : "OnBecameInvisible", null);
