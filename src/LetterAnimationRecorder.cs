@@ -73,6 +73,7 @@ public class LetterAnimationRecorder : MonoBehaviour
 
 		Init();
 
+		this.frameTime = 0;
 		this.recordingActive = true;
 	}
 

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using AnimRecorder;
+using AnimRecorder.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -31,15 +33,21 @@ public class RecordingTests : World
         recorder.source = source.gameObject;
         recorder.recordToPath = file;
         recorder.fps = 50;
-        Vector3 start = source.transform.localPosition;
+        Run(0.1f);
+        recorder.StopRecord();
+        Assert.False(File.Exists(file));
 
-        Run(1.5f);
+        // The second take is the one saved; its first step comes after the frame that sets it up.
+        recorder.StartRecord();
+        Run(1 / 60f);
+        float takeStart = Time.fixedTime + Time.fixedDeltaTime;
+        Vector3 start = source.transform.localPosition;
+        Run(1.4f);
         anim.Hide();
         Run(0.15f);
         Vector3 end = source.transform.localPosition;
         Color endColor = source.spriteRenderer.color;
-        recorder.StopRecord();
-        Assert.False(File.Exists(file));
+        float takeLength = Time.fixedTime - takeStart;
         recorder.StopRecord();
         Run(0.05f);
         Assert.True(File.Exists(file));
@@ -63,6 +71,13 @@ public class RecordingTests : World
         Assert.Equal(expected.y, target.transform.localPosition.y, 3);
         Assert.Equal(endColor.a, target.spriteRenderer.color.a, 3);
         Assert.Equal(0, Host.ErrorCount);
+        // The stored times are those elapsed since the take's first sample, one sample a step at 50 fps.
+        using (var loader = new FileLoader(file))
+        {
+            var saved = new AnimationRecorder();
+            saved.Load(loader, play);
+            Assert.Equal(takeLength, saved.Duration, 3);
+        }
 
         // A file of another version is refused once, and the letter is left alone after it.
         string other = Path.Combine(dataPath, "other.anim.binary");
