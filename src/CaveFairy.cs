@@ -194,16 +194,16 @@ public class CaveFairy : MonoBehaviour {
 		
 		Vector3 valnerelPos = gameOptions.MainCharacter.transform.position;
 
-		// sinus inner offset
-		innerOffset = Mathf.Sin(time+innerOffsetAngle)*3;
-	
 		// Exponential smoothing per frame, not per second: with power 0.01 the fairy closes 1% of
 		// the gap each frame, so speed depends on frame rate.
 		float scaleX = this.transform.position.x*(1-followValnerelPowerX)+(valnerelPos.x+valnerelOffsetX)*followValnerelPowerX;
-		float scaleY = this.transform.position.y*(1-followValnerelPowerY)+(valnerelPos.y+valnerelOffsetY)*followValnerelPowerY;
+		float scaleY = (this.transform.position.y-innerOffset)*(1-followValnerelPowerY)+(valnerelPos.y+valnerelOffsetY)*followValnerelPowerY;
 
-		// The sine bob of ±3 units is added after smoothing so it does not accumulate into the
-		// position.
+		// sinus inner offset
+		innerOffset = Mathf.Sin(time+innerOffsetAngle)*3;
+
+		// The sine bob of ±3 units is taken off the position before smoothing and added after it,
+		// so it does not accumulate into the position.
 		CSTransform.SetValues(transform, scaleX, scaleY+innerOffset);
 	}
 	

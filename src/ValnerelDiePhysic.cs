@@ -27,6 +27,7 @@ public class ValnerelDiePhysic : MonoBehaviour
 		// Gravity starts positive at jumpPower, so the body first rises, then falls once it turns
 		// negative.
 		currentGravity = jumpPower;
+		pendingSleepTime = sleepTime;
 		physics = PPhysics.getPPhysics();
 	}
 	//---------------------------------------
@@ -35,8 +36,7 @@ public class ValnerelDiePhysic : MonoBehaviour
 		float timeDelta = TimeEx.GameDeltaTime;
 		Vector2 pos = transform.position;
 		
-		// pendingSleepTime starts at 0 and is never set from sleepTime, so the jump begins at
-		// once.
+		// pendingSleepTime starts at sleepTime, so the jump begins once it has run out.
 		if(pendingSleepTime > 0) {
 			pendingSleepTime -= timeDelta;
 		}
@@ -72,8 +72,9 @@ public class ValnerelDiePhysic : MonoBehaviour
 		}
 		gravity = UtilMath.IncrementTowards(gravity, -physics.GravityMax, speed, timeDelta);
 						
+		// gravity is a step per frame at the level's 60 frames a second, scaled to the frame's length.
 		float vx = 0;
-		float vy = gravity;
+		float vy = gravity*timeDelta*60.0f;
 		pos.x += vx;
 		pos.y += vy;
 	}

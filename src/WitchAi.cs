@@ -817,7 +817,7 @@ public class WitchAi : MonoBehaviour {
 									
 				foregroundFreeTime = 0.0f;
 			}
-			else if(flyState == FlyState.Background && time - stateTime > 1.0f)
+			else if(flyState == FlyState.Background && time - flyStateTime > 1.0f)
 			{
 				foregroundFreeTime += _dt;
 				

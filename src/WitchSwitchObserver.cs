@@ -27,7 +27,11 @@ public class WitchSwitchObserver : MonoBehaviour {
 
     void appendSwitch(GameObject g)
     {
-        switches.Add(g);
+        // An object holding both switch components is found twice but listed once.
+        if (!switches.Contains(g))
+        {
+            switches.Add(g);
+        }
     }
 	
 	// Update is called once per frame
@@ -53,9 +57,7 @@ public class WitchSwitchObserver : MonoBehaviour {
         searchSwitches();
         switches.Sort((a, b) =>
         {
-            // The difference is truncated to int, so switches less than one unit apart compare
-            // equal and keep no set order.
-            return (int)(CSTransform.GetX(a.transform) - CSTransform.GetX(b.transform));
+            return CSTransform.GetX(a.transform).CompareTo(CSTransform.GetX(b.transform));
         });
     }
 

@@ -303,6 +303,29 @@ public class EnemyTests : World
         Assert.InRange(witch.position.x, 2200, 2230);
     }
 
+    // A switch object holding both a fire and a hide switch is fired once: each message reaches the observer once.
+    [Fact]
+    public void A_switch_with_fire_and_hide_parts_is_fired_once()
+    {
+        SwitchCount count = null;
+        Host.Build(() =>
+        {
+            new GameObject("Switch", typeof(WitchSwitchShot), typeof(WitchSwitchHide)).transform.position = new Vector3(-10, 0, 0);
+            count = new GameObject("Observer", typeof(WitchSwitchObserver), typeof(SwitchCount)).GetComponent<SwitchCount>();
+        });
+
+        Run(0.2f);
+        Assert.Equal(1, count.fired);
+        Assert.Equal(1, count.hidden);
+    }
+
+    class SwitchCount : MonoBehaviour
+    {
+        public int fired, hidden;
+        void onSwitchFire(WitchSwitchShot shot) { fired++; }
+        void onSwitchHide(WitchSwitchHide hide) { hidden++; }
+    }
+
     [Fact]
     public void A_background_attacker_wakes_when_valnerel_touches_its_activation_trigger()
     {
@@ -354,6 +377,33 @@ public class EnemyTests : World
         Tap();
         Run(0.5f);
         Assert.Equal("FINISHED", session.endReason);
+    }
+
+    // A collected cave fairy follows Valnerel 100 above him; her bob stays within its 3 units and does not build up.
+    [Fact]
+    public void A_cave_fairy_bobs_around_her_place_above_valnerel_without_drifting()
+    {
+        CaveFairy fairy = null;
+        Level(() =>
+        {
+            Wall(700);
+            GameObject go = new GameObject("CaveFairy", typeof(CircleCollider2D));
+            go.transform.position = new Vector3(LevelScene.StartX, LevelScene.GroundTop + LevelScene.ValnerelRadius + 100, 0);
+            new GameObject("Particles", typeof(ParticleSystem)).transform.SetParent(go.transform, false);
+            fairy = go.AddComponent<CaveFairy>();
+            fairy.caveLight = new GameObject("CaveLight");
+            fairy.lightOffBorder = 5000;
+        });
+        Transform valnerel = GameObject.Find("Valnerel").transform;
+        fairy.collisionWithValnerelObject(valnerel.gameObject);
+
+        float farthest = 0;
+        for (int i = 0; i < 240; i++)
+        {
+            Run(1 / 60f);
+            farthest = Mathf.Max(farthest, Mathf.Abs(fairy.transform.position.y - (valnerel.position.y + 100)));
+        }
+        Assert.InRange(farthest, 1, 6);
     }
 
     [Fact]

@@ -145,6 +145,25 @@ public class LevelTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
+    // The corpse's jump is timed in game time: it rises as high at 30 frames a second as at 60.
+    [Fact]
+    public void The_corpse_jumps_as_high_at_any_frame_rate()
+    {
+        float Top(float frame)
+        {
+            ValnerelDiePhysic corpse = null;
+            Host.Build(() => corpse = new GameObject("ValnerelCorpse", typeof(ValnerelDiePhysic)).GetComponent<ValnerelDiePhysic>());
+            corpse.sleepTime = 0;
+            float top = 0;
+            for (float t = 0; t < 1.5f; t += frame) { Host.Frame(frame); top = Mathf.Max(top, corpse.transform.position.y); }
+            return top;
+        }
+
+        float atSixty = Top(1 / 60f);
+        Assert.InRange(atSixty, 250, 350);
+        Assert.InRange(Top(1 / 30f), atSixty * 0.95f, atSixty * 1.05f);
+    }
+
     // J18: reaching the finish line ends the level once: session FINISHED, saved, level finished in the overview.
     [Fact]
     public void J18_the_finish_line_ends_the_level()
@@ -242,6 +261,28 @@ public class LevelTests : World
         Assert.Equal(1, Valnerel.transform.localScale.x, 2);
         Assert.Equal(run, physics.targetSpeed, 1);
         Assert.Equal(0, Host.ErrorCount);
+    }
+
+    // A resize power-up scales Valnerel from the character scale of the options and ends back at it.
+    [Fact]
+    public void A_resize_power_up_ends_at_the_configured_character_scale()
+    {
+        GameOptionSet options = LevelScene.OptionFolder().availableOptionSets[0];
+        options.ValnerelScale = 0.8f;
+        try
+        {
+            Play(2);
+            Host.Build(() => PowerUp<PowerUpResize>(600, LevelScene.GroundTop + 40));
+            RunUntil(() => Valnerel.transform.position.x > 600, 12);
+            Run(0.6f);
+            Assert.Equal(1.2f, Valnerel.transform.localScale.x, 2);
+            Run(1.5f);
+            Assert.Equal(0.8f, Valnerel.transform.localScale.x, 2);
+        }
+        finally
+        {
+            options.ValnerelScale = 1;
+        }
     }
 
     static void PowerUp<T>(float x, float y) where T : BasePowerUp
