@@ -69,8 +69,7 @@ public class FilledBackground : MonoBehaviour {
         float scaleHorizontal = 1f;
         // The int cast truncates toward zero, so the step count rounds toward zero on both sides
         // of the origin.
-        float newPosition = (activeCamera.transform.position.x - camHalfWidthInWU) * scaleHorizontal +
-                            (int)(((activeCamera.transform.position.x - camHalfWidthInWU) * scaleHorizontal - spriteWU) / spriteWU) * spriteWU ;
+        float newPosition = (int)(((activeCamera.transform.position.x - camHalfWidthInWU) * scaleHorizontal - spriteWU) / spriteWU) * spriteWU ;
 
         float newWUY = activeCamera.transform.position.y;
 

@@ -81,11 +81,9 @@ public class InGameGuiScreenFinished : MonoBehaviour
 		elementSocialButton = elements.add(new SocialShareButtonElement (socialShareButton, slide_delay, 200, 0));
 		elementSocialButton.setSoftSliding(true);
 		elementRecordBonus = elements.add(new TutorialAwesomeElement (bonusRecord, 0.3f));
-		// The second assignment below sets the same field, so only elementRecordBonus gets
-		// deactivateWhenHidden here.
 		elementRecordBonus.deactivateWhenHidden = true;
 		elementRecordPercent = elements.add(new TutorialAwesomeElement (record, 0.3f));
-		elementRecordBonus.deactivateWhenHidden = true;
+		elementRecordPercent.deactivateWhenHidden = true;
 		elementRecordBonus.setVisibleNow (false, true);
 		elementRecordPercent.setVisibleNow (false, true);
 		// The unlock button slides in over 0.6s, slower than the normal buttons.

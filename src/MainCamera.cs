@@ -156,7 +156,7 @@ public class MainCamera : MonoBehaviour
     {
         Debug.LogFormat("ratio: --------------> {0}", 1.0f * w / h);
 
-        if (IsExtraWide)
+        if (1f * w / h > 11f / 6f)
         {
             applyExtraWideAspect(w, h);
         }
@@ -275,14 +275,14 @@ public class MainCamera : MonoBehaviour
 		float dampedY;
 		if (FixedHeight)
 		{
-			dampedY = bottomLine + referenceOrhtographicSize;
+			dampedY = bottomLine + height;
 		}
 		else
 		{
 			dampedY = UtilMath.SmoothValue (transform.position.y, targetY, (overwriteFollowSmoothness>0)?overwriteFollowSmoothness:options.options.CameraFollowSmoothness);
-			if (dampedY - referenceOrhtographicSize < bottomLine)
+			if (dampedY - height < bottomLine)
 			{
-				dampedY = referenceOrhtographicSize + bottomLine;
+				dampedY = height + bottomLine;
 			}
 		}
 

@@ -133,7 +133,7 @@ public class MusicManager : MonoBehaviour {
 
                 audioSrc.Stop();
             } else {
-                audioSrc.PlayScheduled(startOffset);
+                audioSrc.PlayScheduled(AudioSettings.dspTime + startOffset);
                 audioSrc.volume = _muteMusic ? 0 : clipVolume;
                 audioSrc.pitch = 1;
             }
@@ -177,14 +177,14 @@ public class MusicManager : MonoBehaviour {
                 audioSrc.clip = nextClip;
 
                 // play sound
-                audioSrc.PlayScheduled(startOffset);
+                audioSrc.PlayScheduled(AudioSettings.dspTime + startOffset);
             }
             
             audioSrc.volume = _muteMusic ? 0 : volume * clipVolume;
         } else if (switchState == ClipSwitchState.Suspend) {
             if ((Time.time - suspendTime) > suspend) {
                 
-                audioSrc.PlayScheduled(startOffset);
+                audioSrc.PlayScheduled(AudioSettings.dspTime + startOffset);
                 audioSrc.volume = _muteMusic ? 0 : clipVolume;
                 audioSrc.pitch = 1;
 

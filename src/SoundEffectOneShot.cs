@@ -67,12 +67,12 @@ public class SoundEffectOneShot : MonoBehaviour
     
     
     /// <summary>
-    /// Destroys after the delay plus the unscaled clip length. Without a clip, it destroys
-    /// immediately.
+    /// Destroys after the delay plus the clip length at the source's pitch. Without a clip, it
+    /// destroys immediately.
     /// </summary>
     IEnumerator WaitForSoundToFinish() {
         if (GetComponent<AudioSource>() != null && GetComponent<AudioSource>().clip != null) {
-            yield return new WaitForSeconds(usedSuspend + GetComponent<AudioSource>().clip.length * lengthScaleFactor);
+            yield return new WaitForSeconds(usedSuspend + GetComponent<AudioSource>().clip.length * lengthScaleFactor / GetComponent<AudioSource>().pitch);
         } else {
             // no audiosource or no clip available
         }

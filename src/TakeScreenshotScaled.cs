@@ -142,6 +142,7 @@ public class TakeScreenshotScaled : MonoBehaviour
         RenderTexture.active = renderTexture;
         texture.ReadPixels(new Rect(0, 0, width, height), 0, 0);
         texture.Apply();
+        RenderTexture.active = null;
 
         // split the process up--ReadPixels() and the GetPixels() call inside of the encoder are both pretty heavy
         yield return 0;
@@ -155,6 +156,7 @@ public class TakeScreenshotScaled : MonoBehaviour
 
 
         renderTexture.Release();
+        DestroyObject(renderTexture);
         renderTexture = null;
 
         mk.DisableForceScreen();

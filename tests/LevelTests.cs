@@ -79,6 +79,42 @@ public class LevelTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
+    // The sky follows the camera in whole sprite widths: it stays within two of them left of the view's left edge.
+    [Fact]
+    public void Sky_background_stays_at_the_left_edge_of_the_view()
+    {
+        Play(2);
+        Camera cam = Camera.main;
+        RunUntil(() => cam.transform.position.x > 1000, 12);
+
+        GameObject sky = GameObject.Find("Sky");
+        float left = cam.transform.position.x - cam.aspect * cam.orthographicSize;
+        float width = sky.GetComponent<SpriteRenderer>().sprite.bounds.size.x;
+        Assert.InRange(sky.transform.position.x, left - 2 * width, left);
+    }
+
+    // A forced extra-wide ratio (a screenshot's size) keeps the 16:9 orthographic size, as an extra-wide screen does.
+    [Fact]
+    public void Camera_forced_to_an_extra_wide_ratio_keeps_the_16_9_size()
+    {
+        Play(2);
+        Camera.main.GetComponent<MainCamera>().ForceScreen(2160, 1080);
+        Assert.Equal(MainCamera.referenceOrhtographicSize, Camera.main.orthographicSize);
+    }
+
+    // On a 4:3 screen the view is taller, and its bottom still stops at the level's bottom line.
+    [Fact]
+    public void Camera_on_a_4_3_screen_shows_nothing_below_the_bottom_line()
+    {
+        Host.SetScreen(1024, 768);
+        Play(2);
+        RunUntil(() => Valnerel.transform.position.x > LevelScene.StartX + 100, 8);
+
+        Camera cam = Camera.main;
+        Assert.True(cam.orthographicSize > MainCamera.referenceOrhtographicSize);
+        Assert.Equal(cam.GetComponent<MainCamera>().bottomLine, cam.transform.position.y - cam.orthographicSize, 0);
+    }
+
     // J16: a swipe across the gap draws a magic line that costs magic, and Valnerel runs over it.
     [Fact]
     public void J16_a_swipe_draws_a_magic_line_that_valnerel_runs_on()

@@ -1,4 +1,4 @@
-// Stand-in for Unity's API: AudioClip, AudioSource, AudioListener (play nothing; keep their settings). Not the engine; lets the game's scripts run.
+// Stand-in for Unity's API: AudioClip, AudioSource, AudioListener, AudioSettings (play nothing; keep their settings). Not the engine; lets the game's scripts run.
 namespace UnityEngine
 {
     public sealed class AudioClip : Object
@@ -28,5 +28,11 @@ namespace UnityEngine
     public sealed class AudioListener : Behaviour
     {
         public static bool pause { get; set; }
+    }
+
+    public static class AudioSettings
+    {
+        // The audio clock, in seconds: runs with real time, not with the time scale.
+        public static double dspTime { get { return Time.unscaledNow; } }
     }
 }
