@@ -38,6 +38,7 @@ public class FallStones : MonoBehaviour {
         {
             respawn();
             Destroy(gameObject);
+            return;
         }
         // A sleeping body spawns a replacement and drops this component.
         if (GetComponent<Rigidbody2D>().IsSleeping())

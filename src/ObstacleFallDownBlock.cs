@@ -139,6 +139,15 @@ public class ObstacleFallDownBlock : MonoBehaviour, IXMachineObject
 			// Captured on entering rest so the rise starts exactly where the fall was cut off.
 			afterBounceDistance = CSTransform.GetY(transform) - startY;
 		}
+		// The state changes before a move's last frame is drawn, so each rest starts at the move's end.
+		else if(newState == stateRestDown)
+		{
+			CSTransform.SetY(transform, startY - distance);
+		}
+		else if(newState == stateRestUp)
+		{
+			CSTransform.SetY(transform, startY);
+		}
 				
 	}
 	

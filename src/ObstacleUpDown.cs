@@ -101,8 +101,23 @@ public class ObstacleUpDown : MonoBehaviour, IXMachineObject {
 		}
 	}
 	
+	/// <summary>
+	/// The state changes before a move's last frame is drawn, so each rest starts at the move's end.
+	/// </summary>
 	public void onNewState(XState oldState, XState newState, float timeInOldState)
 	{
+		if(newState == stateRestA || newState == stateRestB)
+		{
+			float end = (newState == stateRestA ? distance : 0.0f);
+			if(leftRight)
+			{
+				CSTransform.SetX(transform, startX + end);
+			}
+			else
+			{
+				CSTransform.SetY(transform, startY + end);
+			}
+		}
 	}
 	
 	public GameObject getGameObject()

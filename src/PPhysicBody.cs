@@ -332,7 +332,7 @@ public class PPhysicBody : MonoBehaviour
 		{
 			blocked = true;
 		}
-		else if (wasHit[RIGHT] || (!wasHit[BOTTOM] && wasHit[RIGHT] && wasHit[BOTTOM_RIGHT] ) ) {
+		else if ( ( wasHit[BOTTOM] && wasHit[RIGHT] ) || (!wasHit[BOTTOM] && wasHit[RIGHT] && wasHit[BOTTOM_RIGHT] ) ) {
 			blocked = true;
 		}
 		

@@ -199,7 +199,7 @@ public class PPhysicController : MonoBehaviour
 		xTmp = transform.position.x - xTmp;
 		yTmp = transform.position.y - yTmp;
 		if (started) {
-			// Smoothed horizontal movement per frame. isSlow compares it to 0.1, and pushes pause
+			// Smoothed horizontal movement per frame. isSlow compares its size to 0.1, and pushes pause
 			// that check for 0.3 s.
 			slownessDetectionDeltaX = UtilMath.SmoothValue(slownessDetectionDeltaX, xTmp, stopDetectionSmoothness);
 		}
@@ -215,6 +215,6 @@ public class PPhysicController : MonoBehaviour
 	}
 	
 	public bool isSlow() {
-		return slownessDetectionDeltaX < 0.1f && started && !firstUpdate && slowDetectionCooldownTimer <= 0;
+		return Mathf.Abs(slownessDetectionDeltaX) < 0.1f && started && !firstUpdate && slowDetectionCooldownTimer <= 0;
 	}
 }

@@ -143,6 +143,26 @@ public class EnemyTests : World
         Assert.InRange(walker.transform.position.y, 18, 22);
     }
 
+    // A ground walker in the air falls as far in the same time at 30 frames a second as at 60.
+    [Fact]
+    public void J23_ground_walker_falls_alike_at_any_frame_rate()
+    {
+        float[] drops = new float[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GroundWalker walker = null;
+            Host.Build(() =>
+            {
+                walker = new GameObject("GroundWalker", typeof(Animator)).AddComponent<GroundWalker>();
+                walker.transform.position = new Vector3(i * 500, 1000, 0);
+            });
+            Run(0.5f, i == 0 ? 1 / 60f : 1 / 30f);
+            drops[i] = 1000 - walker.transform.position.y;
+        }
+        Assert.True(drops[0] > 50);
+        Assert.InRange(drops[1], drops[0] * 0.9f, drops[0] * 1.1f);
+    }
+
     // A level from the start (example/), with objects added the way its scene would hold them.
     static LevelSession Level(System.Action add)
     {

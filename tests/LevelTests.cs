@@ -79,6 +79,21 @@ public class LevelTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
+    // J15: a body running to the left at full speed is not reported as slow.
+    [Fact]
+    public void J15_a_body_running_left_is_not_slow()
+    {
+        Play(2);
+        RunUntil(() => Valnerel.transform.position.x > 700, 12);
+        PPhysicController physics = Valnerel.GetComponent<PPhysicController>();
+        Assert.False(physics.isSlow());
+        physics.targetSpeed = -physics.targetSpeed;
+        Run(1);
+        Assert.True(physics.lastDeltaX < -4);
+        Assert.False(physics.isSlow());
+        Assert.Equal(0, Host.ErrorCount);
+    }
+
     // J16: a swipe across the gap draws a magic line that costs magic, and Valnerel runs over it.
     [Fact]
     public void J16_a_swipe_draws_a_magic_line_that_valnerel_runs_on()

@@ -191,6 +191,32 @@ public class ObstacleTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
+    // A falling block and an up-down obstacle rest where their moves end, not where the last drawn frame of the move left them.
+    [Fact]
+    public void Moving_obstacles_rest_at_the_ends_of_their_moves()
+    {
+        ObstacleFallDownBlock block = null;
+        ObstacleUpDown upDown = null;
+        RunUntil(() => TimeEx.gameScale > 0, 8);
+        Host.Build(() =>
+        {
+            block = Box("Block", 3000, 150, 60, 40, true, typeof(ObstacleFallDownBlock)).GetComponent<ObstacleFallDownBlock>();
+            block.distance = 100;
+            block.moveDownTime = 0.5f;
+            block.restTime = 0.5f;
+            upDown = new GameObject("UpDown", typeof(ObstacleUpDown)).GetComponent<ObstacleUpDown>();
+            upDown.transform.position = new Vector3(3200, 0, 0);
+            upDown.distance = 100;
+            upDown.moveATime = 0.5f;
+            upDown.restTime = 0.5f;
+            upDown.easeFunctionA = Interpolate.EaseType.EaseInExpo;
+        });
+        Run(0.6f);
+        Assert.Equal(50, block.transform.position.y, 2);
+        Assert.Equal(100, upDown.transform.position.y, 2);
+        Assert.Equal(0, Host.ErrorCount);
+    }
+
     // An object in the wait queue sleeps (its SleepTillOnRender dropped) until the camera comes near it.
     // OnInitDeinit, started by its own OnInit, stops the object it names.
     [Fact]
