@@ -152,11 +152,12 @@ public class GroundWalker : MonoBehaviour, IXMachineObject
         // global seen global
         Vector2 scanCenterPoint = (Vector2)this.transform.position + this.physicBody.scanOffset;
         // animation step
-        this.currentGravity = UtilMath.IncrementTowards(this.currentGravity, -this.physics.GravityMax, 900.0f, _dt);
+        this.currentGravity = UtilMath.IncrementTowards(this.currentGravity, -this.physics.GravityMax, 15.0f, _dt);
         float diry = (this.dir == PPhysicSimpleBody.WalkDir.Left ? -1 : 1);
         // Horizontal step is zero when not running, so wait and turn only apply gravity.
         float step = (run ? 1 : 0) * (this.speedPixelPerSeconds * _dt * diry);
-        float stepGravity = this.currentGravity * _dt;
+        // gravity is a step per frame at the level's 60 frames a second, scaled to the frame's length.
+        float stepGravity = this.currentGravity * _dt * 60.0f;
 
         scanCenterPoint.x += step; scanCenterPoint.y += stepGravity;
 

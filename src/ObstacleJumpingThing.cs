@@ -66,7 +66,7 @@ public class ObstacleJumpingThing : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// gravity is a per-frame Y step, not a speed per second, so jump height depends on frame rate;
+	/// gravity is a Y step per frame at the level's 60 frames a second, scaled to the frame's length;
 	/// it eases toward -GravityMax at speed.
 	/// </summary>
 	private void perform(float timeDelta, ref Vector2 pos, ref float gravity)
@@ -76,7 +76,7 @@ public class ObstacleJumpingThing : MonoBehaviour {
 		gravity = UtilMath.IncrementTowards(gravity, -physics.GravityMax, speed, timeDelta);
 		
 		float x = xMovementPerSecond*timeDelta;
-		float y = gravity;
+		float y = gravity*timeDelta*60.0f;
 		pos.x += x;
 		pos.y += y;
 	}

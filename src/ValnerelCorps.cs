@@ -89,12 +89,12 @@ public class ValnerelCorps : MonoBehaviour
 		if(physics == null) {
 			physics = PPhysics.getPPhysics();
 		}
-		// Gravity acts as the per-step vertical displacement, not a velocity scaled by time. It
-		// approaches -GravityMax at rate 10.
+		// Gravity is the vertical step per frame at the level's 60 frames a second, scaled to the
+		// frame's length. It approaches -GravityMax at rate 10.
 		gravity = UtilMath.IncrementTowards(gravity, -physics.GravityMax, 10, timeDelta);
 						
 		float vx = 0;
-		float vy = gravity;
+		float vy = gravity*timeDelta*60.0f;
 		pos.x += vx;
 		pos.y += vy;
 	}
