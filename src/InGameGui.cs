@@ -268,9 +268,9 @@ public class InGameGui : MonoBehaviour
     // The power-up progress runs the other way from the bar, so full progress gives an empty bar.
     elementPowerBar.sliderValue   = 1.0f - currentValnerelPowerup;
     var sliderValuePercent = elementPowerBar.sliderValue;
-    // The bar shows above 0 but hides only at 0.05 or below, so a value near zero doesn't toggle
+    // The bar shows above 0.05 and hides at 0.05 or below, so a value near zero doesn't toggle
     // it on and off.
-    if (sliderValuePercent > 0f && elementPowerBar.getVisibleState() == TutorialElementState.Hidden)
+    if (sliderValuePercent > 0.05f && elementPowerBar.getVisibleState() == TutorialElementState.Hidden)
     {
       elementPowerBar.setVisible(true);
       GameObject icon = UtilEngine.findChild(elementPowerBar.getGameObject(), "icon");

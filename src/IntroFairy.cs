@@ -107,12 +107,13 @@ public class IntroFairy : MonoBehaviour
         }
         else if (state == InternState.PrepareAttack)
         {
-            // Within 3 units of the target (squared 9), a new random hover target inside the
-            // radius ellipse is picked.
+            // Within 3 units of the target (squared 9), a new random hover target on the radius
+            // ellipse is picked.
             if ((flyOffsetAnchor - flyOffsetAnchorDest).sqrMagnitude < 9)
             {
-                flyOffsetAnchorDest.x = Mathf.Cos(Random.Range(0, Mathf.PI * 2)) * xRadius;
-                flyOffsetAnchorDest.y = Mathf.Sin(Random.Range(0, Mathf.PI * 2)) * yRadius;
+                float angle = Random.Range(0, Mathf.PI * 2);
+                flyOffsetAnchorDest.x = Mathf.Cos(angle) * xRadius;
+                flyOffsetAnchorDest.y = Mathf.Sin(angle) * yRadius;
             }
 
             float diff = 0.02f;

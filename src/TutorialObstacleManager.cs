@@ -57,11 +57,10 @@ internal class TutorialObstacleManager
         int num4 = 0;
         foreach (GameObject gameObject in this.placedObstacles) {
             // Mushrooms more than 100 units left of the camera's left edge are moved to y 4712,
-            // which marks them for removal below.
+            // which marks them for removal below; those no longer count as passed.
             if (CSTransform.GetX(gameObject.transform) + 100f < num3) {
                 CSTransform.SetY(gameObject.transform, 4712f);
-            }
-            if (num > CSTransform.GetX(gameObject.transform)) {
+            } else if (num > CSTransform.GetX(gameObject.transform)) {
                 num4++;
             }
         }
@@ -72,8 +71,7 @@ internal class TutorialObstacleManager
                 this.placedObstacles.RemoveAt(i);
             }
         }
-        // num4 was counted before the removal pass, so mushrooms that were just destroyed still
-        // count as passed.
+        // num4 counts only the mushrooms that stay, so it compares with the count after removal.
         result = (this.placedObstacles.Count > 0 && num4 >= this.placedObstacles.Count);
         return result;
     }

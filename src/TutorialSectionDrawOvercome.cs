@@ -51,7 +51,7 @@ internal class TutorialSectionDrawOvercome : TutorialSection
         if (this.internState == TutorialSectionDrawOvercome.InternState.WaitForUserToOvercome) {
             bool flag = this.mushrooms.onUpdateContinuesMushrooms();
             if (flag) {
-                // Marks index 1 although init(1) set up a single mark.
+                // Index 1 is clamped by setDone to the single mark that init(1) set up.
                 this.context.tutorialRight.setDone(1);
             }
             if (flag && !this.done) {

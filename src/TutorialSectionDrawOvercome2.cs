@@ -75,9 +75,10 @@ internal class TutorialSectionDrawOvercome2 : TutorialSection
                 this.context.wrong.SetActive(true);
                 CSTransform.SetValues(this.context.wrong.transform, this.context.valnerel.gameObject.transform.position.x, this.context.valnerel.gameObject.transform.position.y);
                 this.internTime = time;
-                // A failure resets the count, so the three mushrooms have to be passed in a single
-                // run.
+                // A failure resets the count and the marks, so the three mushrooms have to be
+                // passed in a single run.
                 this.mushrooms.passedMushrooms = 0;
+                this.context.tutorialRight.init(3);
                 this.context.wand.clear();
                 if (this.context.wrongSound) {
                     Object.Instantiate<GameObject>(this.context.wrongSound);

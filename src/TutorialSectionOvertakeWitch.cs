@@ -147,9 +147,10 @@ class TutorialSectionOvertakeWitch : TutorialSection
 
     public override void onTryOvertakeValnerel()
     {
-        // While the section is exiting or already won, a pass attempt only pushes the player 30
-        // units forward instead of counting as a failure.
-        if (state == TutorialSectionState.Exiting || done)
+        // While the section is exiting, already won or showing its success display (also after
+        // a skip), a pass attempt only pushes the player 30 units forward instead of counting as
+        // a failure.
+        if (state == TutorialSectionState.Exiting || done || internState == InternState.ShowAwesome)
         {
             context.valnerel.gameObject.transform.SetX(context.valnerel.gameObject.transform.GetX() + 30);
             return;

@@ -15,8 +15,8 @@ internal class TutorialTextFadeInElement : TutorialElement
         // alpha 0.
         go.SetActive(false); // disable text childs
 
-        allRenderer = go.GetComponentsInChildren<SpriteRenderer>();
-        textRenderer = go.GetComponentsInChildren<Text>();
+        allRenderer = go.GetComponentsInChildren<SpriteRenderer>(true);
+        textRenderer = go.GetComponentsInChildren<Text>(true);
 
         foreach (SpriteRenderer renderer in this.allRenderer)
         {

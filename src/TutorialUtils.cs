@@ -74,6 +74,12 @@ public abstract class TutorialElement
             if (state != TutorialElementState.Visible || forced)
             {
                 setVisible(true);
+                // A finished slide-out may have switched the object off; update would switch it
+                // on only during a slide-in, which this skips.
+                if (deactivateWhenHidden)
+                {
+                    go.SetActive(true);
+                }
                 slideIn(0.99f);
                 slideIn(1.0f);
                 state = TutorialElementState.Visible;
@@ -393,10 +399,10 @@ public class ElementYSlider :  TutorialElement
             // Starts inactive and fully transparent, so the first slide-in fades from zero.
             go.SetActive(false);
 
-            allRenderer = go.GetComponentsInChildren<SpriteRenderer>();
-            textRenderer = go.GetComponentsInChildren<Text>();
-            imageRenderer = go.GetComponentsInChildren<Image>();
-            outlineRenderer = go.GetComponentsInChildren<Outline>();
+            allRenderer = go.GetComponentsInChildren<SpriteRenderer>(true);
+            textRenderer = go.GetComponentsInChildren<Text>(true);
+            imageRenderer = go.GetComponentsInChildren<Image>(true);
+            outlineRenderer = go.GetComponentsInChildren<Outline>(true);
 
             foreach (var render in allRenderer)
             {
@@ -515,9 +521,9 @@ public class ElementYSlider :  TutorialElement
         {
             go.SetActive(false);
 
-            allRenderer = go.GetComponentsInChildren<SpriteRenderer>();
-            textRenderer = go.GetComponentsInChildren<Text>();
-            imageRenderer = go.GetComponentsInChildren<Image>();
+            allRenderer = go.GetComponentsInChildren<SpriteRenderer>(true);
+            textRenderer = go.GetComponentsInChildren<Text>(true);
+            imageRenderer = go.GetComponentsInChildren<Image>(true);
 
             this.fadeFrom = fadeFrom;
             this.fadeTo = fadeTo;
@@ -669,9 +675,9 @@ public class ElementYSlider :  TutorialElement
         {
             go.SetActive(false);
 
-            allRenderer = go.GetComponentsInChildren<SpriteRenderer>();
-            textRenderer = go.GetComponentsInChildren<Text>();
-            imageRenderer = go.GetComponentsInChildren<Image>();
+            allRenderer = go.GetComponentsInChildren<SpriteRenderer>(true);
+            textRenderer = go.GetComponentsInChildren<Text>(true);
+            imageRenderer = go.GetComponentsInChildren<Image>(true);
 
 
             fadeFrom = new Color(1, 1, 1, 0);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -362,6 +363,98 @@ public class ScreenTests : World
         Click("ButtonPause");
         Run(3);
         Assert.Null(GameObject.Find("Wrong"));
+    }
+
+    // The tutorial's own object, and its internal helpers made through reflection.
+    static TutorialControl Control { get { return UnityEngine.Object.FindObjectOfType<TutorialControl>(); } }
+    static object Make(string type, params object[] args) { return Activator.CreateInstance(typeof(TutorialControl).Assembly.GetType(type), args); }
+    static object Call(object target, string method) { return target.GetType().GetMethod(method, Type.EmptyTypes).Invoke(target, null); }
+
+    // A mushroom removed far behind the camera is no longer counted as passed while another one still lies ahead.
+    [Fact]
+    public void Tutorial_mushrooms_are_not_passed_while_one_lies_ahead()
+    {
+        Tutorial();
+        object mushrooms = Make("TutorialObstacleManager", Control);
+        float x = Valnerel.transform.position.x;
+        Camera.main.transform.SetX(x);
+        Call(mushrooms, "dropObstacles");
+        Camera.main.transform.SetX(x + 3000);
+        Call(mushrooms, "dropObstacles");
+        Valnerel.transform.SetX(x + 3000);
+
+        Assert.False((bool)Call(mushrooms, "onUpdateContinuesMushrooms"));
+        Assert.Equal(1, mushrooms.GetType().GetProperty("numPlacedObstacles", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mushrooms));
+    }
+
+    // In the three-mushroom step, a failure starts the row again, and its marks with it.
+    [Fact]
+    public void Tutorial_mushroom_row_failure_clears_the_marks()
+    {
+        Text section = Tutorial();
+        var sections = (System.Collections.IList)typeof(TutorialControl).GetField("sectionList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Control);
+        sections[2] = Make("TutorialSectionDrawOvercome2", Control);
+        RunUntil(() => section.text == "TutorialSectionDraw", 5);
+        DrawThreeLines();
+        RunUntil(() => section.text == "TutorialSectionDrawOvercome2", 5);
+        RunUntil(() => MushroomAhead() != null, 5);
+        PlaceValnerel(MushroomAhead().transform.position.x + 100);
+        Image[] marks = GameObject.Find("Marks").GetComponentsInChildren<Image>(true);
+        RunUntil(() => marks.Any(m => m.color.Equals(Color.green)), 1);
+        Assert.Contains(marks, m => m.color.Equals(Color.green));
+
+        RunUntil(() => GameObject.Find("Wrong") != null, 10);
+        Assert.NotNull(GameObject.Find("Wrong"));
+        Assert.DoesNotContain(marks, m => m.color.Equals(Color.green));
+    }
+
+    // A skip during the witch step ends it through its success display, which an overtaking try does not undo.
+    [Fact]
+    public void Tutorial_skip_in_the_witch_step_is_not_undone_by_an_overtaking_try()
+    {
+        Text section = Tutorial();
+        RunUntil(() => section.text == "TutorialSectionDraw", 5);
+        DrawThreeLines();
+        RunUntil(() => section.text == "TutorialSectionDrawOvercome", 5);
+        RunUntil(() => MushroomAhead() != null, 5);
+        PlaceValnerel(MushroomAhead().transform.position.x + 100);
+        RunUntil(() => section.text == "TutorialSectionOvertakeWitch", 5);
+        Run(0.5f);
+        Click("ButtonSkipTutorial");
+        Run(0.5f);
+        Control.onTryOvertakeValnerel();
+
+        RunUntil(() => section.text == "TutorialSectionDone", 5);
+        Assert.Equal("TutorialSectionDone", section.text);
+    }
+
+    // An element switched off by its finished slide-out is switched on again when shown at once.
+    [Fact]
+    public void Tutorial_element_shown_at_once_after_a_slide_out_is_active()
+    {
+        GameObject label = new GameObject("Label", typeof(Text));
+        var element = new TutorialSkipTutorialLabelElement(label, 0.5f);
+        element.setVisible(true);
+        element.update(1);
+        element.setVisible(false);
+        element.update(2);
+        Assert.False(label.activeSelf);
+
+        element.setVisibleNow(true);
+        Assert.Equal(TutorialElementState.Visible, element.getVisibleState());
+        Assert.True(label.activeSelf);
+    }
+
+    // A text fade-in element fades the texts below its object, though it switches the object off first.
+    [Fact]
+    public void Tutorial_text_fade_in_reaches_the_texts_of_its_object()
+    {
+        GameObject label = new GameObject("Label", typeof(Text));
+        var element = (TutorialElement)Make("TutorialTextFadeInElement", label, 0.5f, 0.5f, 0.5f);
+        Assert.Equal(0, label.GetComponent<Text>().color.a);
+        element.setVisible(true);
+        element.update(1);
+        Assert.Equal(0.5f, label.GetComponent<Text>().color.a);
     }
 
     // J29: skip ends the current section and jumps to the last one, which places the finish line ahead.
