@@ -54,7 +54,11 @@ public class LevelCore : MonoBehaviour
 			// compares the live session against it.
 			levelSessionOverview = core.saveGame.getLevelOverview(core.getCurrentLevelName(), core.lastPlayedLevel);
 			determineBonusLevelAchievability();
-			gameServiceAchievementProgress = core.gameService.getLevelAchievementProgress(core.lastPlayedLevel);
+			// A bonus level's progress is its extra-level achievement, which checkGameServiceAchievementChange
+			// compares against.
+			gameServiceAchievementProgress = core.lastPlayedLevelWasBonusLevel
+				? core.gameService.getExtraLevelAchievementProgress(core.lastPlayedBonusLevel)
+				: core.gameService.getLevelAchievementProgress(core.lastPlayedLevel);
 			gameServiceAchievementBonusProgress = core.gameService.getLevelBonusAchievementProgress(core.lastPlayedLevel);
 			
 			// An unfinished level can only improve its progress; a finished one can only improve
@@ -297,7 +301,7 @@ public class LevelCore : MonoBehaviour
 			if (ls.activeMetaData.lastLevelSession.levelName==currentSession.levelName)
 			{
 				sameLevelRetries=0;
-				if (!ls.hasFinishedLevel())
+				if (!ls.activeMetaData.lastLevelSession.hasFinishedLevel())
 				{
 					numRetriesWithoutPerformance++;
 				}

@@ -44,6 +44,7 @@ public class LevelStats : MonoBehaviour
 	public void onGlobalResumeGame()
     {
         trackFps= true;
+        lastUpdateTime = -1;
     }
 	
 	void Update()

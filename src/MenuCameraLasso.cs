@@ -103,6 +103,9 @@ public class MenuCameraLasso : MonoBehaviour, ITouchable
     {
         if (!canUseLasso)
         {
+            // A release while the lasso is off still ends the drag, so the offset springs back once
+            // the lasso is allowed again.
+            pointerDown = false;
             return;
         }
         pointerDown = false;

@@ -944,6 +944,7 @@ public class MenuControl : MonoBehaviour
             {
                 //hide save dln dialog panel, if shown
                 this.elementPanelDeleteAll.setVisible(false);
+                this.elementSelectLanguagePanelOverlay.setVisible(false);
                 return;
             }
 

@@ -110,9 +110,11 @@ public class MenuGameService : MonoBehaviour
 		if (core == null) return;
 
 		// Not connected: switching the toggle on goes through the enabled setter and starts a
-		// connect instead of opening the UI.
+		// connect instead of opening the UI. A toggle already on raises no change, so the connect
+		// is asked for here as well.
 		if (core.gameService.getConnectState() != ConnectState.Connected) {
 			connectCheckbox.isOn = true;
+			manualConnect();
 			return;
 		}
 
@@ -124,6 +126,7 @@ public class MenuGameService : MonoBehaviour
 		
 		if(core.gameService.getConnectState() != ConnectState.Connected) {
 			connectCheckbox.isOn = true;
+			manualConnect();
 			return;
 		}
 		
@@ -135,6 +138,7 @@ public class MenuGameService : MonoBehaviour
 		
 		if(core.gameService.getConnectState() != ConnectState.Connected) {
 			connectCheckbox.isOn = true;
+			manualConnect();
 			return;
 		}
 		

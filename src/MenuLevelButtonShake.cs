@@ -28,6 +28,10 @@ public class MenuLevelButtonShake : MonoBehaviour
 			// Intensity drops by shake_decay per second; with the defaults a shake lasts about a
 			// third of a second.
 			temp_shake_intensity -= shake_decay * deltaTime;	
+			if (temp_shake_intensity <= 0)
+			{
+				transform.localPosition = originPosition;
+			}
 		}
 	}
 	

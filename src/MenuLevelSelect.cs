@@ -692,6 +692,9 @@ public class MenuLevelSelect : MonoBehaviour, ITouchable
                 {
                         borderLeft = borderRight * referenceWidth + scrollX + pointerDownOffset.x;
                 }
+                // borderLeft holds how far the drag passes either end; taking it off stops the pages
+                // there.
+                pointerDownOffset.x -= borderLeft;
         }
 
         /// <summary>

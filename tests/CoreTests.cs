@@ -254,6 +254,34 @@ public class CoreTests : World
         Assert.True(PlayerPrefsConstants.getBool("GAMESERVICE_DISABLED", false));
     }
 
+    // With the service switched on but not connected, tapping achievements asks for a connect, though the toggle is
+    // already on and raises no change.
+    [Fact]
+    public void GameServiceButtonReconnectsWhenTheToggleIsAlreadyOn()
+    {
+        GameCore core = Boot();
+        MenuGameService panel = null;
+        Host.Build(() =>
+        {
+            panel = new GameObject("Panel").AddComponent<MenuGameService>();
+            panel.catchCountValue = new GameObject("c", typeof(Text)).GetComponent<Text>();
+            panel.achievementValue = new GameObject("a", typeof(Text)).GetComponent<Text>();
+            panel.useLabel = new GameObject("u", typeof(Text)).GetComponent<Text>();
+            panel.connectState = new GameObject("s", typeof(Text)).GetComponent<Text>();
+            panel.connectCheckbox = new GameObject("t", typeof(Toggle)).GetComponent<Toggle>();
+            MenuGameService p = panel;
+            panel.connectCheckbox.onValueChanged.AddListener(on => p.BoolGameServiceEnabled = on);
+        });
+        Run(0.1f);
+        panel.show(core, core.saveGame.getWorldOverview("Stage_1"));
+        Run(1f);
+        core.gameService.disconnect();
+        Assert.True(panel.connectCheckbox.isOn);
+
+        panel.OnGameServiceOpenAchievements();
+        Assert.Equal(ConnectState.ConnectingInProgress, core.gameService.getConnectState());
+    }
+
     // J11: the tester toggle is dead after its date: six and more taps leave the tester mode off.
     [Fact]
     public void CheatAreaDoesNothingAfterItsDate()

@@ -166,6 +166,30 @@ public class LevelTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
+    // A first finish of a level after more than 10 deaths in a row on it counts as an awesome run, one after a single
+    // death does not: the check walks back through the earlier sessions and counts each of them once.
+    [Fact]
+    public void A_first_finish_after_many_deaths_in_a_row_is_an_awesome_run()
+    {
+        PlayerPrefs.SetInt("STARTED", 2);
+        Host.Build(() => core = new GameObject("GameCore").AddComponent<GameCore>());
+        System.Func<int, int, LevelCore> finishAfterDeaths = (stage, deaths) =>
+        {
+            for (int i = 0; i <= deaths; i++)
+            {
+                if (i > 0) GlobalGameOptions.getGlobalGameOptions().levelCore.onValnerelDied(LevelScene.StartX, 0, "DIED");
+                core.startLevel(1, stage, i == 0);
+                Run(2 / 60f);
+            }
+            LevelCore level = GlobalGameOptions.getGlobalGameOptions().levelCore;
+            level.onLevelFinished();
+            return level;
+        };
+
+        Assert.False(finishAfterDeaths(4, 1).AwesomeEvent);
+        Assert.True(finishAfterDeaths(5, 11).AwesomeEvent);
+    }
+
     // J19: Escape pauses (time stands still), resume counts 3-2-1 and restarts time; retry from pause saves USER_RETRY.
     [Fact]
     public void J19_pause_resume_and_retry_from_pause()
