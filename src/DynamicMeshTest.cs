@@ -58,10 +58,10 @@ public class DynamicMeshTest : MonoBehaviour, ITouchable {
     void Update() {
         GlobalGameOptions go = GlobalGameOptions.getGlobalGameOptions();
         // The object scrolls right at the magic flow speed and its X is pushed into every line.
-        transform.SetX(transform.position.x + TimeEx.FixedGameDeltaTime * go.options.MagicFlowSpeed);
+        transform.SetX(transform.position.x + TimeEx.GameDeltaTime * go.options.MagicFlowSpeed);
 
-        // The last line is skipped here; the active line gets its offset below.
-        for (int i = 0; i < magicLines.Count - 1; i++) {
+        // The last line is skipped here while it is the active line, which gets its offset below.
+        for (int i = 0; i < magicLines.Count - (magicLine != null ? 1 : 0); i++) {
             magicLines[i].setOverallOffsetX(transform.GetX());
             magicLines[i].drawWithDebugLines();
         }
@@ -237,7 +237,7 @@ public class DynamicMeshTest : MonoBehaviour, ITouchable {
         
         // Width grows with drawn length up to the cap; e.g. length 100 of 200 with sizes 3..10
         // adds 3.5, giving 6.5.
-        float current = Mathf.Min(maxDrawSize, ((magicLine.getAllLength() / drawDistanceToMax) * (maxDrawSize - minDrawSize)));
+        float current = Mathf.Min(maxDrawSize - minDrawSize, ((magicLine.getAllLength() / drawDistanceToMax) * (maxDrawSize - minDrawSize)));
 
         magicLine.appendPointUsingAvoidanceArea(worldInputPosition, minDrawSize + current, valnerelPos, avoidanceRadius, avoidancePower);
 

@@ -358,7 +358,7 @@ public class MagicLine : MonoBehaviour
 
         // The half-width grows with the total length, from minDrawSize at length zero up to
         // maxDrawSize once the length reaches drawDistanceToMax, then stays there.
-        var drawRadiusOffSizes = Mathf.Min(maxDrawSize,
+        var drawRadiusOffSizes = Mathf.Min(maxDrawSize - minDrawSize,
             (magicLine.getAllLength() / drawDistanceToMax) * (maxDrawSize - minDrawSize));
 
         magicLine.appendPointUsingAvoidanceArea(worldInputPosition, minDrawSize + drawRadiusOffSizes,

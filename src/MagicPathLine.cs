@@ -267,13 +267,13 @@ public class MagicPathLine
         {
             var newP = pos;
             var lastP = this.linePoints[linePoints.Count - 1].pos;
-            // The second point must be at least the minimum section length away; its len is passed
-            // as 0, so this first segment never counts toward allLength.
+            // The second point must be at least the minimum section length away; its len is the
+            // length of this first segment.
             if ((newP - lastP).sqrMagnitude < minLenForSectionSqrt)
             {
                 return;
             }
-            internAppendPoint(ref pos, size, 0);
+            internAppendPoint(ref pos, size, (newP - lastP).magnitude);
         }
         else
         {
@@ -300,10 +300,9 @@ public class MagicPathLine
 
         if (reducement >= allLength)
         {
+            var removed = allLength;
             clear();
-            // clear() has already set allLength to zero, so zero is returned here and not the
-            // length that was cut.
-            return allLength;
+            return removed;
         }
 
         float dt = 0;
@@ -334,7 +333,7 @@ public class MagicPathLine
                 }
             }
             clear();
-            return allLength;
+            return dt;
         }
 
         // A remainder shorter than the next segment moves point 0 toward point 1, so the first
@@ -366,8 +365,9 @@ public class MagicPathLine
 
         if (reducement >= allLength)
         {
+            var removed = allLength;
             clear();
-            return allLength;
+            return removed;
         }
         float dt = 0;
 
@@ -383,7 +383,7 @@ public class MagicPathLine
         if (linePoints.Count <= 1)
         {
             clear();
-            return allLength;
+            return dt;
         }
 
         if (reducement > 0)

@@ -103,6 +103,47 @@ public class LevelTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
+    // A magic line's path: straight points 15 apart, cuts with the length they removed.
+    static MagicPathLine StraightPath(params float[] xs)
+    {
+        MagicPathLine path = new MagicPathLine(10, 40);
+        foreach (float x in xs) path.appendPoint(new Vector2(x, 0), 3);
+        return path;
+    }
+
+    // The first segment of a path counts toward its length, so a short cut from the start only shortens it.
+    [Fact]
+    public void A_path_length_counts_its_first_segment()
+    {
+        MagicPathLine path = StraightPath(0, 15, 30);
+        Assert.Equal(30, path.getAllLength());
+
+        Assert.Equal(1, path.reduceLengthsFromOrigin(1, null));
+        Assert.Equal(29, path.getAllLength());
+        Assert.Equal(new Vector2(1, 0), path.getSwipeList()[0].pos);
+    }
+
+    // A cut by more than the whole path, from either end, empties it and returns the length it had.
+    [Fact]
+    public void Cutting_a_whole_path_returns_its_length()
+    {
+        Assert.Equal(30, StraightPath(0, 15, 30).reduceLengthsFromOrigin(40, null));
+        Assert.Equal(30, StraightPath(0, 15, 30).reduceLengthsFromEnd(40));
+    }
+
+    // Cut away in steps of 0.3 from either end, a path of 30 gives back 30 in all, the last step too.
+    [Fact]
+    public void Cutting_a_path_away_in_steps_returns_its_whole_length()
+    {
+        MagicPathLine fromStart = StraightPath(0, 15, 30), fromEnd = StraightPath(0, 15, 30);
+        float cutFromStart = 0, cutFromEnd = 0;
+        while (fromStart.getSwipeList().Count > 1) cutFromStart += fromStart.reduceLengthsFromOrigin(0.3f, null);
+        while (fromEnd.getSwipeList().Count > 1) cutFromEnd += fromEnd.reduceLengthsFromEnd(0.3f);
+
+        Assert.InRange(cutFromStart, 29.99f, 30.01f);
+        Assert.InRange(cutFromEnd, 29.99f, 30.01f);
+    }
+
     // A press released where it started is a tap, not a swipe: near Valnerel it makes him jump and draws no line.
     [Fact]
     public void A_tap_near_valnerel_makes_him_jump_and_draws_no_line()
