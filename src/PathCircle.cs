@@ -30,9 +30,8 @@ public class PathCircle : IPath
 
         float rx = this.circle.radiusX;
         float ry = this.circle.radiusY;
-        // Ellipses use the root-mean-square radius and ignore circleFullness, so partial ellipses
-        // walk slower than the speed asked for.
-        return Mathf.Max(2.0f * Mathf.PI * Mathf.Sqrt((rx * rx + ry * ry) / 2.0f), 1.0f);
+        // Ellipses use the root-mean-square radius for the full round, times the covered fraction.
+        return Mathf.Max(2.0f * Mathf.PI * Mathf.Sqrt((rx * rx + ry * ry) / 2.0f) * this.circle.circleFullness, 1.0f);
     }
 
     public Vector3 resetToStart()

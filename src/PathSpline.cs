@@ -27,6 +27,8 @@ public class PathSpline : IPath
     public Vector3 resetToEnd()
     {
         this.updateCurves();
+        // With no curves the walker stays at the spline's origin, as in walkOnPath.
+        if (this.currentCurve == null) return this.spline.transform.position;
         this.curveIndex = this.curves.Length - 1;
         this.t = 1.0f;
         this.currentCurve = this.curves[this.curveIndex];

@@ -53,6 +53,25 @@ public class EnemyTests : World
         Assert.InRange(round.transform.position.magnitude, 99.9f, 100.1f);
     }
 
+    // A walker set to start from the end of a spline that has no curve yet stays at the spline's origin.
+    [Fact]
+    public void A_walker_starting_from_the_end_of_a_spline_without_curves_stays_at_its_origin()
+    {
+        PathWalker walker = null;
+        Host.Build(() =>
+        {
+            BezierSpline spline = new GameObject("Path").AddComponent<BezierSpline>();
+            spline.transform.position = new Vector3(300, 200, 0);
+            spline.points = new[] { new Vector3(0, 0, 0) };
+            walker = Walker(spline.gameObject, PathWalker.Behavior.Patrol);
+            walker.startFromEnd = true;
+        });
+
+        Run(0.5f);
+        Assert.Equal(new Vector3(300, 200, 0), walker.transform.position);
+        Assert.Equal(0, Host.ErrorCount);
+    }
+
     [Fact]
     public void Patrol_on_an_open_spline_walks_back_from_the_end_and_turns_the_enemy()
     {
