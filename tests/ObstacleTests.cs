@@ -251,4 +251,29 @@ public class ObstacleTests : World
         Assert.Equal(y, swinger.transform.position.y);
         Assert.Equal(0, Host.ErrorCount);
     }
+
+    // A jumping obstacle hops as high at 30 frames a second as at 60.
+    [Fact]
+    public void A_jumping_obstacle_hops_as_high_at_any_frame_rate()
+    {
+        RunUntil(() => TimeEx.gameScale > 0, 8);
+        float[] peaks = new float[2];
+        for (int i = 0; i < 2; i++)
+        {
+            ObstacleJumpingThing hopper = null;
+            Host.Build(() =>
+            {
+                hopper = new GameObject("Hopper").AddComponent<ObstacleJumpingThing>();
+                hopper.transform.position = new Vector3(i * 500, 1000, 0);
+            });
+            float frame = i == 0 ? 1 / 60f : 1 / 30f;
+            for (float t = 0; t < 1.5f; t += frame)
+            {
+                Host.Frame(frame);
+                peaks[i] = Mathf.Max(peaks[i], hopper.transform.position.y - 1000);
+            }
+        }
+        Assert.True(peaks[0] > 100);
+        Assert.InRange(peaks[1], peaks[0] * 0.9f, peaks[0] * 1.1f);
+    }
 }
