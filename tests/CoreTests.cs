@@ -224,11 +224,9 @@ public class CoreTests : World
         Assert.Equal("Bonuslevel 2", ValnerelI18N.instance.getTranslatedFormat(ValnerelI18N.Keys.ingame_bonusstage, 2));
     }
 
-    // J10: the game-service panel's label follows the stand-in through connecting, connected and switched off.
-    [Fact]
-    public void GameServicePanelFollowsConnectState()
+    // The game-service panel of the menu with the fields its scene binds, its toggle wired as the scene wires it, shown.
+    static MenuGameService GameServicePanel(GameCore core)
     {
-        GameCore core = Boot();
         MenuGameService panel = null;
         Host.Build(() =>
         {
@@ -243,6 +241,15 @@ public class CoreTests : World
         });
         Run(0.1f);
         panel.show(core, core.saveGame.getWorldOverview("Stage_1"));
+        return panel;
+    }
+
+    // J10: the game-service panel's label follows the stand-in through connecting, connected and switched off.
+    [Fact]
+    public void GameServicePanelFollowsConnectState()
+    {
+        GameCore core = Boot();
+        MenuGameService panel = GameServicePanel(core);
         Assert.Equal("Connecting...", panel.connectState.text);
         Run(1f);
         Assert.Equal("Connected", panel.connectState.text);
@@ -260,20 +267,7 @@ public class CoreTests : World
     public void GameServiceButtonReconnectsWhenTheToggleIsAlreadyOn()
     {
         GameCore core = Boot();
-        MenuGameService panel = null;
-        Host.Build(() =>
-        {
-            panel = new GameObject("Panel").AddComponent<MenuGameService>();
-            panel.catchCountValue = new GameObject("c", typeof(Text)).GetComponent<Text>();
-            panel.achievementValue = new GameObject("a", typeof(Text)).GetComponent<Text>();
-            panel.useLabel = new GameObject("u", typeof(Text)).GetComponent<Text>();
-            panel.connectState = new GameObject("s", typeof(Text)).GetComponent<Text>();
-            panel.connectCheckbox = new GameObject("t", typeof(Toggle)).GetComponent<Toggle>();
-            MenuGameService p = panel;
-            panel.connectCheckbox.onValueChanged.AddListener(on => p.BoolGameServiceEnabled = on);
-        });
-        Run(0.1f);
-        panel.show(core, core.saveGame.getWorldOverview("Stage_1"));
+        MenuGameService panel = GameServicePanel(core);
         Run(1f);
         core.gameService.disconnect();
         Assert.True(panel.connectCheckbox.isOn);
