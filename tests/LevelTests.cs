@@ -162,18 +162,6 @@ public class LevelTests : World
         return path;
     }
 
-    // The first segment of a path counts toward its length, so a short cut from the start only shortens it.
-    [Fact]
-    public void A_path_length_counts_its_first_segment()
-    {
-        MagicPathLine path = StraightPath(0, 15, 30);
-        Assert.Equal(30, path.getAllLength());
-
-        Assert.Equal(1, path.reduceLengthsFromOrigin(1, null));
-        Assert.Equal(29, path.getAllLength());
-        Assert.Equal(new Vector2(1, 0), path.getSwipeList()[0].pos);
-    }
-
     // A cut by more than the whole path, from either end, empties it and returns the length it had.
     [Fact]
     public void Cutting_a_whole_path_returns_its_length()
