@@ -148,12 +148,7 @@ public class EnemyTests : World
             walker.speedPixelPerSeconds = 100;
         });
 
-        float farthest = 0;
-        for (int i = 0; i < 240; i++)
-        {
-            Run(1 / 60f);
-            farthest = Mathf.Max(farthest, walker.transform.position.x);
-        }
+        float farthest = Highest(() => walker.transform.position.x, 240);
 
         Assert.InRange(farthest, 140, 180);
         Assert.Equal(PPhysicSimpleBody.WalkDir.Left, walker.dir);
@@ -436,12 +431,7 @@ public class EnemyTests : World
         Transform valnerel = GameObject.Find("Valnerel").transform;
         fairy.collisionWithValnerelObject(valnerel.gameObject);
 
-        float farthest = 0;
-        for (int i = 0; i < 240; i++)
-        {
-            Run(1 / 60f);
-            farthest = Mathf.Max(farthest, Mathf.Abs(fairy.transform.position.y - (valnerel.position.y + 100)));
-        }
+        float farthest = Highest(() => Mathf.Abs(fairy.transform.position.y - (valnerel.position.y + 100)), 240);
         Assert.InRange(farthest, 1, 6);
     }
 

@@ -192,8 +192,7 @@ public class LevelTests : World
         Run(0.5f);
         float ground = Valnerel.transform.position.y;
         Swipe(Valnerel.transform.position, Valnerel.transform.position, 1 / 60f);
-        float top = ground;
-        for (int i = 0; i < 30; i++) { Run(1 / 60f); top = Mathf.Max(top, Valnerel.transform.position.y); }
+        float top = Highest(() => Valnerel.transform.position.y, 30);
 
         Assert.True(top > ground + 50);
         Assert.Null(Object.FindObjectOfType<MagicLine>());
@@ -229,19 +228,17 @@ public class LevelTests : World
     [Fact]
     public void The_corpse_jumps_as_high_at_any_frame_rate()
     {
-        float Top(float frame)
+        float Top(int framesPerSecond)
         {
             ValnerelDiePhysic corpse = null;
             Host.Build(() => corpse = new GameObject("ValnerelCorpse", typeof(ValnerelDiePhysic)).GetComponent<ValnerelDiePhysic>());
             corpse.sleepTime = 0;
-            float top = 0;
-            for (float t = 0; t < 1.5f; t += frame) { Host.Frame(frame); top = Mathf.Max(top, corpse.transform.position.y); }
-            return top;
+            return Highest(() => corpse.transform.position.y, framesPerSecond * 3 / 2, 1f / framesPerSecond);
         }
 
-        float atSixty = Top(1 / 60f);
+        float atSixty = Top(60);
         Assert.InRange(atSixty, 250, 350);
-        Assert.InRange(Top(1 / 30f), atSixty * 0.95f, atSixty * 1.05f);
+        Assert.InRange(Top(30), atSixty * 0.95f, atSixty * 1.05f);
     }
 
     // J18: reaching the finish line ends the level once: session FINISHED, saved, level finished in the overview.
@@ -355,8 +352,7 @@ public class LevelTests : World
         Assert.Equal(1.5f, Valnerel.transform.localScale.x, 2);
 
         RunUntil(() => Valnerel.transform.position.x > 1300, 6);
-        float top = float.MinValue;
-        for (int i = 0; i < 60; i++) { Run(1 / 60f); top = Mathf.Max(top, Valnerel.transform.position.y); }
+        float top = Highest(() => Valnerel.transform.position.y, 60);
         Assert.True(top > LevelScene.GroundTop + 150);
 
         // The speed change, picked up first, lasts 4 s; the others 1 s each.

@@ -69,8 +69,7 @@ public class ObstacleTests : World
         Assert.Equal(2, trunk.localScale.y, 3);
         Assert.Equal(Top + 230, trunk.parent.Find("head").position.y, 1);
 
-        float top = ground;
-        for (int i = 0; i < 60; i++) { Run(1 / 60f); top = Mathf.Max(top, Valnerel.position.y); }
+        float top = Highest(() => Valnerel.position.y, 60);
         Assert.True(top > ground + 50);
         Assert.Equal(0, Host.ErrorCount);
     }
@@ -266,12 +265,8 @@ public class ObstacleTests : World
                 hopper = new GameObject("Hopper").AddComponent<ObstacleJumpingThing>();
                 hopper.transform.position = new Vector3(i * 500, 1000, 0);
             });
-            float frame = i == 0 ? 1 / 60f : 1 / 30f;
-            for (float t = 0; t < 1.5f; t += frame)
-            {
-                Host.Frame(frame);
-                peaks[i] = Mathf.Max(peaks[i], hopper.transform.position.y - 1000);
-            }
+            int framesPerSecond = i == 0 ? 60 : 30;
+            peaks[i] = Highest(() => hopper.transform.position.y - 1000, framesPerSecond * 3 / 2, 1f / framesPerSecond);
         }
         Assert.True(peaks[0] > 100);
         Assert.InRange(peaks[1], peaks[0] * 0.9f, peaks[0] * 1.1f);

@@ -28,6 +28,18 @@ public abstract class World : IDisposable
         for (float t = 0; t < maxSeconds && !done(); t += 1 / 60f) Host.Frame(1 / 60f);
     }
 
+    // The highest value a reading takes over the given number of frames.
+    protected static float Highest(Func<float> reading, int frames, float frame = 1 / 60f)
+    {
+        float highest = float.MinValue;
+        for (int i = 0; i < frames; i++)
+        {
+            Host.Frame(frame);
+            highest = Mathf.Max(highest, reading());
+        }
+        return highest;
+    }
+
     // A UI button's onClick, as a tap on it raises it.
     protected static void Click(string name)
     {
