@@ -90,6 +90,11 @@ public class ObstacleMove : MonoBehaviour, IXMachineObject {
 			
 			lastPos = (Vector2) transform.position;
 		}		
+		// The state changes before a move's last frame is drawn, so each rest starts at the move's end.
+		else if(moveIndex >= 0 && moveIndex < distances.Length)
+		{
+			transform.position = lastPos + vecDir * distances[moveIndex];
+		}
 	}
 	
 	public void onGameTriggerEvent(GameTriggerEvent trigger)

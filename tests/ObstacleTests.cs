@@ -190,12 +190,13 @@ public class ObstacleTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // A falling block and an up-down obstacle rest where their moves end, not where the last drawn frame of the move left them.
+    // A falling block, an up-down and a moving obstacle rest where their moves end, not where the last drawn frame of the move left them.
     [Fact]
     public void Moving_obstacles_rest_at_the_ends_of_their_moves()
     {
         ObstacleFallDownBlock block = null;
         ObstacleUpDown upDown = null;
+        ObstacleMove move = null;
         RunUntil(() => TimeEx.gameScale > 0, 8);
         Host.Build(() =>
         {
@@ -209,10 +210,18 @@ public class ObstacleTests : World
             upDown.moveATime = 0.5f;
             upDown.restTime = 0.5f;
             upDown.easeFunctionA = Interpolate.EaseType.EaseInExpo;
+            move = new GameObject("Move", typeof(ObstacleMove)).GetComponent<ObstacleMove>();
+            move.transform.position = new Vector3(3400, 0, 0);
+            move.distances = new float[] { 100 };
+            move.direction = 90;
+            move.moveTime = 0.5f;
+            move.restTime = 0.5f;
+            move.easeFunction = Interpolate.EaseType.EaseInExpo;
         });
         Run(0.6f);
         Assert.Equal(50, block.transform.position.y, 2);
         Assert.Equal(100, upDown.transform.position.y, 2);
+        Assert.Equal(100, move.transform.position.y, 2);
         Assert.Equal(0, Host.ErrorCount);
     }
 
