@@ -79,6 +79,11 @@ public class ObstacleRotate : MonoBehaviour, IXMachineObject {
 			
 			lastRot = CSTransform.GetRotZ(transform);
 		}
+		// The state changes before a turn's last frame is drawn, so each rest starts at the turn's end.
+		else if(rotateIndex >= 0 && rotateIndex < rotations.Length)
+		{
+			CSTransform.SetRotZ(transform, lastRot + rotations[rotateIndex]);
+		}
 	}
 	
 	public GameObject getGameObject()

@@ -190,13 +190,14 @@ public class ObstacleTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // A falling block, an up-down and a moving obstacle rest where their moves end, not where the last drawn frame of the move left them.
+    // A falling block, an up-down, a moving and a rotating obstacle rest where their moves end, not where the last drawn frame of the move left them.
     [Fact]
     public void Moving_obstacles_rest_at_the_ends_of_their_moves()
     {
         ObstacleFallDownBlock block = null;
         ObstacleUpDown upDown = null;
         ObstacleMove move = null;
+        ObstacleRotate rotate = null;
         RunUntil(() => TimeEx.gameScale > 0, 8);
         Host.Build(() =>
         {
@@ -217,11 +218,18 @@ public class ObstacleTests : World
             move.moveTime = 0.5f;
             move.restTime = 0.5f;
             move.easeFunction = Interpolate.EaseType.EaseInExpo;
+            rotate = new GameObject("Rotate", typeof(ObstacleRotate)).GetComponent<ObstacleRotate>();
+            rotate.transform.position = new Vector3(3600, 0, 0);
+            rotate.rotations = new float[] { 90 };
+            rotate.rotateTime = 0.5f;
+            rotate.restTime = 0.5f;
+            rotate.easeFunctionA = Interpolate.EaseType.EaseInExpo;
         });
         Run(0.6f);
         Assert.Equal(50, block.transform.position.y, 2);
         Assert.Equal(100, upDown.transform.position.y, 2);
         Assert.Equal(100, move.transform.position.y, 2);
+        Assert.Equal(90, Tilt(rotate.transform), 2);
         Assert.Equal(0, Host.ErrorCount);
     }
 
