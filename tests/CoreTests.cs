@@ -50,7 +50,7 @@ public class CoreTests : World
         return s;
     }
 
-    // J01: the first scene keeps GameCore, which loads the save and counts the start; WaitForUnityLogo loads Menu3D.
+    // The first scene keeps GameCore, which loads the save and counts the start; WaitForUnityLogo loads Menu3D.
     [Fact]
     public void BootLoadsSaveCountsStartAndOpensMenu()
     {
@@ -68,7 +68,7 @@ public class CoreTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J32: sessions ended through GameCore are saved and come back in the next run, with their level and world overviews.
+    // Sessions ended through GameCore are saved and come back in the next run, with their level and world overviews.
     [Fact]
     public void SessionsSavedAndLoadedBackWithOverviews()
     {
@@ -123,7 +123,7 @@ public class CoreTests : World
         Assert.Equal(60, core.saveGame.getLevelOverview("Stage_1_2", 2).score);
     }
 
-    // J04/J05: the story intro comes once before the first level 1; levels, the next level and bonus levels load their
+    // The story intro comes once before the first level 1; levels, the next level and bonus levels load their
     // scenes, each with a new session linked to the one before.
     [Fact]
     public void StartLevelBonusAndNextLoadScenesWithSessions()
@@ -171,7 +171,7 @@ public class CoreTests : World
         Assert.Equal("Stage_1_1", SceneManager.GetActiveScene().name);
     }
 
-    // J07: holding Yes for 5 s in the menu's dialog discards and saves all sessions, resets achievements, clears the
+    // Holding Yes for 5 s in the menu's dialog discards and saves all sessions, resets achievements, clears the
     // prefs and reloads the menu on level select.
     [Fact]
     public void DeleteAllAfterHoldingYes()
@@ -198,7 +198,7 @@ public class CoreTests : World
         Assert.NotSame(dialog, UnityEngine.Object.FindObjectOfType<MenuDeleteDialog>());
     }
 
-    // J08: the language list offers the shipped languages; after choosing one (as the menu's language button does: prefer,
+    // The language list offers the shipped languages; after choosing one (as the menu's language button does: prefer,
     // refresh, reload) the scene's texts come in that language.
     [Fact]
     public void LanguageChoiceTranslatesTexts()
@@ -244,7 +244,7 @@ public class CoreTests : World
         return panel;
     }
 
-    // J10: the game-service panel's label follows the stand-in through connecting, connected and switched off.
+    // The game-service panel's label follows the stand-in through connecting, connected and switched off.
     [Fact]
     public void GameServicePanelFollowsConnectState()
     {
@@ -276,7 +276,7 @@ public class CoreTests : World
         Assert.Equal(ConnectState.ConnectingInProgress, core.gameService.getConnectState());
     }
 
-    // J11: the tester toggle is dead after its date: six and more taps leave the tester mode off.
+    // The tester toggle is dead after its date: six and more taps leave the tester mode off.
     [Fact]
     public void CheatAreaDoesNothingAfterItsDate()
     {
@@ -289,7 +289,7 @@ public class CoreTests : World
         Assert.Equal(0f, cheat.GetComponent<Image>().color.a);
     }
 
-    // J09: a scene's music comes from the collection by the scene's name; the sound toggle cycles On, Off, Bgm, Sfx and
+    // A scene's music comes from the collection by the scene's name; the sound toggle cycles On, Off, Bgm, Sfx and
     // mutes what each state says.
     [Fact]
     public void MusicPerSceneAndSoundToggle()
@@ -336,7 +336,7 @@ public class CoreTests : World
         Assert.False(AudioListener.pause || MusicManager.muteMusic || SoundEffectOneShot.muteSoundEffects);
     }
 
-    // J28: a DifficulityOverwrite applies only under its difficulty; the debug switcher picks another option set and
+    // A DifficulityOverwrite applies only under its difficulty; the debug switcher picks another option set and
     // reloads the level, whose overwrite then applies.
     [Fact]
     public void DifficultyOverwriteFollowsDebugOptionSwitch()

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Enemies and paths: the chasing witch (J21), path and ground walkers (J23), the boss (J24), the cave lights (J25).
+// Enemies and paths: the chasing witch, path and ground walkers, the boss, the cave lights.
 public class EnemyTests : World
 {
     static PathWalker Walker(GameObject path, PathWalker.Behavior behavior)
@@ -26,7 +26,7 @@ public class EnemyTests : World
     }
 
     [Fact]
-    public void J23_path_walkers_reach_the_end_of_a_spline_or_go_round_a_circle()
+    public void Path_walkers_reach_the_end_of_a_spline_or_go_round_a_circle()
     {
         PathWalker once = null, round = null;
         Host.Build(() =>
@@ -127,7 +127,7 @@ public class EnemyTests : World
     }
 
     [Fact]
-    public void J23_ground_walker_turns_at_a_wall()
+    public void Ground_walker_turns_at_a_wall()
     {
         Host.SetLayerName(8, "Ground");
         GroundWalker walker = null;
@@ -159,7 +159,7 @@ public class EnemyTests : World
 
     // A ground walker in the air falls as far in the same time at 30 frames a second as at 60.
     [Fact]
-    public void J23_ground_walker_falls_alike_at_any_frame_rate()
+    public void Ground_walker_falls_alike_at_any_frame_rate()
     {
         float[] drops = new float[2];
         for (int i = 0; i < 2; i++)
@@ -281,7 +281,7 @@ public class EnemyTests : World
     }
 
     [Fact]
-    public void J21_the_witch_follows_valnerel_and_kills_him_when_she_overtakes_him()
+    public void The_witch_follows_valnerel_and_kills_him_when_she_overtakes_him()
     {
         LevelSession session = Level(() => Wall(1300));
         Transform valnerel = GameObject.Find("Valnerel").transform, witch = GameObject.Find("Witch").transform;
@@ -309,7 +309,7 @@ public class EnemyTests : World
     }
 
     [Fact]
-    public void J21_switches_make_the_witch_shoot_at_valnerel_and_hide_until_the_next_one()
+    public void Switches_make_the_witch_shoot_at_valnerel_and_hide_until_the_next_one()
     {
         Level(() =>
         {
@@ -384,7 +384,7 @@ public class EnemyTests : World
     }
 
     [Fact]
-    public void J24_the_boss_fairies_hits_empty_the_boss_bar_and_finish_the_level()
+    public void The_boss_fairies_hits_empty_the_boss_bar_and_finish_the_level()
     {
         BossWitch boss = null;
         LevelSession session = Level(() =>
@@ -436,7 +436,7 @@ public class EnemyTests : World
     }
 
     [Fact]
-    public void J25_a_cave_light_switch_turns_the_light_back_on()
+    public void A_cave_light_switch_turns_the_light_back_on()
     {
         CaveMainLightSwitchOn light = null;
         Level(() =>

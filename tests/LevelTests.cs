@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Level play (J14-J20, J22, J26, J27) in the level scenes of example/LevelScene.cs, started through GameCore.
+// Level play in the level scenes of example/LevelScene.cs, started through GameCore.
 public class LevelTests : World
 {
     GameCore core;
@@ -33,10 +33,10 @@ public class LevelTests : World
         bridge.GetComponent<BoxCollider2D>().size = new Vector2(n.gapWidth + 20, 100);
     }
 
-    // J14: the session holds the level's bonus total, finish and start positions; the intro overlay holds game time
+    // The session holds the level's bonus total, finish and start positions; the intro overlay holds game time
     // until it has zoomed open, then starts the physics.
     [Fact]
-    public void J14_level_core_opens_the_session_and_the_intro_starts_the_physics()
+    public void Level_core_opens_the_session_and_the_intro_starts_the_physics()
     {
         LevelCore level = Play(3);
         LevelScene.Numbers n = LevelScene.ForStage(3);
@@ -61,9 +61,9 @@ public class LevelTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J15: Valnerel runs by himself along the ground, up the step, and the camera follows him.
+    // Valnerel runs by himself along the ground, up the step, and the camera follows him.
     [Fact]
-    public void J15_valnerel_runs_along_the_ground_and_climbs_the_step()
+    public void Valnerel_runs_along_the_ground_and_climbs_the_step()
     {
         Play(2);
         LevelScene.Numbers n = LevelScene.ForStage(2);
@@ -115,9 +115,9 @@ public class LevelTests : World
         Assert.Equal(cam.GetComponent<MainCamera>().bottomLine, cam.transform.position.y - cam.orthographicSize, 0);
     }
 
-    // J15: a body running to the left at full speed is not reported as slow.
+    // A body running to the left at full speed is not reported as slow.
     [Fact]
-    public void J15_a_body_running_left_is_not_slow()
+    public void A_body_running_left_is_not_slow()
     {
         Play(2);
         RunUntil(() => Valnerel.transform.position.x > 700, 12);
@@ -130,9 +130,9 @@ public class LevelTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J16: a swipe across the gap draws a magic line that costs magic, and Valnerel runs over it.
+    // A swipe across the gap draws a magic line that costs magic, and Valnerel runs over it.
     [Fact]
-    public void J16_a_swipe_draws_a_magic_line_that_valnerel_runs_on()
+    public void A_swipe_draws_a_magic_line_that_valnerel_runs_on()
     {
         Play(2);
         LevelScene.Numbers n = LevelScene.ForStage(2);
@@ -200,9 +200,9 @@ public class LevelTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J17: touching a kill zone kills Valnerel: the session ends DIED and is saved, the death is broadcast.
+    // Touching a kill zone kills Valnerel: the session ends DIED and is saved, the death is broadcast.
     [Fact]
-    public void J17_a_kill_zone_kills_valnerel()
+    public void A_kill_zone_kills_valnerel()
     {
         Play(2);
         Host.Build(() =>
@@ -241,9 +241,9 @@ public class LevelTests : World
         Assert.InRange(Top(30), atSixty * 0.95f, atSixty * 1.05f);
     }
 
-    // J18: reaching the finish line ends the level once: session FINISHED, saved, level finished in the overview.
+    // Reaching the finish line ends the level once: session FINISHED, saved, level finished in the overview.
     [Fact]
-    public void J18_the_finish_line_ends_the_level()
+    public void The_finish_line_ends_the_level()
     {
         Play(2);
         LevelScene.Numbers n = LevelScene.ForStage(2);
@@ -286,9 +286,9 @@ public class LevelTests : World
         Assert.True(finishAfterDeaths(5, 11).AwesomeEvent);
     }
 
-    // J19: Escape pauses (time stands still), resume counts 3-2-1 and restarts time; retry from pause saves USER_RETRY.
+    // Escape pauses (time stands still), resume counts 3-2-1 and restarts time; retry from pause saves USER_RETRY.
     [Fact]
-    public void J19_pause_resume_and_retry_from_pause()
+    public void Pause_resume_and_retry_from_pause()
     {
         LevelCore level = Play(2);
         InGameGui gui = Object.FindObjectOfType<InGameGui>();
@@ -323,9 +323,9 @@ public class LevelTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J20: a bonus is counted; each power-up does what it says (faster, bigger, jumping).
+    // A bonus is counted; each power-up does what it says (faster, bigger, jumping).
     [Fact]
-    public void J20_bonuses_count_and_power_ups_change_valnerel()
+    public void Bonuses_count_and_power_ups_change_valnerel()
     {
         Play(3);
         LevelScene.Numbers n = LevelScene.ForStage(3);
@@ -394,9 +394,9 @@ public class LevelTests : World
         go.GetComponent<T>().activeDuration = 1;
     }
 
-    // J22: a level trigger touched by Valnerel starts an obstacle that waits for it.
+    // A level trigger touched by Valnerel starts an obstacle that waits for it.
     [Fact]
-    public void J22_a_trigger_starts_an_obstacle()
+    public void A_trigger_starts_an_obstacle()
     {
         Play(2);
         ObstacleMove obstacle = null;
@@ -425,9 +425,9 @@ public class LevelTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J26: the fairy follows Valnerel; with limited paths the last path exhausts her: she falls and warns.
+    // The fairy follows Valnerel; with limited paths the last path exhausts her: she falls and warns.
     [Fact]
-    public void J26_the_fairy_follows_and_is_exhausted_by_the_last_path()
+    public void The_fairy_follows_and_is_exhausted_by_the_last_path()
     {
         Play(2, 1);
         GameObject fairy = GameObject.Find("Fairy");
@@ -452,10 +452,10 @@ public class LevelTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J27: InitOnValnerelBorder keeps its sleeping object waiting until Valnerel comes within its border, then sends
+    // InitOnValnerelBorder keeps its sleeping object waiting until Valnerel comes within its border, then sends
     // OnInit once; an object with a renderer sleeps until the camera's view reaches it.
     [Fact]
-    public void J27_init_on_valnerel_border_and_the_camera_wake_sleeping_objects()
+    public void Init_on_valnerel_border_and_the_camera_wake_sleeping_objects()
     {
         Play(2);
         ObstacleMove obstacle = null;

@@ -68,7 +68,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void J02_IntroEndsOnTheWelcomeScreen_CreditsAndBack()
+    public void IntroEndsOnTheWelcomeScreen_CreditsAndBack()
     {
         MenuControl menu = BootToMenu();
         Run(1f);
@@ -115,7 +115,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void J03_LevelSelectShowsTheSave_LocksPercentStars_SwipeTurnsThePage()
+    public void LevelSelectShowsTheSave_LocksPercentStars_SwipeTurnsThePage()
     {
         MakeSave();
         BootToMenu();
@@ -158,7 +158,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void J06_AfterALevelTheMenuOpensOnLevelSelectAtTheLastPage()
+    public void AfterALevelTheMenuOpensOnLevelSelectAtTheLastPage()
     {
         BootToMenu();
         Core.lastMenuState = MenuControl.LEVEL_SELECT;
@@ -173,7 +173,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void J12_DebugBootListsResolutions_PlayLoadsTheMenuAtTheLowerOne()
+    public void DebugBootListsResolutions_PlayLoadsTheMenuAtTheLowerOne()
     {
         Host.SetScreen(1920, 1080);
         Scenes.Register();

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Obstacles, platforms and lazy activation (J22, J27) added to the level scene Stage_1_2 of example/LevelScene.cs
+// Obstacles, platforms and lazy activation added to the level scene Stage_1_2 of example/LevelScene.cs
 // (ground top at y = -150 up to the step at 900, the gap at 1600..1760), with the inspector fields their code binds.
 // Falling bodies get a gravity scale, as the level's pixel-sized world would need.
 public class ObstacleTests : World

@@ -10,7 +10,7 @@ using Xunit;
 
 public class RecordingTests : World
 {
-    // J33: a letter's fly-in and half its fade-out are recorded to a file and replayed onto another letter.
+    // A letter's fly-in and half its fade-out are recorded to a file and replayed onto another letter.
     [Fact]
     public void LetterAnimationRecordedToFileReplaysOntoALetter()
     {
@@ -110,7 +110,7 @@ public class RecordingTests : World
         return UnityEngine.Object.FindObjectOfType<MagicLine>().getInternPath().getSwipeList().Select(p => p.pos).ToList();
     }
 
-    // J34: swipes drawn with the wand are recorded into a session, saved as .nrec, loaded back and replayed into the wand.
+    // Swipes drawn with the wand are recorded into a session, saved as .nrec, loaded back and replayed into the wand.
     [Fact]
     public void GameplaySessionSavedAndLoadedReplaysSwipesIntoWand()
     {

@@ -8,8 +8,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// The in-game screens, the level intro's stage label, the story intro and the tutorial (J13, J17-J19 screens, J29-J31,
-// J35), in the scenes of example/ started through GameCore, driven frame by frame.
+// The in-game screens, the level intro's stage label, the story intro and the tutorial, in the scenes of example/
+// started through GameCore, driven frame by frame.
 public class ScreenTests : World
 {
     GameCore core;
@@ -42,9 +42,9 @@ public class ScreenTests : World
 
     static RectTransform Rect(string name) { return (RectTransform)GameObject.Find(name).transform; }
 
-    // J13: the level intro spells the stage label as one sprite letter per glyph, then starts the game.
+    // The level intro spells the stage label as one sprite letter per glyph, then starts the game.
     [Fact]
-    public void J13_level_intro_builds_the_stage_label_letters()
+    public void Level_intro_builds_the_stage_label_letters()
     {
         core.startLevel(1, 4, true);
         RunUntil(() => Camera.main != null && Camera.main.GetComponentInChildren<SpriteText>() != null
@@ -62,9 +62,9 @@ public class ScreenTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J13: the very first level 1 plays the story intro: three texts, the fairy's strike, the logo, then level 1 opens.
+    // The very first level 1 plays the story intro: three texts, the fairy's strike, the logo, then level 1 opens.
     [Fact]
-    public void J13_story_intro_ends_in_level_1()
+    public void Story_intro_ends_in_level_1()
     {
         core.startLevel(1, 1, true);
         Run(1 / 30f);
@@ -80,7 +80,7 @@ public class ScreenTests : World
 
     // The intro's skip button goes to level 1 at once.
     [Fact]
-    public void J13_skipping_the_story_intro_opens_level_1()
+    public void Skipping_the_story_intro_opens_level_1()
     {
         core.startLevel(1, 1, true);
         Run(3);
@@ -89,7 +89,7 @@ public class ScreenTests : World
         Assert.Equal("Stage_1_1", Scene);
     }
 
-    // J17: the died screen opens when Valnerel falls into the gap; retry starts the level again.
+    // The died screen opens when Valnerel falls into the gap; retry starts the level again.
     [Fact]
     public void Died_screen_opens_on_death_and_retry_restarts_the_level()
     {
@@ -110,7 +110,7 @@ public class ScreenTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J17: exit on the died screen goes back to the menu.
+    // Exit on the died screen goes back to the menu.
     [Fact]
     public void Died_screen_exit_returns_to_the_menu()
     {
@@ -122,7 +122,7 @@ public class ScreenTests : World
         Assert.Equal("Menu3D", Scene);
     }
 
-    // J18: the finished screen opens at the finish line, counts the gems and its next button opens the next level.
+    // The finished screen opens at the finish line, counts the gems and its next button opens the next level.
     [Fact]
     public void Finished_screen_opens_at_the_finish_and_next_opens_the_next_level()
     {
@@ -140,7 +140,7 @@ public class ScreenTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J19: the pause button stops time and opens the pause screen; resume counts 3-2-1 and gives the game back.
+    // The pause button stops time and opens the pause screen; resume counts 3-2-1 and gives the game back.
     [Fact]
     public void Pause_screen_opens_on_pause_and_resume_counts_down()
     {
@@ -164,7 +164,7 @@ public class ScreenTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J19: Escape pauses; exit from the pause screen ends the session as USER_ABORT and opens the menu.
+    // Escape pauses; exit from the pause screen ends the session as USER_ABORT and opens the menu.
     [Fact]
     public void Pause_screen_exit_aborts_the_level()
     {
@@ -180,7 +180,7 @@ public class ScreenTests : World
         Assert.Equal(1, Time.timeScale);
     }
 
-    // J19: the pause screen's option-set list switches the option set and restarts the level with it.
+    // The pause screen's option-set list switches the option set and restarts the level with it.
     [Fact]
     public void Pause_screen_option_sets_restart_the_level_with_the_chosen_set()
     {
@@ -213,9 +213,9 @@ public class ScreenTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J30: share from the pause screen takes its screenshot, shows it, and back returns to the pause screen.
+    // Share from the pause screen takes its screenshot, shows it, and back returns to the pause screen.
     [Fact]
-    public void J30_share_screen_takes_its_shot_and_returns_to_the_caller()
+    public void Share_screen_takes_its_shot_and_returns_to_the_caller()
     {
         Play(2);
         Click("ButtonPause");
@@ -237,9 +237,9 @@ public class ScreenTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J31: after the last level the credits scroll in on a click and end on the next.
+    // After the last level the credits scroll in on a click and end on the next.
     [Fact]
-    public void J31_credits_scroll_starts_and_ends_on_clicks()
+    public void Credits_scroll_starts_and_ends_on_clicks()
     {
         Play(18);
         PlaceValnerel(LevelScene.ForStage(18).finishX - 100);
@@ -261,9 +261,9 @@ public class ScreenTests : World
         Assert.Equal(0, Host.ErrorCount);
     }
 
-    // J35: the developer screenshot keys write PNG files into the data folder's screenshots folder.
+    // The developer screenshot keys write PNG files into the data folder's screenshots folder.
     [Fact]
-    public void J35_screenshot_key_writes_a_png()
+    public void Screenshot_key_writes_a_png()
     {
         Play(2);
         string folder = Path.Combine(dataPath, "screenshots");
@@ -315,9 +315,9 @@ public class ScreenTests : World
             .FirstOrDefault(m => m.name == "TutorialMushroom(Clone)" && m.transform.position.x > Valnerel.transform.position.x);
     }
 
-    // J29: the tutorial's sections follow each other as each goal is met, then the finish line ends the level.
+    // The tutorial's sections follow each other as each goal is met, then the finish line ends the level.
     [Fact]
-    public void J29_tutorial_runs_its_sections_in_order()
+    public void Tutorial_runs_its_sections_in_order()
     {
         Text section = Tutorial();
         var seen = new List<string>();
@@ -457,9 +457,9 @@ public class ScreenTests : World
         Assert.Equal(0.5f, label.GetComponent<Text>().color.a);
     }
 
-    // J29: skip ends the current section and jumps to the last one, which places the finish line ahead.
+    // Skip ends the current section and jumps to the last one, which places the finish line ahead.
     [Fact]
-    public void J29_skip_jumps_to_the_end_of_the_tutorial()
+    public void Skip_jumps_to_the_end_of_the_tutorial()
     {
         Text section = Tutorial();
         RunUntil(() => GameObject.Find("ButtonSkipTutorial").transform.localPosition.x < 600, 5);

@@ -12,7 +12,7 @@ public class StateMachineTests
         }
     }
 
-    // J36: a machine steps through a triggered, a timed and an instant event, one transition an update.
+    // A machine steps through a triggered, a timed and an instant event, one transition an update.
     [Fact]
     public void PlayerStepsThroughTriggeredTimedAndInstantEvents()
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 public class ZipPiecesTests
 {
-    // J37: the keys for "secret", worked out independently with Python's zlib.crc32 and the same key schedule.
+    // The keys for "secret", worked out independently with Python's zlib.crc32 and the same key schedule.
     [Fact]
     public void GenerateKeysGivesTheClassicZipKeys()
     {
