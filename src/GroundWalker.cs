@@ -23,7 +23,7 @@ public class GroundWalker : MonoBehaviour, IXMachineObject
 	private bool _debug_started = false;
 	private PPhysics physics;
 	private PPhysicSimpleBody physicBody;
-	private PPhysicSimpleBodyCollision ci = new PPhysicSimpleBodyCollision();
+	private PPhysicSimpleBodyCollision scanResult = new PPhysicSimpleBodyCollision();
 	private float currentGravity = 0.0f;
 
 	private float fixedLeftBorder;
@@ -153,29 +153,29 @@ public class GroundWalker : MonoBehaviour, IXMachineObject
         Vector2 scanCenterPoint = (Vector2)this.transform.position + this.physicBody.scanOffset;
         // animation step
         this.currentGravity = UtilMath.IncrementTowards(this.currentGravity, -this.physics.GravityMax, 15.0f, _dt);
-        float diry = (this.dir == PPhysicSimpleBody.WalkDir.Left ? -1 : 1);
+        float dirSign = (this.dir == PPhysicSimpleBody.WalkDir.Left ? -1 : 1);
         // Horizontal step is zero when not running, so wait and turn only apply gravity.
-        float step = (run ? 1 : 0) * (this.speedPixelPerSeconds * _dt * diry);
+        float step = (run ? 1 : 0) * (this.speedPixelPerSeconds * _dt * dirSign);
         // gravity is a step per frame at the level's 60 frames a second, scaled to the frame's length.
         float stepGravity = this.currentGravity * _dt * 60.0f;
 
         scanCenterPoint.x += step; scanCenterPoint.y += stepGravity;
 
-        this.physicBody.scanCollision(scanCenterPoint, this.dir, ci, this.ground);
-        if (ci.grounded) //< set back when grounded
+        this.physicBody.scanCollision(scanCenterPoint, this.dir, scanResult, this.ground);
+        if (scanResult.grounded) //< set back when grounded
         {
             this.currentGravity = 0.0f;
             // Pulls the scan centre back so it sits exactly one scanRadius above the ground point.
-            Vector2 groundBackOffset = new Vector2(0.0f, -this.physicBody.scanRadius) - (ci.groundPoint - ci.centerPoint);
+            Vector2 groundBackOffset = new Vector2(0.0f, -this.physicBody.scanRadius) - (scanResult.groundPoint - scanResult.centerPoint);
             scanCenterPoint -= groundBackOffset;
 
 			// Ground carrying a DetectEnemy is told this enemy stands on it, every grounded frame.
-			DetectEnemy de = ci.groundCollider.gameObject.GetComponent<DetectEnemy>();
-			if (de != null) de.sendWithEnemy(this.gameObject);
+			DetectEnemy detectEnemy = scanResult.groundCollider.gameObject.GetComponent<DetectEnemy>();
+			if (detectEnemy != null) detectEnemy.sendWithEnemy(this.gameObject);
         }
 
         // check borders not running against something, ignore other directions and gravity
-        if (ci.stuck || (ci.grounded && ci.abyssDetected && this.turnOnAbyss))
+        if (scanResult.stuck || (scanResult.grounded && scanResult.abyssDetected && this.turnOnAbyss))
         {
             // Undoes only the horizontal step; the vertical ground correction stays.
             scanCenterPoint.x -= step; // reset to previous step
@@ -220,14 +220,14 @@ public class GroundWalker : MonoBehaviour, IXMachineObject
 		}
 		else
 		{
-			float l = (float)this.leftBorder;
-			float r = (float)this.rightBorder;
+			float leftDistance = (float)this.leftBorder;
+			float rightDistance = (float)this.rightBorder;
 
-			float p = this.transform.position.x;
-			float d = this.transform.position.y - borderHeigth * 0.5f;
+			float centerX = this.transform.position.x;
+			float borderDown = this.transform.position.y - borderHeigth * 0.5f;
 
-			UtilDraw.gizmosDrawBoxFilled (p - l - 10.0f, d, 10.0f, borderHeigth, c);
-			UtilDraw.gizmosDrawBoxFilled (p + r, d, 10.0f, borderHeigth, c);
+			UtilDraw.gizmosDrawBoxFilled (centerX - leftDistance - 10.0f, borderDown, 10.0f, borderHeigth, c);
+			UtilDraw.gizmosDrawBoxFilled (centerX + rightDistance, borderDown, 10.0f, borderHeigth, c);
 		}
 	}
 }
