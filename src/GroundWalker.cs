@@ -220,8 +220,8 @@ public class GroundWalker : MonoBehaviour, IXMachineObject
 		}
 		else
 		{
-			float leftDistance = (float)this.leftBorder;
-			float rightDistance = (float)this.rightBorder;
+			float leftDistance = this.leftBorder;
+			float rightDistance = this.rightBorder;
 
 			float centerX = this.transform.position.x;
 			float borderDown = this.transform.position.y - borderHeigth * 0.5f;
