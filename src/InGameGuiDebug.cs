@@ -16,20 +16,20 @@ public class InGameGuiDebug : MonoBehaviour
     public void Start()
     {
         int index=0;
-        int curSet          = GlobalGameOptions.getGlobalGameOptions().gameOptionFolder.selectedGameOptionIndex;
-        foreach (GameOptionSet gos in GlobalGameOptions.getGlobalGameOptions().gameOptionFolder.availableOptionSets)
+        int selectedIndex          = GlobalGameOptions.getGlobalGameOptions().gameOptionFolder.selectedGameOptionIndex;
+        foreach (GameOptionSet optionSet in GlobalGameOptions.getGlobalGameOptions().gameOptionFolder.availableOptionSets)
         {
-            GameObject to       = (GameObject) Object.Instantiate(buttonPrefab);
-            to.GetComponentInChildren<Text>().text   = gos.name;
-            // The lambda captures to, which is declared inside the loop, so each button passes its
+            GameObject button       = (GameObject) Object.Instantiate(buttonPrefab);
+            button.GetComponentInChildren<Text>().text   = optionSet.name;
+            // The lambda captures button, which is declared inside the loop, so each button passes its
             // own object.
-            to                    .GetComponentInChildren<Button>().onClick.AddListener(() => onButtonSetGameOptionsAndReloadClick(to));
-            mapIndex[to]            = index;
-            if (curSet == index)
+            button                    .GetComponentInChildren<Button>().onClick.AddListener(() => onButtonSetGameOptionsAndReloadClick(button));
+            mapIndex[button]            = index;
+            if (selectedIndex == index)
             {
-                to.GetComponentInChildren<Image>().color = new Color(1, 0, 0);
+                button.GetComponentInChildren<Image>().color = new Color(1, 0, 0);
             }
-            to.transform.SetParent(scrollContent.transform);
+            button.transform.SetParent(scrollContent.transform);
             index++;
         }
     }
