@@ -59,21 +59,21 @@ public class InGameGuiScreenPause : MonoBehaviour
 	
 	public void Awake()
 	{
-		var distance = 0.4f;
+		var slideTime = 0.4f;
 
 		options = GlobalGameOptions.getGlobalGameOptions ();
 		
 		elements = new TutorialElementList (gameObject);
-		elementButtonResume      = elements.add(new ElementYSlider   (resumeButton,         distance, 169, 0)).setSoftSliding(true);
-		elementButtonRetry       = elements.add(new ElementYSlider   (retryButton,          distance, 169, 0)).setSoftSliding(true);
-		elementButtonSound       = elements.add(new ElementYSlider   (toggleSoundButton,    distance, 169, 0)).setSoftSliding(true);
-		elementButtonExit        = elements.add(new ElementXSlider   (exitToMainMenuButton, distance, -169, 169)).setSoftSliding(true);
+		elementButtonResume      = elements.add(new ElementYSlider   (resumeButton,         slideTime, 169, 0)).setSoftSliding(true);
+		elementButtonRetry       = elements.add(new ElementYSlider   (retryButton,          slideTime, 169, 0)).setSoftSliding(true);
+		elementButtonSound       = elements.add(new ElementYSlider   (toggleSoundButton,    slideTime, 169, 0)).setSoftSliding(true);
+		elementButtonExit        = elements.add(new ElementXSlider   (exitToMainMenuButton, slideTime, -169, 169)).setSoftSliding(true);
 
 		elementCameraBlur        = elements.add(new MainCameraBlurElement(Camera.main.gameObject, 0.5f));
 
 		if (!options.options.DisableScreenshot)
 		{
-			elementSocialButton      = elements.add(new SocialShareButtonElement (socialShareButton  ,    distance, 200,   0));
+			elementSocialButton      = elements.add(new SocialShareButtonElement (socialShareButton  ,    slideTime, 200,   0));
 			elementSocialButton.setSoftSliding(true);
 		}
 

@@ -61,12 +61,12 @@ public class InGameGuiScreenScreenshot : MonoBehaviour, IXMachineObject
 	
 	public void Start ()
 	{
-		float distance = 0.5f;
+		float slideTime = 0.5f;
 
 		elements = new TutorialElementList(gameObject);
-		elementMore        = elements.add(new ElementYSlider (buttonMore,   distance, 240, -150)).setSoftSliding(true);
-		elementResume      = elements.add(new ElementYSlider (buttonResume, distance, 240, -150)).setSoftSliding(true);
-		elementGameService = elements.add(new ElementYSlider (buttonGameService, distance, 240, -150)).setSoftSliding(true);
+		elementMore        = elements.add(new ElementYSlider (buttonMore,   slideTime, 240, -150)).setSoftSliding(true);
+		elementResume      = elements.add(new ElementYSlider (buttonResume, slideTime, 240, -150)).setSoftSliding(true);
+		elementGameService = elements.add(new ElementYSlider (buttonGameService, slideTime, 240, -150)).setSoftSliding(true);
 		buttonGameService.SetActive(false);
 		
 		if (MainCamera.IsExtraWide)
