@@ -216,14 +216,14 @@ public class InGameGuiScreenScreenshot : MonoBehaviour, IXMachineObject
 			{
 				// scale the screenshot
 				
-				var finalScale = 0.2f;
+				var shrinkBy = 0.2f;
 				// Over 0.5 s the shot eases from scale 1.0 to 0.8; continueGame then shrinks it
 				// from 0.8 to 0.6.
-				var valScale = 1.0f - Interpolate.EaseInOutSine(0, 1, percIn, 1) * finalScale;
-				var scaleY = 1.0f - Interpolate.EaseInOutSine(0, 1, percIn, 1) * finalScale;
+				var scaleX = 1.0f - Interpolate.EaseInOutSine(0, 1, percIn, 1) * shrinkBy;
+				var scaleY = 1.0f - Interpolate.EaseInOutSine(0, 1, percIn, 1) * shrinkBy;
 				var angle = Interpolate.EaseInOutSine (0, 1, percIn, 1) * Mathf.Sign(rotationRandom) * 10.0f;
 				
-				CSTransform.SetScaleXY(screenshotImage.transform, valScale,scaleY);
+				CSTransform.SetScaleXY(screenshotImage.transform, scaleX,scaleY);
 				CSTransform.SetRotZ(screenshotImage.transform, angle);
 			}
 
@@ -254,15 +254,15 @@ public class InGameGuiScreenScreenshot : MonoBehaviour, IXMachineObject
 
 				// scale the screenshot
 				
-				var finalScale = 0.2f;
-				var valScale = 0.8f - Interpolate.EaseInSine(0, 1, percIn, 1) * finalScale;
-				var scaleY   = 0.8f - Interpolate.EaseInSine(0, 1, percIn, 1) * finalScale;
-				CSTransform.SetScaleXY(screenshotImage.transform, valScale,scaleY);
+				var shrinkBy = 0.2f;
+				var scaleX = 0.8f - Interpolate.EaseInSine(0, 1, percIn, 1) * shrinkBy;
+				var scaleY   = 0.8f - Interpolate.EaseInSine(0, 1, percIn, 1) * shrinkBy;
+				CSTransform.SetScaleXY(screenshotImage.transform, scaleX,scaleY);
 
-				var moveTime = Interpolate.EaseInCirc(0, 1, percIn, 1) ;
+				var moveProgress = Interpolate.EaseInCirc(0, 1, percIn, 1) ;
 				var rect = (RectTransform)screenshotImage.transform;
 				// Moves the shot down by a full screen height over 0.5 s so it leaves the view.
-				rect.anchoredPosition = new Vector2(0, -moveTime*Screen.height);
+				rect.anchoredPosition = new Vector2(0, -moveProgress*Screen.height);
 
 			}
 			else
