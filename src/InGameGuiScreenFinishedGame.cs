@@ -101,14 +101,14 @@ public class InGameGuiScreenFinishedGame : MonoBehaviour
 
 		if (state == InternState.SlideIn)
 		{
-			float t2 = Mathf.Clamp01((time - stateTime) / 0.3f);
-			if (t2 >= 1)
+			float progress = Mathf.Clamp01((time - stateTime) / 0.3f);
+			if (progress >= 1)
 			{
 				setState(InternState.Show);
 			}
 			RectTransform rt = content.transform as RectTransform;
 			// Over 0.3s the pivot goes from 0.5 to -0.5, which moves the content out of view.
-			rt.pivot = new Vector2(0.5f, 0.5f - t2);
+			rt.pivot = new Vector2(0.5f, 0.5f - progress);
 			const float __SCROLL_SPEED = 55;
 			// The text scrolls up at 55 units per second and keeps going while the screen is in
 			// Show.
@@ -116,20 +116,20 @@ public class InGameGuiScreenFinishedGame : MonoBehaviour
 		}
 		else if (state == InternState.Show)
 		{
-			float t2 = Mathf.Clamp01((time - stateTime) / 1f);
+			float progress = Mathf.Clamp01((time - stateTime) / 1f);
 			const float __SCROLL_SPEED = 55;
 			SetScrollY(GetScrollY() + Time.unscaledDeltaTime * __SCROLL_SPEED);
 		}
 		else if (state == InternState.SlideOut)
 		{
-			float t2 = Mathf.Clamp01((time - stateTime) / 0.3f);
-			if (t2 >= 1)
+			float progress = Mathf.Clamp01((time - stateTime) / 0.3f);
+			if (progress >= 1)
 			{
 				setState(InternState.None);
 			}
 			RectTransform rt = content.transform as RectTransform;
-			rt.pivot = new Vector2(0.5f, -0.5f + t2);
-			finalText.color = new Color(color.r, color.g, color.b, 1f - t2);
+			rt.pivot = new Vector2(0.5f, -0.5f + progress);
+			finalText.color = new Color(color.r, color.g, color.b, 1f - progress);
 		}
 	}
 }
