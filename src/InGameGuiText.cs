@@ -73,13 +73,13 @@ public class InGameGuiText : MonoBehaviour
 			string[] langSizeSplit = fixSizeForLang.Split(';');
 			foreach (string langSize in langSizeSplit)
 			{
-				string[] langSizeSplit2 = langSize.Split('=');
-				if (langSizeSplit2.Length == 2)
+				string[] langAndSize = langSize.Split('=');
+				if (langAndSize.Length == 2)
 				{
-					if (ValnerelI18N.instance.getSelectedLanguage() == langSizeSplit2[0].Trim())
+					if (ValnerelI18N.instance.getSelectedLanguage() == langAndSize[0].Trim())
 					{
 						int size = 0;
-						if (int.TryParse(langSizeSplit2[1], out size))
+						if (int.TryParse(langAndSize[1], out size))
 						{
 							text.fontSize = size;
 						}
@@ -206,11 +206,11 @@ public class InGameGuiText : MonoBehaviour
 			
 			
 		case TextType.AchievementOnGameService:
-			string g = "GameCenter";
+			string serviceName = "GameCenter";
 			#if !UNITY_IPHONE && !UNITY_IOS
-			g = "PlayStore";
+			serviceName = "PlayStore";
 			#endif
-			this.text.text = ValnerelI18N.instance.getTranslatedFormat(ValnerelI18N.Keys.achievement_on_gameservice, g);
+			this.text.text = ValnerelI18N.instance.getTranslatedFormat(ValnerelI18N.Keys.achievement_on_gameservice, serviceName);
 			break;
 			
 		case TextType.LevelName:
