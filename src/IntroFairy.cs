@@ -116,11 +116,11 @@ public class IntroFairy : MonoBehaviour
                 flyOffsetAnchorDest.y = Mathf.Sin(angle) * yRadius;
             }
 
-            float diff = 0.02f;
+            float approachRate = 0.02f;
 
             // Moves 2% of the remaining gap each frame, which smooths the hover but depends on the
             // frame rate.
-            flyOffsetAnchor = flyOffsetAnchor * (1 - diff) + flyOffsetAnchorDest * diff;
+            flyOffsetAnchor = flyOffsetAnchor * (1 - approachRate) + flyOffsetAnchorDest * approachRate;
 
             transform.localPosition = prepareAttackPos + flyOffsetAnchor;
 
@@ -130,13 +130,12 @@ public class IntroFairy : MonoBehaviour
         {
             float factor = Mathf.Clamp01((time - stateTime) / 0.3f);
 
-            float yFac = Interpolate2.BackEaseIn(0, 1, factor);
-            float xFac = Interpolate2.Linear(0, 1, factor);
+            float backFac = Interpolate2.BackEaseIn(0, 1, factor);
+            float linearFac = Interpolate2.Linear(0, 1, factor);
 
-            // The x and y eases are swapped against their names: x uses the back ease-in and y the
-            // linear one.
-            float posX = prepareAttackPos.x * (1 - yFac) + attackPos.x * yFac;
-            float posY = prepareAttackPos.y * (1 - xFac) + attackPos.y * xFac;
+            // Unlike Appear, x uses the back ease-in and y the linear one.
+            float posX = prepareAttackPos.x * (1 - backFac) + attackPos.x * backFac;
+            float posY = prepareAttackPos.y * (1 - linearFac) + attackPos.y * linearFac;
 
             transform.localPosition = new Vector3(posX, posY, transform.localPosition.z);
 
