@@ -4,17 +4,17 @@ using System.Collections;
 public class IntroSkipButton : MonoBehaviour
 {
 
-    private ElementYSlider animator = null;
+    private ElementYSlider slider = null;
     float time = 0;
 
-    private bool schonmalgemacht = false;
+    private bool skipStarted = false;
 
     // Use this for initialization
     void Start()
     {
         // Slides the button vertically between -100 and 0 over 0.5 s.
-        animator = new ElementYSlider(gameObject, 0.5f, -100, 0);
-        animator.setSoftSliding(true);
+        slider = new ElementYSlider(gameObject, 0.5f, -100, 0);
+        slider.setSoftSliding(true);
     }
 
     // Update is called once per frame
@@ -22,29 +22,29 @@ public class IntroSkipButton : MonoBehaviour
     {
         var deltaTime = TimeEx.GameDeltaTime;
 
-        animator.update(time);
+        slider.update(time);
         time += deltaTime;
     }
 
     public void Show()
     {
-        animator.setVisible(true);
+        slider.setVisible(true);
     }
 
     public void Hide()
     {
-        animator.setVisible(false);
+        slider.setVisible(false);
     }
 
     public void Skip()
     {
         // Guards against starting the level twice from repeated clicks.
-        if (schonmalgemacht) return;
+        if (skipStarted) return;
 
         GameCore core = GameObject.FindObjectOfType<GameCore>();
         if (core)
         {
-            schonmalgemacht = true;
+            skipStarted = true;
 
             var fairy = GameObject.FindObjectOfType<IntroFairy>();
 
