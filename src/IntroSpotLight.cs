@@ -25,7 +25,7 @@ public class IntroSpotLight : MonoBehaviour
 
 
     GameObject mainCamera;
-    float cameraX;
+    float cameraSpeedX;
     float cameraStartTime;
 
     // Use this for initialization
@@ -55,12 +55,12 @@ public class IntroSpotLight : MonoBehaviour
         {
             float factor = Mathf.Clamp01((time - stateTime) / 1.3f);
             // Width reaches full size in the first 0.65 s, height over the full 1.3 s.
-            float subFactor = Mathf.Clamp01(factor * 2);
+            float widthFactor = Mathf.Clamp01(factor * 2);
 
-            float otherSubFactor = factor;
+            float heightFactor = factor;
 
             CSTransform.SetScaleXY(transform,
-                 Interpolate.EaseInExpo(0, 1, subFactor) * 2.5f, Interpolate.EaseInExpo(0, 1, otherSubFactor) * 2);
+                 Interpolate.EaseInExpo(0, 1, widthFactor) * 2.5f, Interpolate.EaseInExpo(0, 1, heightFactor) * 2);
 
             if (factor >= 1)
             {
@@ -91,12 +91,12 @@ public class IntroSpotLight : MonoBehaviour
             float factor = Mathf.Clamp01((time - stateTime) / 2.3f);
             // Closing mirrors the opening: height shuts in the first half, width over the full 2.3
             // s.
-            float subFactor = 1.0f - Mathf.Clamp01(factor * 2);
+            float heightFactor = 1.0f - Mathf.Clamp01(factor * 2);
 
-            float otherSubFactor = 1.0f - factor;
+            float widthFactor = 1.0f - factor;
 
             CSTransform.SetScaleXY(transform,
-                Interpolate.EaseInExpo(0, 1, otherSubFactor) * 2.5f, Interpolate.EaseInExpo(0, 1, subFactor) * 2);
+                Interpolate.EaseInExpo(0, 1, widthFactor) * 2.5f, Interpolate.EaseInExpo(0, 1, heightFactor) * 2);
 
 
             // The level starts at 1.6 s, before the 2.3 s close finishes.
@@ -129,9 +129,9 @@ public class IntroSpotLight : MonoBehaviour
         float factor = Mathf.Clamp01((time - cameraStartTime) / 1f);
 
         // Pan speed ramps up to 200 units per second over the first second.
-        cameraX =  Interpolate.EaseInSine(0, 1, factor) * 200;
+        cameraSpeedX =  Interpolate.EaseInSine(0, 1, factor) * 200;
 
-        mainCamera.transform.position += new Vector3(cameraX * Time.fixedDeltaTime, 0, 0);
+        mainCamera.transform.position += new Vector3(cameraSpeedX * Time.fixedDeltaTime, 0, 0);
     }
 
 
