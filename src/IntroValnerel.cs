@@ -25,10 +25,10 @@ public class IntroValnerel : MonoBehaviour
     {
         if (state == InternState.FlyCaptured)
         {
-            var vector = transform.localPosition;
+            var position = transform.localPosition;
             // Bobs 3 units up and down twice per second around the starting height.
-            vector.y = localYPosition + Mathf.Sin(time * Mathf.PI * 2 * 2) * 3f;
-            transform.localPosition = vector;
+            position.y = localYPosition + Mathf.Sin(time * Mathf.PI * 2 * 2) * 3f;
+            transform.localPosition = position;
 
         }
         
