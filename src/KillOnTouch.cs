@@ -14,16 +14,16 @@ public class KillOnTouch : MonoBehaviour
     /// </summary>
     private void collisionWithValnerelObject(GameObject valnerel)
     {
-        ValnerelController np = valnerel.GetComponent<ValnerelController>();
+        ValnerelController valnerelController = valnerel.GetComponent<ValnerelController>();
 
         if (this.killNow)
         {
-            np.life = 0;
+            valnerelController.life = 0;
         }
         else
         {
             // Lives can go below zero if several hits land before the life value is acted on.
-            --np.life;
+            --valnerelController.life;
         }
     }
 }
