@@ -15,8 +15,8 @@ public class LayerMover : MonoBehaviour
   {
     // Moves by the camera delta times scrollFactor: 0.2 moves the layer a fifth of the camera's
     // step for parallax, and 1 moves it with the camera.
-    float kam = CSTransform.GetX(Camera.main.transform) - lastCameraX;
-    CSTransform.TranslateX(transform, kam * scrollFactor);
+    float cameraDeltaX = CSTransform.GetX(Camera.main.transform) - lastCameraX;
+    CSTransform.TranslateX(transform, cameraDeltaX * scrollFactor);
     lastCameraX = CSTransform.GetX(Camera.main.transform);
   }
 }
