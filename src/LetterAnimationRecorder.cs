@@ -14,7 +14,7 @@ public class LetterAnimationRecorder : MonoBehaviour
 	/// <summary>
 	/// Recording is saved on the second StopRecord; calls after that do nothing.
 	/// </summary>
-	int count = 2;
+	int stopsUntilSave = 2;
 	AnimationRecorder animManager;
 	bool recordingActive = false;
 	float time = 0;
@@ -59,7 +59,7 @@ public class LetterAnimationRecorder : MonoBehaviour
     {
         if (!this.recordingEnabled) return;
 
-		if (count == 0)
+		if (stopsUntilSave == 0)
 			return;
 
         this.StartCoroutine(this.StartRecordAfterFirstFrame());
@@ -82,9 +82,9 @@ public class LetterAnimationRecorder : MonoBehaviour
         if (!this.recordingEnabled) return;
 
 		this.recordingActive = false;
-		--count;
+		--stopsUntilSave;
 
-		if (count == 0)
+		if (stopsUntilSave == 0)
 		{
 			// Saving destroys this recorder, so no later StartRecord or StopRecord can run on it.
 			using (FileStorer fileStorer = new FileStorer(this.recordToPath))
