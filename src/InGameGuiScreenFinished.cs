@@ -454,11 +454,9 @@ public class InGameGuiScreenFinished : MonoBehaviour
 			p3 = (progress - oneStarWidth * 4) / (oneStarWidth * 2);
 		}
 
-		GameObject s1 = star1, s2 = star2, s3 = star3;
-
-		updateStarProgress(s1, (float)p1);
-		updateStarProgress(s2, (float)p2);
-		updateStarProgress(s3, (float)p3);
+		updateStarProgress(star1, (float)p1);
+		updateStarProgress(star2, (float)p2);
+		updateStarProgress(star3, (float)p3);
 	}
 
 	private void updateStarProgress(GameObject star, float progress)

@@ -138,8 +138,7 @@ public class InGameGuiText : MonoBehaviour
 			break;
 
 		case TextType.NumAttemptsToFinish:
-			int numAttemptsToFinish = gameOptions.levelCore.levelSessionOverview.numAttemptsToFinish;
-			text.text = string.Empty + numAttemptsToFinish;
+			text.text = string.Empty + gameOptions.levelCore.levelSessionOverview.numAttemptsToFinish;
 			break;
 
 		case TextType.ShareLabel:

@@ -74,8 +74,7 @@ public class IntroFairy : MonoBehaviour
 
     Vector3 CalcFlyOffset()
     {
-        Vector3 offset = new Vector3(Mathf.Cos(Time.fixedTime) * xRadius, Mathf.Sin(Time.fixedTime) * yRadius, 0);
-        return offset;
+        return new Vector3(Mathf.Cos(Time.fixedTime) * xRadius, Mathf.Sin(Time.fixedTime) * yRadius, 0);
     }
 
 
