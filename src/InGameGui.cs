@@ -393,7 +393,7 @@ public class InGameGui : MonoBehaviour
     elementBonusBar.textValue   = string.Empty + lastBonusCount
                       + "/" + gameOptions.levelCore.currentSession.bonusCount;
     // A level with zero bonuses shows an empty bar.
-    elementBonusBar.sliderValue = gameOptions.levelCore.currentSession.bonusCount > 0 ? (float)lastBonusCount / (float)gameOptions.levelCore.currentSession.bonusCount : 0;
+    elementBonusBar.sliderValue = gameOptions.levelCore.currentSession.bonusCount > 0 ? (float)lastBonusCount / gameOptions.levelCore.currentSession.bonusCount : 0;
   }
 
   public GameObject getGameObject()

@@ -202,7 +202,7 @@ public class InGameGuiScreenDied : MonoBehaviour
 			ri.texture = this.screenshotTool.screenshotBuffer;
 			// Keeps the width and sets the height to match the texture's aspect. Example: width
 			// 200 with a 1080x1920 texture gives a height of about 355.6.
-			ri.rectTransform.sizeDelta = new Vector2(ri.rectTransform.sizeDelta.x, ri.rectTransform.sizeDelta.x * ((float)ri.texture.height / (float)ri.texture.width));
+			ri.rectTransform.sizeDelta = new Vector2(ri.rectTransform.sizeDelta.x, ri.rectTransform.sizeDelta.x * ((float)ri.texture.height / ri.texture.width));
 		}
 	}
 

@@ -267,7 +267,7 @@ public class InGameGuiScreenFinished : MonoBehaviour
 			ri.texture = this.screenshotTool.screenshotBuffer;
 			// Unlike the death screen, this uses the screen's aspect rather than the texture's.
 			// Example: width 200 on a 1920x1080 screen gives 112.5.
-			ri.rectTransform.sizeDelta = new Vector2(ri.rectTransform.sizeDelta.x, ri.rectTransform.sizeDelta.x * ((float)Screen.height / (float)Screen.width));
+			ri.rectTransform.sizeDelta = new Vector2(ri.rectTransform.sizeDelta.x, ri.rectTransform.sizeDelta.x * ((float)Screen.height / Screen.width));
 		}
 	}
 
@@ -395,7 +395,7 @@ public class InGameGuiScreenFinished : MonoBehaviour
 		int collectedBonus = levelCore.currentSession.collectedBonus;
 		int bonusCount = levelCore.currentSession.bonusCount;
 		// If bonusCount is 0, the equality branch below applies, so this division is never used.
-		double fraction = (double)collectedBonus / (double)bonusCount;
+		double fraction = (double)collectedBonus / bonusCount;
 		double cellSize = 1.0 / 6.0;
 		double cover = 0;
 		// If not everything was collected, the fill snaps down to the last full sixth, and only a

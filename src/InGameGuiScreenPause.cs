@@ -170,7 +170,7 @@ public class InGameGuiScreenPause : MonoBehaviour
 			// Keeps the preview width and sets its height from the screenshot aspect; a 1920x1080
 			// shot on a 300-wide image gives 168.75 height.
 			rawImage.rectTransform.sizeDelta = new Vector2(rawImage.rectTransform.sizeDelta.x,
-			                                               rawImage.rectTransform.sizeDelta.x * ((float)rawImage.texture.height/(float)rawImage.texture.width));
+			                                               rawImage.rectTransform.sizeDelta.x * ((float)rawImage.texture.height/rawImage.texture.width));
 
 		}
 		else if (s == InternState.Visible)
