@@ -35,7 +35,7 @@ public class InGameGui : MonoBehaviour
   /// <summary>
   /// The large start value makes the first Update pass the 0.3 second check at once.
   /// </summary>
-  float lastDebugLabelUpdate                      = 4711.0f;
+  float timeSinceDebugLabelUpdate                 = 4711.0f;
   float lastMagicValue                            = -1.0f;
   Slider fairyMagicBarSlider;
 
@@ -267,10 +267,10 @@ public class InGameGui : MonoBehaviour
   {
     // The power-up progress runs the other way from the bar, so full progress gives an empty bar.
     elementPowerBar.sliderValue   = 1.0f - currentValnerelPowerup;
-    var sliderValuePercent = elementPowerBar.sliderValue;
+    var barValue = elementPowerBar.sliderValue;
     // The bar shows above 0.05 and hides at 0.05 or below, so a value near zero doesn't toggle
     // it on and off.
-    if (sliderValuePercent > 0.05f && elementPowerBar.getVisibleState() == TutorialElementState.Hidden)
+    if (barValue > 0.05f && elementPowerBar.getVisibleState() == TutorialElementState.Hidden)
     {
       elementPowerBar.setVisible(true);
       GameObject icon = UtilEngine.findChild(elementPowerBar.getGameObject(), "icon");
@@ -283,7 +283,7 @@ public class InGameGui : MonoBehaviour
         }
       }
     }
-    if (sliderValuePercent <= 0.05f && elementPowerBar.getVisibleState() == TutorialElementState.Visible)
+    if (barValue <= 0.05f && elementPowerBar.getVisibleState() == TutorialElementState.Visible)
     {
       elementPowerBar.setVisible(false);
     }
@@ -351,14 +351,14 @@ public class InGameGui : MonoBehaviour
       updatePowerupBar(currentValnerelPowerup, valnerelController.getActivePowerUp());
       lastValnerelPowerup = currentValnerelPowerup;
     }
-    if (lastDebugLabelUpdate > 0.3f)
+    if (timeSinceDebugLabelUpdate > 0.3f)
     {
       updateDebugLabel();
-      lastDebugLabelUpdate = 0.0f;
+      timeSinceDebugLabelUpdate = 0.0f;
     }
     else
     {
-      lastDebugLabelUpdate += Time.deltaTime;
+      timeSinceDebugLabelUpdate += Time.deltaTime;
     }
     if (elementRecordText.getVisibleState() == TutorialElementState.Visible
      && elements.time > recordTextTimeToHide)
