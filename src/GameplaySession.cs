@@ -25,9 +25,9 @@ public class GameplaySession {
             // The logged size uses the 21 bytes an entry takes in the file.
             Debug.Log("GameRecorder - changed storage to: " + (elements.Length * 21) + " bytes.");
         }
-        var r = used;
+        var index = used;
         used++;
-        return r;
+        return index;
     }
 	
     public void recordMouse(float time,float x,float y,float valnerelX, float valnerelY)
