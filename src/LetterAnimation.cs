@@ -127,7 +127,7 @@ public class LetterAnimation : MonoBehaviour
 
             letter.spriteRenderer.color = new Color(1, 1, 1, opacityFactor);
 
-            float fac = Interpolate2.SineEaseOut(0, 1, factor);
+            float easedFactor = Interpolate2.SineEaseOut(0, 1, factor);
 
 
             Vector2 offset = new Vector2();
@@ -138,7 +138,7 @@ public class LetterAnimation : MonoBehaviour
 
 
             
-            centerPosition = hiddenPosition * (1 - fac) + fac * letter.originalPosition + offset;
+            centerPosition = hiddenPosition * (1 - easedFactor) + easedFactor * letter.originalPosition + offset;
 
 
             offset = InternOffset();
