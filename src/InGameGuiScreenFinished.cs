@@ -267,7 +267,7 @@ public class InGameGuiScreenFinished : MonoBehaviour
 			ri.texture = this.screenshotTool.screenshotBuffer;
 			// Unlike the death screen, this uses the screen's aspect rather than the texture's.
 			// Example: width 200 on a 1920x1080 screen gives 112.5.
-			ri.rectTransform.sizeDelta = new Vector2(ri.rectTransform.sizeDelta.x, ri.rectTransform.sizeDelta.x * ((float)Screen.height / (float)Screen.width));
+			ri.rectTransform.sizeDelta = new Vector2(ri.rectTransform.sizeDelta.x, ri.rectTransform.sizeDelta.x * ((float)Screen.height / Screen.width));
 		}
 	}
 
@@ -395,7 +395,7 @@ public class InGameGuiScreenFinished : MonoBehaviour
 		int collectedBonus = levelCore.currentSession.collectedBonus;
 		int bonusCount = levelCore.currentSession.bonusCount;
 		// If bonusCount is 0, the equality branch below applies, so this division is never used.
-		double fraction = (double)collectedBonus / (double)bonusCount;
+		double fraction = (double)collectedBonus / bonusCount;
 		double cellSize = 1.0 / 6.0;
 		double cover = 0;
 		// If not everything was collected, the fill snaps down to the last full sixth, and only a
@@ -454,11 +454,9 @@ public class InGameGuiScreenFinished : MonoBehaviour
 			p3 = (progress - oneStarWidth * 4) / (oneStarWidth * 2);
 		}
 
-		GameObject s1 = star1, s2 = star2, s3 = star3;
-
-		updateStarProgress(s1, (float)p1);
-		updateStarProgress(s2, (float)p2);
-		updateStarProgress(s3, (float)p3);
+		updateStarProgress(star1, (float)p1);
+		updateStarProgress(star2, (float)p2);
+		updateStarProgress(star3, (float)p3);
 	}
 
 	private void updateStarProgress(GameObject star, float progress)
