@@ -62,10 +62,10 @@ namespace AnimRecorder
             loader.loadInt(out observerCount );
             for( int i = 0; i < observerCount; ++i )
             {
-                string val;
-                loader.loadString( out val );
+                string observerName;
+                loader.loadString( out observerName );
                 // observerNames[i] below assumes the name list was empty before Load.
-                observerNames.Add( val );
+                observerNames.Add( observerName );
             }
             for( int i = 0; i < observerCount; ++i )
             {
@@ -94,11 +94,11 @@ namespace AnimRecorder
                 throw new InvalidOperationException("First deltaTime needs to be 0");
             if (deltaTime <= 0 && timeline.Count > 0)
                 throw new InvalidOperationException("deltaTime must not be 0");
-            foreach( var item in observer )
+            foreach( var element in observer )
             {
                 // Every observer samples before the time is added, keeping one sample per timeline
                 // entry.
-                item.Observe();
+                element.Observe();
             }
             time += deltaTime;
             timeline.Add( time );
