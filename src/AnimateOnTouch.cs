@@ -36,9 +36,9 @@ public class AnimateOnTouch : MonoBehaviour {
 		}
 
 		
-		Animator anim2 = GetComponent<Animator>();
-		if(anim2) {
-			anim2.SetTrigger(animationTrigger);
+		Animator animator = GetComponent<Animator>();
+		if(animator) {
+			animator.SetTrigger(animationTrigger);
 		}
 	}
 	
