@@ -38,16 +38,16 @@ public class BackgroundAttacker : MonoBehaviour, IXMachineObject {
 	
 	public GameObject attackSound;
 	
-	ValnerelController nc;
+	ValnerelController valnerel;
 	Renderer[] renderer;
 	bool abortBecauseValnerelIsDead;
 	
 	public void Start() {
-		GlobalGameOptions go = GlobalGameOptions.getGlobalGameOptions();
-		nc = go.MainCharacter.GetComponent<ValnerelController>();
+		GlobalGameOptions gameOptions = GlobalGameOptions.getGlobalGameOptions();
+		valnerel = gameOptions.MainCharacter.GetComponent<ValnerelController>();
 		renderer = gameObject.GetComponentsInChildren<Renderer>(true);
-		if(nc != null) {
-			gameSpeed = go.options.ValnerelRunSpeed;
+		if(valnerel != null) {
+			gameSpeed = gameOptions.options.ValnerelRunSpeed;
 		}
 		scaleForeground = transform.localScale.x;
 		// Background size is 70% of the placed scale.
@@ -85,7 +85,7 @@ public class BackgroundAttacker : MonoBehaviour, IXMachineObject {
 
 
 			// Either this x check or BackgroundAttackerActivation enables the same trigger.
-			if(CSTransform.GetX(nc.transform) > startX+activationBorder) {
+			if(CSTransform.GetX(valnerel.transform) > startX+activationBorder) {
 				onActivation();
 			}			
 		}
@@ -95,12 +95,12 @@ public class BackgroundAttacker : MonoBehaviour, IXMachineObject {
 
 			Camera cam = Camera.main;
 			// Half the visible width for an orthographic camera.
-			float camWidth = cam.aspect*cam.orthographicSize;
+			float camHalfWidth = cam.aspect*cam.orthographicSize;
 			
 
 			// Gap between the figure's right side and the camera's right edge; once it drops below
 			// toForegroundDistance the approach turns into the foreground move.
-			float distanceToCamera = CSTransform.GetX(cam.transform)+camWidth-CSTransform.GetX(transform)-figureWidth*0.5f;
+			float distanceToCamera = CSTransform.GetX(cam.transform)+camHalfWidth-CSTransform.GetX(transform)-figureWidth*0.5f;
 			
 			
 			
@@ -164,9 +164,9 @@ public class BackgroundAttacker : MonoBehaviour, IXMachineObject {
 		}
 		else if(newState == stateApproachFromBackground) {
 			Camera cam = Camera.main;
-			float camWidth = cam.aspect*cam.orthographicSize;
+			float camHalfWidth = cam.aspect*cam.orthographicSize;
 			// Starts just outside the left edge of the camera.
-			CSTransform.SetX(transform, CSTransform.GetX(cam.transform)-camWidth-figureWidth*0.5f);
+			CSTransform.SetX(transform, CSTransform.GetX(cam.transform)-camHalfWidth-figureWidth*0.5f);
 			setMixColor(backgroundColor);
 			setSortingLayer("Background1", 0);
 			CSTransform.SetScaleXY(transform, scaleBackground);
