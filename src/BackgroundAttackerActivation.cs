@@ -6,10 +6,10 @@ public class BackgroundAttackerActivation : MonoBehaviour {
 		
 		// Expects to be a child of the BackgroundAttacker; its collider is turned off so
 		// activation happens once.
-		BackgroundAttacker a = transform.parent.GetComponent<BackgroundAttacker>();
-		if(a != null) {
+		BackgroundAttacker attacker = transform.parent.GetComponent<BackgroundAttacker>();
+		if(attacker != null) {
 			GetComponent<BoxCollider2D>().enabled = false;
-			a.onActivation();
+			attacker.onActivation();
 		}
 	}
 }
