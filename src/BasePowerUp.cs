@@ -13,7 +13,7 @@ public class BasePowerUp : MonoBehaviour
 	public Sprite guiIcon;
 	
 	float restTime;
-	int first = 0;
+	int updateCount = 0;
 	float fullDuration;
 	
 	public void Start()
@@ -36,7 +36,7 @@ public class BasePowerUp : MonoBehaviour
 			restTime = 0;
 		}
 		
-		first++;
+		updateCount++;
 	}
 	
 	public float getProgress()
@@ -55,7 +55,7 @@ public class BasePowerUp : MonoBehaviour
 	{
 		// The counter rises once per updateEffect, so this holds before the first call and through
 		// the first one.
-		return first < 2;
+		return updateCount < 2;
 	}
 	
 	public float getDuration()
