@@ -79,9 +79,9 @@ public class BossFairy : MonoBehaviour
 	private void UpdateAttackMove() {
 		
 		Vector2 dir = (witch.transform.position - transform.position);
-		float rest = dir.sqrMagnitude;
+		float sqrDistance = dir.sqrMagnitude;
 		// Hit radius is 20 units, compared squared to avoid a square root.
-		if (rest < 20*20) {
+		if (sqrDistance < 20*20) {
 			HitWitch();
 			return;
 		}
