@@ -146,12 +146,12 @@ public class BossWitch : MonoBehaviour
 		    }
 
 			if (hitAnimationStart > 0.0f && (time - hitAnimationStart) <= hitColorAnimationDuration) {
-				float number = Mathf.Clamp01((time - hitAnimationStart) / hitColorAnimationDuration);
+				float flashProgress = Mathf.Clamp01((time - hitAnimationStart) / hitColorAnimationDuration);
 
 				// Flashes quickly between red and white; the sine at 40 radians per unit gives
 				// about six flashes.
-				float fade = (Mathf.Sin(Mathf.PI + number * 40) + 1.0f) * 0.5f;
-				if (number >= 1) {
+				float fade = (Mathf.Sin(Mathf.PI + flashProgress * 40) + 1.0f) * 0.5f;
+				if (flashProgress >= 1) {
 					fade = 1.0f;
 				}
 				
