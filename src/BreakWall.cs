@@ -27,8 +27,8 @@ public class BreakWall : MonoBehaviour, ITouchable
 	
 		broken = true;
 
-		Rigidbody2D[] chs = this.GetComponentsInChildren<Rigidbody2D>();
-		foreach( Rigidbody2D rb2d in chs ) {
+		Rigidbody2D[] bodies = this.GetComponentsInChildren<Rigidbody2D>();
+		foreach( Rigidbody2D rb2d in bodies ) {
 			rb2d.isKinematic = false;
 		}
 	}
@@ -40,15 +40,15 @@ public class BreakWall : MonoBehaviour, ITouchable
 
 		// The ray is cast one unit to the right from the tap point, and the tap only counts if
 		// that ray hits this wall's own collider.
-		RaycastHit2D[] ray = Physics2D.RaycastAll(worldInputPosition, new Vector2(1.0f, 0.0f), 1);
-		for (int i = 0; i < ray.Length; i ++) {
-			if ( (ray [i].collider != null) && ( ray[i].collider.gameObject == gameObject ) ) {
+		RaycastHit2D[] hits = Physics2D.RaycastAll(worldInputPosition, new Vector2(1.0f, 0.0f), 1);
+		for (int i = 0; i < hits.Length; i ++) {
+			if ( (hits [i].collider != null) && ( hits[i].collider.gameObject == gameObject ) ) {
 
 				breakWall();
 
 				if( useExplosion ) {
-					Rigidbody2D[] chs = this.GetComponentsInChildren<Rigidbody2D>();
-					foreach( Rigidbody2D rb2d in chs ) {
+					Rigidbody2D[] bodies = this.GetComponentsInChildren<Rigidbody2D>();
+					foreach( Rigidbody2D rb2d in bodies ) {
 						// Each child is pushed away from the tap point. The impulse is
 						// explosionPower times 10, so 1000 with the default of 100.
 						rb2d.AddForceAtPosition( 
