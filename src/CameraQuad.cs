@@ -42,26 +42,26 @@ public class CameraQuad : MonoBehaviour
 
   public void forcedUpdate(float camW, float camH)
   {
-    float hh    = camH * 0.5f;
-    float hv    = camW * 0.5f;
-    lastCamW    = hv;
-    lastCamH    = hh;
-    float xv = hv * 2.0f;
-    float yv = hh * 2.0f;
+    float halfHeight    = camH * 0.5f;
+    float halfWidth    = camW * 0.5f;
+    lastCamW    = halfWidth;
+    lastCamH    = halfHeight;
+    float width = halfWidth * 2.0f;
+    float height = halfHeight * 2.0f;
 
-    float txw   = GetComponent<Renderer>().material.mainTexture.width;
-    float txh   = GetComponent<Renderer>().material.mainTexture.height;
+    float textureWidth   = GetComponent<Renderer>().material.mainTexture.width;
+    float textureHeight   = GetComponent<Renderer>().material.mainTexture.height;
     if (keepRatio)
     {
       // With keepRatio the width follows the texture aspect, e.g. a 1024x512 texture at height 10
       // gives width 20, so it may not match the camera width.
-      xv = yv * (txw / txh);
+      width = height * (textureWidth / textureHeight);
     }
 
-    Vector3[] _v = new Vector3[]
+    Vector3[] vertices = new Vector3[]
     {
-      new Vector3(0, 0, 0), new Vector3(xv, 0, 0),
-      new Vector3(0, yv, 0), new Vector3(xv, yv, 0)
+      new Vector3(0, 0, 0), new Vector3(width, 0, 0),
+      new Vector3(0, height, 0), new Vector3(width, height, 0)
     };
 
     // Two triangles 0-3-1 and 0-2-3 share the diagonal between corners 0 and 3; the index order
@@ -81,7 +81,7 @@ public class CameraQuad : MonoBehaviour
 
     Mesh mesh                 = transform.GetComponent<MeshFilter>().mesh;
     mesh.name                 = "MyOwnObject";
-    mesh.vertices             = _v;
+    mesh.vertices             = vertices;
     mesh.triangles            = Triangles;
     mesh.uv                   = UV_MaterialDisplay;
     mesh.RecalculateNormals();
