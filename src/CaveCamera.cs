@@ -27,9 +27,9 @@ public class CaveCamera : MonoBehaviour, IXMachineObject {
 
 			// The overlay is rendered at half the screen width with the main camera's aspect, e.g.
 			// 1920 wide at 16:9 gives 960 by 540.
-			int x = (int)((float)Camera.main.pixelWidth * 0.5f);
-			int y = (int)((float)x * (1.0f/Camera.main.aspect));
-			renderToTexture = RenderTexture.GetTemporary(x, y, 0);
+			int width = (int)((float)Camera.main.pixelWidth * 0.5f);
+			int height = (int)((float)width * (1.0f/Camera.main.aspect));
+			renderToTexture = RenderTexture.GetTemporary(width, height, 0);
 			
 		}
 		overlayCamera.targetTexture = renderToTexture;
