@@ -80,7 +80,7 @@ public class BossWitch : MonoBehaviour
 		float dt = TimeEx.GameDeltaTime;
 		
 		// The GUI bar eases toward remaining life, e.g. 15 of 20 gives 0.75.
-		destValue = (float)currentWitchLife / (float)witchLife;
+		destValue = (float)currentWitchLife / witchLife;
 		currentValue = UtilMath.IncrementTowards(currentValue, destValue, 0.4f, dt);
 		gui.OverwriteProgress(currentValue);
 
@@ -203,7 +203,7 @@ public class BossWitch : MonoBehaviour
 				currentWitchLife = 0;
 			}
 			// Percentage of life lost, e.g. 5 hits of 20 report 25.
-			int progress = (int)(Mathf.Clamp01((float)(witchLife - currentWitchLife) / (float)witchLife)  * 100);
+			int progress = (int)(Mathf.Clamp01((float)(witchLife - currentWitchLife) / witchLife)  * 100);
 			levelCore.currentSession.UpdateBossLevelProgress(progress);
 
 			// Hit sounds are throttled to one per hitSoundSuspention seconds.

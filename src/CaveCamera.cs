@@ -27,8 +27,8 @@ public class CaveCamera : MonoBehaviour, IXMachineObject {
 
 			// The overlay is rendered at half the screen width with the main camera's aspect, e.g.
 			// 1920 wide at 16:9 gives 960 by 540.
-			int width = (int)((float)Camera.main.pixelWidth * 0.5f);
-			int height = (int)((float)width * (1.0f/Camera.main.aspect));
+			int width = (int)(Camera.main.pixelWidth * 0.5f);
+			int height = (int)(width * (1.0f/Camera.main.aspect));
 			renderToTexture = RenderTexture.GetTemporary(width, height, 0);
 			
 		}

@@ -75,7 +75,7 @@ public class DebugMenuData : MonoBehaviour {
 	}
 
     private float GenerateRatioValue(int w,int h) {
-        return (float)w / (float)h;
+        return (float)w / h;
     }
 
     bool started = false;
