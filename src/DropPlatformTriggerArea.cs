@@ -7,7 +7,7 @@ public class DropPlatformTriggerArea : MonoBehaviour
 		// DropPlatform under the same parent.
 		GameObject.DestroyObject (gameObject);
 
-		DropPlatform dp = (DropPlatform)transform.parent.transform.GetComponentInChildren<DropPlatform> ();
+		DropPlatform dp = transform.parent.transform.GetComponentInChildren<DropPlatform> ();
 		if (dp != null) {
 			dp.collisionWithValnerelObject(valnerel);
 		}

@@ -88,7 +88,7 @@ public class FairyAnim : MonoBehaviour
 		{
 			// Only one queued point is drawn per frame, so a fast stroke makes the trail lag
 			// behind.
-			Vector2 point = (Vector2)pendingTailParticlePoints[0];
+			Vector2 point = pendingTailParticlePoints[0];
 			pendingTailParticlePoints.RemoveAt(0);
 			CSTransform.SetValues(animWeldingTailParticles.transform, point.x, point.y);
 			

@@ -9,7 +9,7 @@ public class FixCollision : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		
-		Collider2D[] colliders = FindObjectsOfType<Collider2D>() as Collider2D[];
+		Collider2D[] colliders = FindObjectsOfType<Collider2D>();
 		
 		for(int i=0;i<colliders.Length;i++)
 		{
@@ -28,7 +28,7 @@ public class FixCollision : MonoBehaviour {
 			}
 		}
 		
-		Ferr2DT_PathTerrain[] pathTerrains = FindObjectsOfType<Ferr2DT_PathTerrain>() as Ferr2DT_PathTerrain[];
+		Ferr2DT_PathTerrain[] pathTerrains = FindObjectsOfType<Ferr2DT_PathTerrain>();
 		foreach(Ferr2DT_PathTerrain terrain in pathTerrains)
 		{
 			if(terrain.gameObject.isStatic)

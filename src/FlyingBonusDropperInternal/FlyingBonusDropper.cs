@@ -39,7 +39,7 @@ public class FlyingBonusDropper : MonoBehaviour {
     private float flyHeight;
 
     void Start() {
-        Bonus[] bonusses = (Bonus[])FindObjectsOfType<Bonus>();
+        Bonus[] bonusses = FindObjectsOfType<Bonus>();
         bonusList = new List<BonusMeta>(bonusses.Length);
 
         foreach (Bonus b in bonusses) {
