@@ -7,9 +7,9 @@ public class DropPlatformTriggerArea : MonoBehaviour
 		// DropPlatform under the same parent.
 		GameObject.DestroyObject (gameObject);
 
-		DropPlatform dp = transform.parent.transform.GetComponentInChildren<DropPlatform> ();
-		if (dp != null) {
-			dp.collisionWithValnerelObject(valnerel);
+		DropPlatform platform = transform.parent.transform.GetComponentInChildren<DropPlatform> ();
+		if (platform != null) {
+			platform.collisionWithValnerelObject(valnerel);
 		}
 	}
 }
