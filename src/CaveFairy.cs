@@ -196,26 +196,26 @@ public class CaveFairy : MonoBehaviour {
 
 		// Exponential smoothing per frame, not per second: with power 0.01 the fairy closes 1% of
 		// the gap each frame, so speed depends on frame rate.
-		float scaleX = this.transform.position.x*(1-followValnerelPowerX)+(valnerelPos.x+valnerelOffsetX)*followValnerelPowerX;
-		float scaleY = (this.transform.position.y-innerOffset)*(1-followValnerelPowerY)+(valnerelPos.y+valnerelOffsetY)*followValnerelPowerY;
+		float newX = this.transform.position.x*(1-followValnerelPowerX)+(valnerelPos.x+valnerelOffsetX)*followValnerelPowerX;
+		float newY = (this.transform.position.y-innerOffset)*(1-followValnerelPowerY)+(valnerelPos.y+valnerelOffsetY)*followValnerelPowerY;
 
 		// sinus inner offset
 		innerOffset = Mathf.Sin(time+innerOffsetAngle)*3;
 
 		// The sine bob of ±3 units is taken off the position before smoothing and added after it,
 		// so it does not accumulate into the position.
-		CSTransform.SetValues(transform, scaleX, scaleY+innerOffset);
+		CSTransform.SetValues(transform, newX, newY+innerOffset);
 	}
 	
 	void updateFollowLight() {
-		GameObject valnerel = gameObject;
-		if(valnerel != null) {
+		GameObject fairy = gameObject;
+		if(fairy != null) {
 			
-			if(!valnerel.activeSelf) {
+			if(!fairy.activeSelf) {
 				gameObject.SetActive(false);
 			}
 			// The light sits 2000 units above the fairy, matching CaveFollowLight.generallOffset.
-			CSTransform.SetValues(caveLight.transform, valnerel.transform.position.x, valnerel.transform.position.y+2000.0f);
+			CSTransform.SetValues(caveLight.transform, fairy.transform.position.x, fairy.transform.position.y+2000.0f);
 		}
 	}
 	
