@@ -215,7 +215,7 @@ public class CaveFairy : MonoBehaviour {
 				gameObject.SetActive(false);
 			}
 			// The light sits 2000 units above the fairy, matching CaveFollowLight.generallOffset.
-			CSTransform.SetValues(caveLight.transform, fairy.transform.position.x, fairy.transform.position.y+2000.0f);
+			CSTransform.SetValues(caveLight.transform, fairy.transform.position.x, fairy.transform.position.y+CaveFollowLight.generallOffset);
 		}
 	}
 	

@@ -16,7 +16,7 @@ public class CaveLightSpawner : MonoBehaviour {
 
 		for(int i = 0; i < bonuses.Length; ++i) {
 			// Same 2000 offset as CaveFollowLight.generallOffset.
-			Vector3 lightInitPos = bonuses[i].transform.position+new Vector3(0.0f,2000.0f);
+			Vector3 lightInitPos = bonuses[i].transform.position+new Vector3(0.0f,CaveFollowLight.generallOffset);
 			GameObject light = (GameObject) Instantiate(bonusLightPrefab, lightInitPos, Quaternion.identity);
 
 			CaveFollowLight followLight = light.GetComponent<CaveFollowLight>();
