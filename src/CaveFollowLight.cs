@@ -13,7 +13,7 @@ public class CaveFollowLight : MonoBehaviour {
 	enum InternState{Animated, Static, Collected}
 	
 	InternState state = InternState.Static;
-	float anim;
+	float pulsePhase;
 
 	Vector2 initialScale;
 	float time;
@@ -62,10 +62,10 @@ public class CaveFollowLight : MonoBehaviour {
 			float intensity = 0.1f;
 			// X and Y pulse out of phase by 0.2π, adding between 0 and 0.1 to the initial scale.
 			CSTransform.SetScaleXY(transform, 
-			                       initialScale.x+(0.5f+Mathf.Sin(anim)*0.5f)*intensity, 
-			                       initialScale.y+(0.5f+Mathf.Sin(anim+0.2f*Mathf.PI)*0.5f)*intensity);				
+			                       initialScale.x+(0.5f+Mathf.Sin(pulsePhase)*0.5f)*intensity, 
+			                       initialScale.y+(0.5f+Mathf.Sin(pulsePhase+0.2f*Mathf.PI)*0.5f)*intensity);				
 			   
-			anim += dt*8;
+			pulsePhase += dt*8;
 		}
 
 		if(state == InternState.Collected) {
