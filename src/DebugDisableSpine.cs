@@ -29,11 +29,11 @@ public class DebugDisableSpine : MonoBehaviour {
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
-        var skells = gameObject.GetComponentsInChildren<SkeletonAnimator>();
+        var skeletonAnimators = gameObject.GetComponentsInChildren<SkeletonAnimator>();
         
-        foreach (var x in skells)
+        foreach (var skeletonAnimator in skeletonAnimators)
         {
-            x.enabled = false;
+            skeletonAnimator.enabled = false;
         }
     }
 }
