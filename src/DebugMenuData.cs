@@ -49,19 +49,19 @@ public class DebugMenuData : MonoBehaviour {
         float nativeRatio = GenerateRatioValue(Screen.width, Screen.height);
         output += "\nScreen: " + Screen.width + "x" + Screen.height + " (" + nativeRatio + ")";
         // Duplicate sizes, such as the same size at several refresh rates, are listed once.
-        var hash = new HashSet<string>();
+        var listedSizes = new HashSet<string>();
 
-        foreach (var x in Screen.resolutions) {
+        foreach (var resolution in Screen.resolutions) {
 
-            string tempString = x.width + "x" + x.height;
-            if (hash.Contains(tempString)) {
+            string size = resolution.width + "x" + resolution.height;
+            if (listedSizes.Contains(size)) {
                 continue;
             } else {
-                hash.Add(tempString);
+                listedSizes.Add(size);
             }
             // Aspect ratios within 0.01 of the current screen count as the same.
-            bool same = Mathf.Abs(nativeRatio - GenerateRatioValue(x.width, x.height)) < 0.01f;
-            output += "\n" + x.width + "x" + x.height +" "+(same?"SAME":string.Empty);
+            bool same = Mathf.Abs(nativeRatio - GenerateRatioValue(resolution.width, resolution.height)) < 0.01f;
+            output += "\n" + resolution.width + "x" + resolution.height +" "+(same?"SAME":string.Empty);
         }
         GameObject.Find("ResolutionLabel").GetComponentInChildren<Text>().text = output;
         Resolution bestRes;
@@ -116,16 +116,16 @@ public class DebugMenuData : MonoBehaviour {
 
         Resolution best = new Resolution();
         best.width = 0;
-        foreach (var x in Screen.resolutions) {
-            bool same = Mathf.Abs(nativeRatio - GenerateRatioValue(x.width, x.height)) < 0.01f;
+        foreach (var resolution in Screen.resolutions) {
+            bool same = Mathf.Abs(nativeRatio - GenerateRatioValue(resolution.width, resolution.height)) < 0.01f;
             if (!same) {
                 //different ratio
                 continue;
             }
             // Picks the widest same-ratio mode no wider than 1400.
-            if (x.width <= MAX_RESOLUTION) {
-                if (x.width > best.width) {
-                    best = x;
+            if (resolution.width <= MAX_RESOLUTION) {
+                if (resolution.width > best.width) {
+                    best = resolution;
                 }
             }
         }
@@ -142,16 +142,16 @@ public class DebugMenuData : MonoBehaviour {
 
         Resolution best = new Resolution();
         best.width = 0;
-        foreach (var x in Screen.resolutions) {
-            bool same = Mathf.Abs(nativeRatio - GenerateRatioValue(x.width, x.height)) < 0.01f;
+        foreach (var resolution in Screen.resolutions) {
+            bool same = Mathf.Abs(nativeRatio - GenerateRatioValue(resolution.width, resolution.height)) < 0.01f;
             if (!same) {
                 //different ratio
                 continue;
             }
             // Same selection as above but capped at half the current width.
-            if (x.width <= (Screen.width/2)) {
-                if (x.width > best.width) {
-                    best = x;
+            if (resolution.width <= (Screen.width/2)) {
+                if (resolution.width > best.width) {
+                    best = resolution;
                 }
             }
         }
