@@ -47,44 +47,44 @@ public class DifficulityOverwrite : MonoBehaviour
 
 	private void AdjustWitchSwitchShot()
 	{
-	    WitchSwitchShot cwm = this.GetComponentInChildren<WitchSwitchShot>();
-	    if (!cwm) return;
+	    WitchSwitchShot witchShot = this.GetComponentInChildren<WitchSwitchShot>();
+	    if (!witchShot) return;
 
-	    cwm.shootSpeed = this.witchShotSpeed;
+	    witchShot.shootSpeed = this.witchShotSpeed;
 	}
 
 	private void AdjustInitOnValnerelBorder()
 	{
-		InitOnValnerelBorder conb = this.GetComponentInChildren<InitOnValnerelBorder>();
-    	if (!conb) return;
+		InitOnValnerelBorder borderInit = this.GetComponentInChildren<InitOnValnerelBorder>();
+    	if (!borderInit) return;
 
-    	conb.border = this.valnerelBoardBorder;
+    	borderInit.border = this.valnerelBoardBorder;
 	}
 
 	private void AdjustInitOnValnerelBorderTimeOffset()
 	{
-		InitOnValnerelBorder conb = this.GetComponentInChildren<InitOnValnerelBorder>();
-    	if (!conb) return;
+		InitOnValnerelBorder borderInit = this.GetComponentInChildren<InitOnValnerelBorder>();
+    	if (!borderInit) return;
 
-    	conb.timeOffset = this.valnerelBoardTimeOffset;
+    	borderInit.timeOffset = this.valnerelBoardTimeOffset;
 	}
 
 	private void AdjustPowerUpSpeedChange()
 	{
-		PowerUpSpeedChange conb = this.GetComponentInChildren<PowerUpSpeedChange>();
-    	if (!conb) return;
+		PowerUpSpeedChange powerUp = this.GetComponentInChildren<PowerUpSpeedChange>();
+    	if (!powerUp) return;
     	
-    	conb.activeDuration = this.powerUpSpeedActiveDuration;
+    	powerUp.activeDuration = this.powerUpSpeedActiveDuration;
 	}
 
 	private void AdjustGroundWalker()
 	{
-		GroundWalker gr = this.GetComponentInChildren<GroundWalker>();
-    	if (!gr) return;
+		GroundWalker walker = this.GetComponentInChildren<GroundWalker>();
+    	if (!walker) return;
     	
     	// Must run before GroundWalker uses the speed; Awake comes before any Start, so the first
     	// step already uses it.
-    	gr.speedPixelPerSeconds = this.groundWalkerSpeedPixelPerSeconds;
+    	walker.speedPixelPerSeconds = this.groundWalkerSpeedPixelPerSeconds;
 	}
 }
 
