@@ -70,8 +70,8 @@ public class DropPlatform : MonoBehaviour
 				}
 			}else {
 				// While waiting to drop, the platform sinks below startY using the remaining time.
-				float dt2 = 10.0f-Interpolate.Linear(0, 10.0f, touchTime - Time.fixedTime , dropAfterTime);
-				transform.position = new Vector3( transform.position.x, startY - dt2 , transform.position.z );
+				float sinkDepth = 10.0f-Interpolate.Linear(0, 10.0f, touchTime - Time.fixedTime , dropAfterTime);
+				transform.position = new Vector3( transform.position.x, startY - sinkDepth , transform.position.z );
 			}
 
         }
