@@ -56,9 +56,9 @@ public class DynamicMeshTest : MonoBehaviour, ITouchable {
     }
 
     void Update() {
-        GlobalGameOptions go = GlobalGameOptions.getGlobalGameOptions();
+        GlobalGameOptions gameOptions = GlobalGameOptions.getGlobalGameOptions();
         // The object scrolls right at the magic flow speed and its X is pushed into every line.
-        transform.SetX(transform.position.x + TimeEx.GameDeltaTime * go.options.MagicFlowSpeed);
+        transform.SetX(transform.position.x + TimeEx.GameDeltaTime * gameOptions.options.MagicFlowSpeed);
 
         // The last line is skipped here while it is the active line, which gets its offset below.
         for (int i = 0; i < magicLines.Count - (magicLine != null ? 1 : 0); i++) {
@@ -82,15 +82,15 @@ public class DynamicMeshTest : MonoBehaviour, ITouchable {
                 continue;
             }
 
-            float current = magicLines[i].getAllLength();
+            float lineLength = magicLines[i].getAllLength();
 
-            if (current < 20 && i < magicLines.Count - 1) {
+            if (lineLength < 20 && i < magicLines.Count - 1) {
                 magicLines[i].clear();
-                remainingLength -= current;
+                remainingLength -= lineLength;
                 continue;
             }
 
-            remainingLength -= current;
+            remainingLength -= lineLength;
         }
 
         if (magicLine == null) {
@@ -105,7 +105,7 @@ public class DynamicMeshTest : MonoBehaviour, ITouchable {
         }
 
         Mesh mesh = GetComponent<MeshFilter>().mesh;
-        EdgeCollider2D c = GetComponent<EdgeCollider2D>();
+        EdgeCollider2D edgeCollider = GetComponent<EdgeCollider2D>();
 
         Vector2[] worldVertices = magicLine.updateVertices();
 
@@ -183,7 +183,7 @@ public class DynamicMeshTest : MonoBehaviour, ITouchable {
             }
         }
 
-        c.points = edgeVertices;
+        edgeCollider.points = edgeVertices;
 
         mesh.Clear();
         mesh.vertices = newVertices;
@@ -237,9 +237,9 @@ public class DynamicMeshTest : MonoBehaviour, ITouchable {
         
         // Width grows with drawn length up to the cap; e.g. length 100 of 200 with sizes 3..10
         // adds 3.5, giving 6.5.
-        float current = Mathf.Min(maxDrawSize - minDrawSize, ((magicLine.getAllLength() / drawDistanceToMax) * (maxDrawSize - minDrawSize)));
+        float extraWidth = Mathf.Min(maxDrawSize - minDrawSize, ((magicLine.getAllLength() / drawDistanceToMax) * (maxDrawSize - minDrawSize)));
 
-        magicLine.appendPointUsingAvoidanceArea(worldInputPosition, minDrawSize + current, valnerelPos, avoidanceRadius, avoidancePower);
+        magicLine.appendPointUsingAvoidanceArea(worldInputPosition, minDrawSize + extraWidth, valnerelPos, avoidanceRadius, avoidancePower);
 
         updateLine();
     }
