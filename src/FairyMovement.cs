@@ -62,15 +62,15 @@ public class FairyMovement : MonoBehaviour
 		
 		if (state == InternState.FollowValnerel || state == InternState.HideInCeiling)
 		{
-			float yInner = friend.transform.position.y;
+			float baseY = friend.transform.position.y;
 			if (state == InternState.HideInCeiling) {
 				// While hiding, the target height is fixed at 800 instead of following the hero.
-				yInner = 800;
+				baseY = 800;
 			}
 			
 			// Orbits on an ellipse of xRadius by yRadius at one radian per second of fixed time.
 			Vector3 placeTarget = new Vector3(friend.transform.position.x + Mathf.Cos(Time.fixedTime)*xRadius,
-				yInner + heightOffset + Mathf.Sin(Time.fixedTime)*yRadius,
+				baseY + heightOffset + Mathf.Sin(Time.fixedTime)*yRadius,
 				friend.transform.position.z);
 			
 			// followSpeed is scaled by 10, so the default 10 moves up to 100 units per second of
