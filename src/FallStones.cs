@@ -18,7 +18,7 @@ public class FallStones : MonoBehaviour {
 
     public GameObject respawnPrefab;
 
-    private Vector3 pos;
+    private Vector3 startPos;
     private Vector3 scale;
     private bool first = true;
     private Vector3 lastPos;
@@ -28,7 +28,7 @@ public class FallStones : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-		pos = transform.position;
+		startPos = transform.position;
         scale = transform.localScale;
 	}
 	
@@ -82,8 +82,8 @@ public class FallStones : MonoBehaviour {
     private void respawn()
     {
         // Respawns at the original x and z, with y between respawnY and respawnY+respawnRandom.
-        var newObj = Instantiate(respawnPrefab, new Vector3(pos.x, UnityEngine.Random.Range(respawnY, respawnY+respawnRandom), pos.z) , Quaternion.identity);
-        newObj.transform.localScale = scale;
+        var stone = Instantiate(respawnPrefab, new Vector3(startPos.x, UnityEngine.Random.Range(respawnY, respawnY+respawnRandom), startPos.z) , Quaternion.identity);
+        stone.transform.localScale = scale;
         // Destroys only this component, so the old stone object stays in the scene; disabled at
         // once, so no other step of this frame spawns a second stone.
         enabled = false;
@@ -104,10 +104,10 @@ public class FallStones : MonoBehaviour {
                 collision.gameObject.transform.parent.SendMessage("OnInit", SendMessageOptions.DontRequireReceiver);
 
                 GameObject group = GameObject.Find("WobbleMushrooms");
-                var list = group.GetComponentsInChildren<WobbleMushRoom>();
-                foreach (var x in list)
+                var mushrooms = group.GetComponentsInChildren<WobbleMushRoom>();
+                foreach (var mushroom in mushrooms)
                 {
-                    x.StartFinalWobble();
+                    mushroom.StartFinalWobble();
                 }
             } else
             {
