@@ -60,8 +60,8 @@ public class FilledBackground : MonoBehaviour {
         //Initiate values for simplier names
         float spriteWU = spriteRenderer.sprite.bounds.size.x;      //how many world units is sprite wide
         Camera activeCamera = Camera.allCameras[0];
-        float camHeightInPixels = activeCamera.orthographicSize;
-        float camHalfWidthInWU = activeCamera.aspect * camHeightInPixels;
+        float camHalfHeightInWU = activeCamera.orthographicSize;
+        float camHalfWidthInWU = activeCamera.aspect * camHalfHeightInWU;
      
         
         //Within [-ValueA, ValueB] range where ValueB if a absolute value and ValueA is more that value B, loop does't work. Ugly :[
