@@ -17,8 +17,8 @@ public class GameScreenshotTool : MonoBehaviour
   /// </summary>
   public static GameScreenshotTool createScreenshot(GameObject listener, bool keepGui=false)
   {
-    GameObject go                   = new GameObject("GameScreenshotTool" + index++);
-    GameScreenshotTool tool         = go.AddComponent<GameScreenshotTool>();
+    GameObject toolObject                   = new GameObject("GameScreenshotTool" + index++);
+    GameScreenshotTool tool         = toolObject.AddComponent<GameScreenshotTool>();
     tool.listener                   = listener;
     tool.keepGui                    = keepGui;
     return tool;
@@ -93,9 +93,9 @@ public class GameScreenshotTool : MonoBehaviour
     {
       // Only children that were active before are shown again, so panels hidden beforehand stay
       // hidden.
-      foreach (GameObject go in wasActive.Keys)
+      foreach (GameObject child in wasActive.Keys)
       {
-        go.SetActive(true);
+        child.SetActive(true);
       }
       wasActive.Clear();
     }
