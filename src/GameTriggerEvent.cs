@@ -20,8 +20,8 @@ public class GameTriggerEvent : MonoBehaviour {
     public void collisionWithValnerelObject(GameObject valnerel) {
         // Without receivers the sound is not played either.
         if (triggerReceiver != null) {
-            foreach (GameObject obj in triggerReceiver) {
-                obj.BroadcastMessage("onGameTriggerEvent", this, SendMessageOptions.DontRequireReceiver);
+            foreach (GameObject receiver in triggerReceiver) {
+                receiver.BroadcastMessage("onGameTriggerEvent", this, SendMessageOptions.DontRequireReceiver);
             }
 
             // The sound is cleared after spawning, so it plays only once per trigger.
