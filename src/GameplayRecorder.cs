@@ -71,12 +71,12 @@ public class GameplayRecorder : MonoBehaviour {
 
     private bool internRegister()
     {
-        GameObject ob = GameObject.Find("MagicWand");
-        if (ob == null)
+        GameObject wandObject = GameObject.Find("MagicWand");
+        if (wandObject == null)
         {
             return false;
         }
-        wand = ob.GetComponent<MagicWand>();
+        wand = wandObject.GetComponent<MagicWand>();
         if (wand == null)
         {
             return false;
