@@ -8,8 +8,8 @@ using UnityEngine;
 [RequireComponent(typeof(MeshRenderer))]
 public class CameraQuad : MonoBehaviour
 {
-  float lastCamW;
-  float lastCamH;
+  float lastHalfWidth;
+  float lastHalfHeight;
   public bool keepRatio         = true;
   Vector2[] UV_MaterialDisplay  = new Vector2[] { new Vector2(0,0), new Vector2(1,0), new Vector2(0,1), new Vector2(1,1) };
   int[] Triangles               = new int[6];
@@ -28,14 +28,14 @@ public class CameraQuad : MonoBehaviour
   void FixedUpdate()
   {
     Camera cam = Camera.main;
-    float camH = cam.orthographicSize;
-    float camW = cam.aspect * camH;
-    if (lastCamW != camW
-     || lastCamH != camH)
+    float halfHeight = cam.orthographicSize;
+    float halfWidth = cam.aspect * halfHeight;
+    if (lastHalfWidth != halfWidth
+     || lastHalfHeight != halfHeight)
     {
       // Passes full width and height; forcedUpdate halves them again and stores the half sizes, so
       // the comparison above uses the same units.
-      forcedUpdate(camW * 2, camH * 2);
+      forcedUpdate(halfWidth * 2, halfHeight * 2);
       Debug.Log("Recreate Background Meshs");
     }
   }
@@ -44,8 +44,8 @@ public class CameraQuad : MonoBehaviour
   {
     float halfHeight    = camH * 0.5f;
     float halfWidth    = camW * 0.5f;
-    lastCamW    = halfWidth;
-    lastCamH    = halfHeight;
+    lastHalfWidth    = halfWidth;
+    lastHalfHeight    = halfHeight;
     float width = halfWidth * 2.0f;
     float height = halfHeight * 2.0f;
 
