@@ -33,8 +33,8 @@ public class FairyAnim : MonoBehaviour
 		
 		GlobalGameOptions ggOptions = GlobalGameOptions.getGlobalGameOptions();
 
-		ParticleSystem[] pss = weldingTailParticlePrefab.GetComponentsInChildren<ParticleSystem>();
-		foreach (ParticleSystem ps in pss)
+		ParticleSystem[] tailSystems = weldingTailParticlePrefab.GetComponentsInChildren<ParticleSystem>();
+		foreach (ParticleSystem ps in tailSystems)
 		{
 			// Only the tail prefab's systems get the configured flow speed on X, so every later
 			// instance inherits it.
