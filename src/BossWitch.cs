@@ -80,7 +80,7 @@ public class BossWitch : MonoBehaviour
 		float dt = TimeEx.GameDeltaTime;
 		
 		// The GUI bar eases toward remaining life, e.g. 15 of 20 gives 0.75.
-		destValue = (float)currentWitchLife / (float)witchLife;
+		destValue = (float)currentWitchLife / witchLife;
 		currentValue = UtilMath.IncrementTowards(currentValue, destValue, 0.4f, dt);
 		gui.OverwriteProgress(currentValue);
 
@@ -146,12 +146,12 @@ public class BossWitch : MonoBehaviour
 		    }
 
 			if (hitAnimationStart > 0.0f && (time - hitAnimationStart) <= hitColorAnimationDuration) {
-				float number = Mathf.Clamp01((time - hitAnimationStart) / hitColorAnimationDuration);
+				float flashProgress = Mathf.Clamp01((time - hitAnimationStart) / hitColorAnimationDuration);
 
 				// Flashes quickly between red and white; the sine at 40 radians per unit gives
 				// about six flashes.
-				float fade = (Mathf.Sin(Mathf.PI + number * 40) + 1.0f) * 0.5f;
-				if (number >= 1) {
+				float fade = (Mathf.Sin(Mathf.PI + flashProgress * 40) + 1.0f) * 0.5f;
+				if (flashProgress >= 1) {
 					fade = 1.0f;
 				}
 				
@@ -203,7 +203,7 @@ public class BossWitch : MonoBehaviour
 				currentWitchLife = 0;
 			}
 			// Percentage of life lost, e.g. 5 hits of 20 report 25.
-			int progress = (int)(Mathf.Clamp01((float)(witchLife - currentWitchLife) / (float)witchLife)  * 100);
+			int progress = (int)(Mathf.Clamp01((float)(witchLife - currentWitchLife) / witchLife)  * 100);
 			levelCore.currentSession.UpdateBossLevelProgress(progress);
 
 			// Hit sounds are throttled to one per hitSoundSuspention seconds.

@@ -33,8 +33,8 @@ public class FairyAnim : MonoBehaviour
 		
 		GlobalGameOptions ggOptions = GlobalGameOptions.getGlobalGameOptions();
 
-		ParticleSystem[] pss = weldingTailParticlePrefab.GetComponentsInChildren<ParticleSystem>();
-		foreach (ParticleSystem ps in pss)
+		ParticleSystem[] tailSystems = weldingTailParticlePrefab.GetComponentsInChildren<ParticleSystem>();
+		foreach (ParticleSystem ps in tailSystems)
 		{
 			// Only the tail prefab's systems get the configured flow speed on X, so every later
 			// instance inherits it.
@@ -88,7 +88,7 @@ public class FairyAnim : MonoBehaviour
 		{
 			// Only one queued point is drawn per frame, so a fast stroke makes the trail lag
 			// behind.
-			Vector2 point = (Vector2)pendingTailParticlePoints[0];
+			Vector2 point = pendingTailParticlePoints[0];
 			pendingTailParticlePoints.RemoveAt(0);
 			CSTransform.SetValues(animWeldingTailParticles.transform, point.x, point.y);
 			
