@@ -104,14 +104,14 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 	//-----------------------------------
 	public float getPowerUpProgressAvrg()
 	{
-		float val = 1.0f;
+		float lowestProgress = 1.0f;
 		for(int i=0 ; i<activeEffects.Count ; i++) {
 			float curr = activeEffects[i].getProgress();
-			if(curr > 0 && curr < val) {
-				val = curr;
+			if(curr > 0 && curr < lowestProgress) {
+				lowestProgress = curr;
 			}
 		}
-		return val;
+		return lowestProgress;
 	}
 	//-----------------------------------
 	public BasePowerUp getActivePowerUp()
@@ -457,24 +457,24 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 		
 		if(!physicController.isPushed() && physicBody.grounded) {
 			// apply jump power!
-			float strength;
+			float angle;
 			// Jumps only when grounded and not already pushed, so the power-up visit, which runs
 			// every frame, does not stack pushes.
-			float f = 250*effect.jumpPower;
+			float jumpStrength = 250*effect.jumpPower;
 			switch(effect.jumpMode) {
 			case PowerUpFrogJump.JumpDirectionMode.Fixed:
-				strength = effect.fixedAngle * Mathf.Deg2Rad;
-				physicController.push(f, new Vector2(Mathf.Cos(strength), Mathf.Sin(strength)));
+				angle = effect.fixedAngle * Mathf.Deg2Rad;
+				physicController.push(jumpStrength, new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)));
 				break;
 			case PowerUpFrogJump.JumpDirectionMode.Mixed:
-				strength = effect.fixedAngle * Mathf.Deg2Rad;
+				angle = effect.fixedAngle * Mathf.Deg2Rad;
 				// Mixed blends the fixed angle toward the ground normal (groundAngle + 90) by
 				// mixFactor.
-				strength = Mathf.LerpAngle(strength, (physicBody.groundAngle + 90) * Mathf.Deg2Rad, effect.mixFactor);
-				physicController.push(f, new Vector2(Mathf.Cos(strength), Mathf.Sin(strength)));
+				angle = Mathf.LerpAngle(angle, (physicBody.groundAngle + 90) * Mathf.Deg2Rad, effect.mixFactor);
+				physicController.push(jumpStrength, new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)));
 				break;
 			case PowerUpFrogJump.JumpDirectionMode.Automatic:
-				physicController.push(f);
+				physicController.push(jumpStrength);
 				break;
 			}
 			
