@@ -361,7 +361,7 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 	//-----------------------------------
 	private void DestroyMagicPathsAroundValnerel()
 	{
-		int hitCount = Physics2D.CircleCastNonAlloc((Vector2)transform.position, 20.0f, new Vector2(1.0f, 0.0f), tempCastHits, 0.0f, magicPathLayerMask);
+		int hitCount = Physics2D.CircleCastNonAlloc(transform.position, 20.0f, new Vector2(1.0f, 0.0f), tempCastHits, 0.0f, magicPathLayerMask);
 		
 		if(hitCount > 0) {
 			GameObject go = GameObject.Find("MagicWand");

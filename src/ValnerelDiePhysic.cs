@@ -87,7 +87,7 @@ public class ValnerelDiePhysic : MonoBehaviour
 		Color color = Color.red;
 		color.a = 0.5f;
 		float currentGravity = jumpPower;
-		Vector2 pos = (Vector2)transform.position;
+		Vector2 pos = transform.position;
 		float startY = transform.position.y;
 		float dir = Mathf.Sign(currentGravity);
 		
