@@ -155,12 +155,12 @@ public abstract class TutorialElement
     }
 
     /// <summary>
-    /// Returns true when a slide finishes in either direction, despite the variable name. The end
+    /// Returns true when a slide finishes in either direction. The end
     /// state (Visible or Hidden) is set only once t reaches 1.
     /// </summary>
     public virtual bool update(float time)
     {
-        bool becameVisbile = false;
+        bool slideFinished = false;
         if (state == TutorialElementState.SlideIn)
         {
             if (deactivateWhenHidden && !go.activeSelf)
@@ -179,7 +179,7 @@ public abstract class TutorialElement
             if (t >= 1)
             {
                 state = TutorialElementState.Visible;
-                becameVisbile = true;
+                slideFinished = true;
             }
         }
         else if (state == TutorialElementState.SlideOut)
@@ -192,7 +192,7 @@ public abstract class TutorialElement
             if (t >= 1)
             {
                 state = TutorialElementState.Hidden;
-                becameVisbile = true;
+                slideFinished = true;
                 // With deactivateWhenHidden, the object is switched off at the end of slide-out
                 // and back on at the next slide-in.
                 if (deactivateWhenHidden)
@@ -207,7 +207,7 @@ public abstract class TutorialElement
         // Stores the time for setVisible to use as the next slide's start.
         this.lastTime = time;
 
-        return becameVisbile;
+        return slideFinished;
     }
 
     public GameObject getGameObject()
@@ -419,9 +419,9 @@ public class ElementYSlider :  TutorialElement
                 img.color = new Color(img.color.r, img.color.g, img.color.b, 0.0f);
             }
 
-            foreach (var img in outlineRenderer)
+            foreach (var outline in outlineRenderer)
             {
-                img.effectColor = new Color(img.effectColor.r, img.effectColor.g, img.effectColor.b, 0.0f);
+                outline.effectColor = new Color(outline.effectColor.r, outline.effectColor.g, outline.effectColor.b, 0.0f);
             }
 
             finalAlpha = alpha;
@@ -466,9 +466,9 @@ public class ElementYSlider :  TutorialElement
                 img.color = new Color(img.color.r, img.color.g, img.color.b, t * imageAlpha);
             }
 
-            foreach (var img in outlineRenderer)
+            foreach (var outline in outlineRenderer)
             {
-                img.effectColor = new Color(img.effectColor.r, img.effectColor.g, img.effectColor.b, t  * imageAlpha);
+                outline.effectColor = new Color(outline.effectColor.r, outline.effectColor.g, outline.effectColor.b, t  * imageAlpha);
             }
         }
 
@@ -491,9 +491,9 @@ public class ElementYSlider :  TutorialElement
                 img.color = new Color(img.color.r, img.color.g, img.color.b, 1 * imageAlpha - t * imageAlpha);
             }
 
-            foreach (var img in outlineRenderer)
+            foreach (var outline in outlineRenderer)
             {
-                img.effectColor = new Color(img.effectColor.r, img.effectColor.g, img.effectColor.b, 1  * imageAlpha - t  * imageAlpha);
+                outline.effectColor = new Color(outline.effectColor.r, outline.effectColor.g, outline.effectColor.b, 1  * imageAlpha - t  * imageAlpha);
             }
 
             // Turned off only at the last frame, so the fade stays visible up to its end.
@@ -593,7 +593,7 @@ public class ElementYSlider :  TutorialElement
 
         private GameObject[] active;
 
-        public TutorialRightElement(GameObject go, float slideTime, float distance, float offsetX = 0) : base(go, slideTime, distance, offsetX)
+        public TutorialRightElement(GameObject go, float slideTime, float distance, float offsetY = 0) : base(go, slideTime, distance, offsetY)
         {
             rightIndicator = new GameObject[go.transform.childCount];
             for (int i = 0; i < go.transform.childCount; i++)
@@ -711,11 +711,11 @@ public class ElementYSlider :  TutorialElement
 
         void setImageColor(float a)
         {
-            foreach (var txt in imageRenderer)
+            foreach (var img in imageRenderer)
             {
                 // At full visibility the images are black at about 0.45 alpha; a scales this down
                 // to 0.
-                txt.color = new Color(0, 0, 0, a * (1.0f * 116 / 255.0f));
+                img.color = new Color(0, 0, 0, a * (1.0f * 116 / 255.0f));
             }
         }
         
