@@ -388,11 +388,10 @@ public class WitchAi : MonoBehaviour {
 			}
 			
 			Camera cam = Camera.main;
-			float camWidth = cam.aspect * cam.orthographicSize;
+			float halfViewWidth = cam.aspect * cam.orthographicSize;
 			
-			// Done once she is 80 units past the left camera edge; camWidth here is half the view
-			// width.
-			if(smoothPosition.x < CSTransform.GetX(cam.transform) - camWidth - 80)
+			// Done once she is 80 units past the left camera edge.
+			if(smoothPosition.x < CSTransform.GetX(cam.transform) - halfViewWidth - 80)
 			{
 				setState(InternState.BroughtValnerelHome);
 			}
@@ -546,7 +545,7 @@ public class WitchAi : MonoBehaviour {
 		float halfAngleSpread = 35.0f;
 		int projectileCount = 1;	
 		
-		float angleRadius = 0.0f;
+		float angleJitter = 0.0f;
 		float minShotSpeed = currentShot.shootSpeed * gameOptions.options.WitchShotSpeedFactor;
 		float maxShotSpeed = currentShot.shootSpeed * gameOptions.options.WitchShotSpeedFactor;
 		
@@ -573,7 +572,7 @@ public class WitchAi : MonoBehaviour {
 					
 					if(witchFireball != null)
 					{
-						witchFireball.shotAngle = angle + Random.Range(-angleRadius, angleRadius);
+						witchFireball.shotAngle = angle + Random.Range(-angleJitter, angleJitter);
 						witchFireball.shotSpeed = Random.Range(minShotSpeed, maxShotSpeed);
 						if(disableDamage)
 						{
@@ -644,17 +643,17 @@ public class WitchAi : MonoBehaviour {
 		Camera cam = Camera.main;
 		// Full view width, unlike the half width used in setupStartPosition.
 		float camWidth = cam.aspect * cam.orthographicSize * 2;
-		float orthographicSize = camWidth * gameOptions.options.WitchScreenDistanceToValnerel;
+		float trailDistance = camWidth * gameOptions.options.WitchScreenDistanceToValnerel;
 		
 		// left of screen
-		if(smoothPosition.x - offsetX < CSTransform.GetX(cam.transform) - orthographicSize)
+		if(smoothPosition.x - offsetX < CSTransform.GetX(cam.transform) - trailDistance)
 		{
 			speed += (speed * 0.5f);
 		}
 		else
 		{
-			float distanceFake = 1.0f - (Mathf.Clamp01((CSTransform.GetX(valnerelController.transform) - (smoothPosition.x - offsetX)) / (orthographicSize)));
-			speed -= (speed * distanceFake * 0.25f);
+			float nearness = 1.0f - (Mathf.Clamp01((CSTransform.GetX(valnerelController.transform) - (smoothPosition.x - offsetX)) / (trailDistance)));
+			speed -= (speed * nearness * 0.25f);
 		}
 		
 		// height smooth has been done by the camera.
@@ -864,9 +863,9 @@ public class WitchAi : MonoBehaviour {
 	void setupStartPosition()
 	{
 		Camera cam = Camera.main;
-		float camWidth = cam.aspect * cam.orthographicSize;
+		float halfViewWidth = cam.aspect * cam.orthographicSize;
 
-		CSTransform.SetX(transform, CSTransform.GetX(cam.transform) - camWidth + offsetX);
+		CSTransform.SetX(transform, CSTransform.GetX(cam.transform) - halfViewWidth + offsetX);
 	}
 
 	public void setMixColor(Color c)
