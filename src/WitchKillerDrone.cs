@@ -55,7 +55,7 @@ public class WitchKillerDrone : MonoBehaviour
         setSortingLayer(sortingLayer);
     }
 
-    private float cooldownAfterShow = 0;
+    private float cooldownAfterShot = 0;
     private Renderer[] meshRenderer;
 
     private InternState state = InternState.WaitForStart;
@@ -77,14 +77,14 @@ public class WitchKillerDrone : MonoBehaviour
         }
 
         Camera cam = Camera.main;
-        float camWidth = cam.aspect * cam.orthographicSize;
+        float halfViewWidth = cam.aspect * cam.orthographicSize;
         
 
         if (state == InternState.WaitForStart)
         {
             // Starts attacking when the view's right edge, minus leftOffset, reaches the drone's
             // placed x.
-            if ((Camera.main.transform.position.x + camWidth - leftOffset) > CSTransform.GetX(transform))
+            if ((Camera.main.transform.position.x + halfViewWidth - leftOffset) > CSTransform.GetX(transform))
             {
                 setState(InternState.Attacking);
             }
@@ -93,20 +93,20 @@ public class WitchKillerDrone : MonoBehaviour
         {
 
             // Pinned to the view's right edge so it keeps pace with the camera while attacking.
-            CSTransform.SetX(transform, Camera.main.transform.position.x + camWidth - leftOffset);
+            CSTransform.SetX(transform, Camera.main.transform.position.x + halfViewWidth - leftOffset);
 
             var aimY = CSTransform.GetY(valnerel.transform) + aimOffsetY;
             // Per-frame blend, not time-based, so the follow speed depends on the frame rate.
             CSTransform.SetY(transform, CSTransform.GetY(transform) * (1 - followPower) + aimY * followPower);
 
-            if (cooldownAfterShow > 0)
+            if (cooldownAfterShot > 0)
             {
-                cooldownAfterShow -= deltaTime;
+                cooldownAfterShot -= deltaTime;
             }
 
 
             // Aim time only builds up while near the target height and not cooling down.
-            if (Mathf.Abs(aimY - CSTransform.GetY(transform)) < amingTolerance && cooldownAfterShow <= 0)
+            if (Mathf.Abs(aimY - CSTransform.GetY(transform)) < amingTolerance && cooldownAfterShot <= 0)
             { //should aim?
                 inAimPositionSince += deltaTime;
 
@@ -123,7 +123,7 @@ public class WitchKillerDrone : MonoBehaviour
 
                     CSTransform.SetScaleXY(transform, 1, 1);
 
-                    cooldownAfterShow = cooldownDurationAfterShot;
+                    cooldownAfterShot = cooldownDurationAfterShot;
                 }
 
             }
@@ -145,7 +145,7 @@ public class WitchKillerDrone : MonoBehaviour
         }
         else if (state == InternState.AbortAfterAttack)
         {
-            CSTransform.SetX(transform, Camera.main.transform.position.x + camWidth - leftOffset);
+            CSTransform.SetX(transform, Camera.main.transform.position.x + halfViewWidth - leftOffset);
 
             var targetY = 900f;
 
