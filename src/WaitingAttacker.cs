@@ -32,12 +32,12 @@ public class WaitingAttacker : MonoBehaviour, IXMachineObject
 	private float figureWidth = 120.0f;
 	private float sinusTime;
 	private IEnemyAnimation anim;
-	private ValnerelController nc;
+	private ValnerelController valnerelController;
 
     public void Start()
     {
 		// Needs the main character to carry a ValnerelController when this starts.
-		this.nc = GlobalGameOptions.getGlobalGameOptions().MainCharacter.GetComponent<ValnerelController>();
+		this.valnerelController = GlobalGameOptions.getGlobalGameOptions().MainCharacter.GetComponent<ValnerelController>();
 		this.anim = UtilValnerel.findEnemyAnimation (this.gameObject);
         this.startY = CSTransform.GetY (this.transform);
 		this.startX = CSTransform.GetX (this.transform);
@@ -68,7 +68,7 @@ public class WaitingAttacker : MonoBehaviour, IXMachineObject
 		{
 			if (this.activationMode == ActivationMode.ActivateByValnerelBorder)
 			{
-				if (CSTransform.GetX (nc.transform) > this.startX + this.activationBorder)
+				if (CSTransform.GetX (valnerelController.transform) > this.startX + this.activationBorder)
 				{
 					this.triggerOnScreen.enabled = true;
 				}
@@ -78,11 +78,11 @@ public class WaitingAttacker : MonoBehaviour, IXMachineObject
 				Camera cam = Camera.main;
 				// Half the visible width of an orthographic camera is aspect times
 				// orthographicSize.
-				float width = cam.aspect * cam.orthographicSize;
+				float halfViewWidth = cam.aspect * cam.orthographicSize;
 
 				// Activates once the figure's right edge plus activationBorder is left of the
 				// screen's right edge.
-				if (CSTransform.GetX (this.transform) + this.figureWidth * 0.5f + this.activationBorder < CSTransform.GetX (cam.transform) + width)
+				if (CSTransform.GetX (this.transform) + this.figureWidth * 0.5f + this.activationBorder < CSTransform.GetX (cam.transform) + halfViewWidth)
 				{
 					this.triggerOnScreen.enabled = true;
 				}
