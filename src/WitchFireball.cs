@@ -95,14 +95,12 @@ public class WitchFireball : MonoBehaviour {
 	Rect getCameraWorldRect(float extend) {
 		Camera cam = Camera.main;
 		
-		float screenHeight = cam.orthographicSize + extend;
+		float halfHeight = cam.orthographicSize + extend;
 		// The extend is added to the height before the aspect multiplication and then again to the
 		// width.
-		float screeWidth = cam.aspect * screenHeight + extend;
+		float halfWidth = cam.aspect * halfHeight + extend;
 		
-		Rect r = new Rect(cam.transform.position.x - screeWidth, cam.transform.position.y - screenHeight, screeWidth * 2, screenHeight * 2);
-		
-		return r;
+		return new Rect(cam.transform.position.x - halfWidth, cam.transform.position.y - halfHeight, halfWidth * 2, halfHeight * 2);
 	}
 	
 	void collisionWithValnerelObject(GameObject valnerel) {
