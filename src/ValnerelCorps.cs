@@ -45,11 +45,10 @@ public class ValnerelCorps : MonoBehaviour
 		if(CSTransform.GetY(transform) < -50) {
 			isGhost = true;
 			Camera cam = Camera.main;
-			float scaledRadius = cam.orthographicSize;
-			float maxRadius = cam.aspect * scaledRadius;
+			float halfViewHeight = cam.orthographicSize;
 						
 			spriteRenderer.sprite = ghost;
-			CSTransform.SetY(transform, CSTransform.GetY(cam.transform) - scaledRadius + 20);
+			CSTransform.SetY(transform, CSTransform.GetY(cam.transform) - halfViewHeight + 20);
 		}
 	}
 	//----------------------------------------
