@@ -18,8 +18,8 @@ internal class WitchControll : global::TutorialElement
     protected override void slideIn(float t) {
         this.go.SetActive(true);
         // Places her 70 units left of the camera's left edge so she flies in from off-screen.
-        float num = (Camera.main.transform.position.x - Camera.main.aspect * Camera.main.orthographicSize) - 70f;
-        this.go.GetComponent<WitchAi>().setFlyPositionX(num);
+        float offScreenX = (Camera.main.transform.position.x - Camera.main.aspect * Camera.main.orthographicSize) - 70f;
+        this.go.GetComponent<WitchAi>().setFlyPositionX(offScreenX);
         this.go.SendMessage("OnGlobalLevelPhysicsStarts");
     }
 
