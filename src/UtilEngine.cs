@@ -74,9 +74,9 @@ public class UtilEngine{
 	public static Vector2 getSpriteSize( Sprite spr ){
 		Vector2 r = new Vector2();
 		// This is units per pixel. A texture 64 px wide at 32 px per unit gives a size of 2 units.
-		float ppu = 1.0f / getPixelPerUnit( spr );
-		r.x = (spr.textureRect.width * ppu );
-		r.y = (spr.textureRect.height * ppu );
+		float unitsPerPixel = 1.0f / getPixelPerUnit( spr );
+		r.x = (spr.textureRect.width * unitsPerPixel );
+		r.y = (spr.textureRect.height * unitsPerPixel );
 		return r;
 	}
 	public static Vector2 getSpriteSize2( Sprite spr ){
@@ -93,20 +93,20 @@ public class UtilEngine{
 	}
 	public static Vector2 getSpritePivotPixel( Sprite spr ){
 		Vector2 r = getSpritePivot( spr );
-		float ppu = 1.0f / getPixelPerUnit( spr );
+		float unitsPerPixel = 1.0f / getPixelPerUnit( spr );
 		// The result is in world units from the sprite's bottom-left corner, not pixels. Pivot 0.5
 		// on 64 px at 32 ppu gives 1.
-		r.x = r.x * spr.textureRect.width * ppu;
-		r.y = r.y * spr.textureRect.height * ppu;
+		r.x = r.x * spr.textureRect.width * unitsPerPixel;
+		r.y = r.y * spr.textureRect.height * unitsPerPixel;
 		return r;
 	}
 	public static Vector2 getSpritePivotPixel2( Sprite spr ){
 		Vector2 r = getSpritePivot( spr );
 		// Uses rect and the sprite's own pixelsPerUnit instead of textureRect and the
 		// bounds-derived ratio.
-		float ppu = 1.0f / spr.pixelsPerUnit;
-		r.x = r.x * spr.rect.width * ppu;
-		r.y = r.y * spr.rect.height * ppu;
+		float unitsPerPixel = 1.0f / spr.pixelsPerUnit;
+		r.x = r.x * spr.rect.width * unitsPerPixel;
+		r.y = r.y * spr.rect.height * unitsPerPixel;
 		return r;
 	}
 	public static float getPixelPerUnit( Sprite spr ){
