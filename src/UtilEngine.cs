@@ -80,7 +80,6 @@ public class UtilEngine{
 		return r;
 	}
 	public static Vector2 getSpriteSize2( Sprite spr ){
-		Vector2 r = new Vector2();
 		return spr.rect.size;
 	}
 	public static Vector2 getSpritePivot( Sprite spr ){
