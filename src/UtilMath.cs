@@ -43,8 +43,8 @@ public class UtilMath{
 		// only the containment check below decides.
 		float a = Vector2.Dot(d, d);
 		float b = 2 * Vector2.Dot(l, d);
-		float radius = r * r; // Sphere radius
-		float c = Vector2.Dot(l, l) - radius;
+		float radiusSquared = r * r; // Sphere radius squared
+		float c = Vector2.Dot(l, l) - radiusSquared;
 		
 		// Solve quadratic equation for t:
 		// t = ( -b +- sqrt( b*b - 4*a*c ) ) / 2a
@@ -71,7 +71,7 @@ public class UtilMath{
 			}
 			// Both roots outside 0..1 can still mean the segment lies wholly inside the circle, so
 			// the endpoints are tested.
-			if( l.sqrMagnitude < radius || (point2 - center).sqrMagnitude < radius )
+			if( l.sqrMagnitude < radiusSquared || (point2 - center).sqrMagnitude < radiusSquared )
 			{
 				// Draws a debug cross on every call that reaches here.
 				UtilDraw.drawCross( center, Color.red );
