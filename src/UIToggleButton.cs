@@ -14,18 +14,18 @@ public class UIToggleButton : MonoBehaviour {
 	public string uncheckedText = "_";
 
 	public void Start() {
-		readState();
+		showStateInText();
 	}
 	
 	public void setState(bool newState) {
 		state = newState;
-		readState();
+		showStateInText();
 	}
 
 	/// <summary>
 	/// This pushes state into the label text. It does not read the state from anywhere.
 	/// </summary>
-	private void readState() {
+	private void showStateInText() {
 		if (state) {
 			textElement.text = checkedText;
 		}
@@ -40,7 +40,7 @@ public class UIToggleButton : MonoBehaviour {
 	/// </summary>
 	public void toggle() {
 		state = !state;
-		readState();
+		showStateInText();
 		gameObject.SendMessage("onUiToggleButton", state, SendMessageOptions.DontRequireReceiver);
 	}
 }
