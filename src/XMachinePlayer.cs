@@ -54,21 +54,21 @@ public class XMachinePlayer {
     /// </summary>
     private Dictionary<string,bool> trigger;
 
-    public bool checkTrigger(string x) {
+    public bool checkTrigger(string triggerName) {
         if (trigger == null) {
             return false;
         }
-        bool _x;
-        // A missing key leaves _x false, so unset triggers read as not fired.
-        trigger.TryGetValue(x, out _x);
-        return _x;
+        bool isSet;
+        // A missing key leaves isSet false, so unset triggers read as not fired.
+        trigger.TryGetValue(triggerName, out isSet);
+        return isSet;
     }
 
-    public void setTrigger(string x) {
+    public void setTrigger(string triggerName) {
         if (trigger == null) {
             trigger = new Dictionary<string, bool>();
         }
-        trigger[x] = true;
+        trigger[triggerName] = true;
     }
 
     private void applyState(XState state) {
