@@ -689,10 +689,10 @@ public class ElementYSlider :  TutorialElement
 
         public void setText(string text)
         {
-            var t = go.GetComponent<Text>();
-            if (t)
+            var label = go.GetComponent<Text>();
+            if (label)
             {
-                t.text = text;
+                label.text = text;
             }
         }
 
@@ -771,10 +771,10 @@ public class ElementYSlider :  TutorialElement
         
         public void setText(string text)
         {
-            var t = go.GetComponent<Text>();
-            if (t)
+            var label = go.GetComponent<Text>();
+            if (label)
             {
-                t.text = text;
+                label.text = text;
             }
         }
 
