@@ -32,13 +32,13 @@ public class UnlockBonusButton : TutorialElement
 	
 	protected override void slideIn(float t)
 	{
-		float c = Interpolate.ElasticEaseInOut(0,1,t, 1f);
-		CSTransform.SetScaleXY(go.transform, c, c);
+		float eased = Interpolate.ElasticEaseInOut(0,1,t, 1f);
+		CSTransform.SetScaleXY(go.transform, eased, eased);
 	}
 
 	protected override void slideOut(float t)
 	{
-		float c = Interpolate.ElasticEaseInOut(0,1,t, 1f);
-		CSTransform.SetScaleXY(go.transform, 1-c, 1-c);
+		float eased = Interpolate.ElasticEaseInOut(0,1,t, 1f);
+		CSTransform.SetScaleXY(go.transform, 1-eased, 1-eased);
 	}
 }
