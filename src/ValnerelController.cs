@@ -216,8 +216,8 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 			else {
 				// Blinks at 10 Hz while protected. For example, with 0.025 s left the sine is 0
 				// and alpha is 0.4 + 0.5 * 0.5 = 0.65. Alpha stays between 0.4 and 0.9.
-				float curr = (Mathf.Sin(protectionTimer * Mathf.PI*2 * 10.0f)+1.0f) * 0.5f;
-				Color color = new Color(1.0f, 1.0f, 1.0f, 0.4f + curr * 0.5f);
+				float blink = (Mathf.Sin(protectionTimer * Mathf.PI*2 * 10.0f)+1.0f) * 0.5f;
+				Color color = new Color(1.0f, 1.0f, 1.0f, 0.4f + blink * 0.5f);
 				setColor(ref color);
 			}
 		}
@@ -396,9 +396,9 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 	}
 
 	//------------------------------------
-	private void setColor(ref Color f)
+	private void setColor(ref Color color)
 	{
-		GetComponent<SpriteRenderer>().color = f;
+		GetComponent<SpriteRenderer>().color = color;
 	}
 	//---------------------------
 	private void handleGroundParticles(ParticleSystem system, ref float time, bool particlesActive, float _dt)
