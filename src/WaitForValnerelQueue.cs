@@ -75,11 +75,11 @@ public class WaitForValnerelQueue : MonoBehaviour
 		}
 		
 		Camera cam = Camera.main;
-		float halfX =  cam.aspect * cam.orthographicSize;
+		float halfViewWidth =  cam.aspect * cam.orthographicSize;
 
 		// Elements wake once their adjusted x comes within 100 units beyond the camera's right
 		// edge.
-		float rightBorder = CSTransform.GetX(cam.transform) + halfX + activationBorder;
+		float rightBorder = CSTransform.GetX(cam.transform) + halfViewWidth + activationBorder;
 	
 		
 		// Sorted order lets the scan stop at the first element still too far right.
