@@ -657,7 +657,7 @@ public class WitchAi : MonoBehaviour {
 		}
 		
 		// height smooth has been done by the camera.
-		float height = getFlyHeight();
+		float flyHeight = getFlyHeight();
 		
 		smoothPosition.x = smoothPosition.x + speed;
 		
@@ -855,9 +855,7 @@ public class WitchAi : MonoBehaviour {
 
 		// fly height is a factor of the cam y
 		float camPosY = CSTransform.GetY(cam.transform);
-		float height = camPosY + MainCamera.referenceOrhtographicSize - 80;
-		
-		return height;
+		return camPosY + MainCamera.referenceOrhtographicSize - 80;
 	}
 	
 	void setupStartPosition()
