@@ -104,14 +104,14 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 	//-----------------------------------
 	public float getPowerUpProgressAvrg()
 	{
-		float val = 1.0f;
+		float lowestProgress = 1.0f;
 		for(int i=0 ; i<activeEffects.Count ; i++) {
 			float curr = activeEffects[i].getProgress();
-			if(curr > 0 && curr < val) {
-				val = curr;
+			if(curr > 0 && curr < lowestProgress) {
+				lowestProgress = curr;
 			}
 		}
-		return val;
+		return lowestProgress;
 	}
 	//-----------------------------------
 	public BasePowerUp getActivePowerUp()
@@ -216,8 +216,8 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 			else {
 				// Blinks at 10 Hz while protected. For example, with 0.025 s left the sine is 0
 				// and alpha is 0.4 + 0.5 * 0.5 = 0.65. Alpha stays between 0.4 and 0.9.
-				float curr = (Mathf.Sin(protectionTimer * Mathf.PI*2 * 10.0f)+1.0f) * 0.5f;
-				Color color = new Color(1.0f, 1.0f, 1.0f, 0.4f + curr * 0.5f);
+				float blink = (Mathf.Sin(protectionTimer * Mathf.PI*2 * 10.0f)+1.0f) * 0.5f;
+				Color color = new Color(1.0f, 1.0f, 1.0f, 0.4f + blink * 0.5f);
 				setColor(ref color);
 			}
 		}
@@ -361,7 +361,7 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 	//-----------------------------------
 	private void DestroyMagicPathsAroundValnerel()
 	{
-		int hitCount = Physics2D.CircleCastNonAlloc((Vector2)transform.position, 20.0f, new Vector2(1.0f, 0.0f), tempCastHits, 0.0f, magicPathLayerMask);
+		int hitCount = Physics2D.CircleCastNonAlloc(transform.position, 20.0f, new Vector2(1.0f, 0.0f), tempCastHits, 0.0f, magicPathLayerMask);
 		
 		if(hitCount > 0) {
 			GameObject go = GameObject.Find("MagicWand");
@@ -396,9 +396,9 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 	}
 
 	//------------------------------------
-	private void setColor(ref Color f)
+	private void setColor(ref Color color)
 	{
-		GetComponent<SpriteRenderer>().color = f;
+		GetComponent<SpriteRenderer>().color = color;
 	}
 	//---------------------------
 	private void handleGroundParticles(ParticleSystem system, ref float time, bool particlesActive, float _dt)
@@ -457,24 +457,24 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 		
 		if(!physicController.isPushed() && physicBody.grounded) {
 			// apply jump power!
-			float strength;
+			float angle;
 			// Jumps only when grounded and not already pushed, so the power-up visit, which runs
 			// every frame, does not stack pushes.
-			float f = 250*effect.jumpPower;
+			float jumpStrength = 250*effect.jumpPower;
 			switch(effect.jumpMode) {
 			case PowerUpFrogJump.JumpDirectionMode.Fixed:
-				strength = effect.fixedAngle * Mathf.Deg2Rad;
-				physicController.push(f, new Vector2(Mathf.Cos(strength), Mathf.Sin(strength)));
+				angle = effect.fixedAngle * Mathf.Deg2Rad;
+				physicController.push(jumpStrength, new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)));
 				break;
 			case PowerUpFrogJump.JumpDirectionMode.Mixed:
-				strength = effect.fixedAngle * Mathf.Deg2Rad;
+				angle = effect.fixedAngle * Mathf.Deg2Rad;
 				// Mixed blends the fixed angle toward the ground normal (groundAngle + 90) by
 				// mixFactor.
-				strength = Mathf.LerpAngle(strength, (physicBody.groundAngle + 90) * Mathf.Deg2Rad, effect.mixFactor);
-				physicController.push(f, new Vector2(Mathf.Cos(strength), Mathf.Sin(strength)));
+				angle = Mathf.LerpAngle(angle, (physicBody.groundAngle + 90) * Mathf.Deg2Rad, effect.mixFactor);
+				physicController.push(jumpStrength, new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)));
 				break;
 			case PowerUpFrogJump.JumpDirectionMode.Automatic:
-				physicController.push(f);
+				physicController.push(jumpStrength);
 				break;
 			}
 			
