@@ -37,10 +37,10 @@ internal class TutorialObstacleManager
         if (this.lastPosX <= 0f) {
             this.lastPosX = CSTransform.GetX(context.valnerel.gameObject.transform);
         }
-        float num = x - this.lastPosX;
+        float deltaPosX = x - this.lastPosX;
         // Example: average 4 and a step of 0 gives 3.8 next frame, so it takes many stalled frames
         // to fall to 0.09.
-        this.avrgPosX = this.avrgPosX * 0.95f + num * 0.05f;
+        this.avrgPosX = this.avrgPosX * 0.95f + deltaPosX * 0.05f;
         this.lastPosX = CSTransform.GetX(context.valnerel.gameObject.transform);
     }
 
@@ -49,19 +49,18 @@ internal class TutorialObstacleManager
     /// false.
     /// </summary>
     public bool onUpdateContinuesMushrooms() {
-        float num = CSTransform.GetX(context.valnerel.gameObject.transform);
-        bool result = false;
+        float valnerelPosX = CSTransform.GetX(context.valnerel.gameObject.transform);
         Camera main = Camera.main;
-        float num2 = main.aspect * main.orthographicSize;
-        float num3 = CSTransform.GetX(main.transform) - num2;
-        int num4 = 0;
-        foreach (GameObject gameObject in this.placedObstacles) {
+        float halfViewWidth = main.aspect * main.orthographicSize;
+        float viewLeftX = CSTransform.GetX(main.transform) - halfViewWidth;
+        int passedMushrooms = 0;
+        foreach (GameObject mushroom in this.placedObstacles) {
             // Mushrooms more than 100 units left of the camera's left edge are moved to y 4712,
             // which marks them for removal below; those no longer count as passed.
-            if (CSTransform.GetX(gameObject.transform) + 100f < num3) {
-                CSTransform.SetY(gameObject.transform, 4712f);
-            } else if (num > CSTransform.GetX(gameObject.transform)) {
-                num4++;
+            if (CSTransform.GetX(mushroom.transform) + 100f < viewLeftX) {
+                CSTransform.SetY(mushroom.transform, 4712f);
+            } else if (valnerelPosX > CSTransform.GetX(mushroom.transform)) {
+                passedMushrooms++;
             }
         }
         // Walks backwards so RemoveAt does not skip the element after each removed one.
@@ -71,9 +70,8 @@ internal class TutorialObstacleManager
                 this.placedObstacles.RemoveAt(i);
             }
         }
-        // num4 counts only the mushrooms that stay, so it compares with the count after removal.
-        result = (this.placedObstacles.Count > 0 && num4 >= this.placedObstacles.Count);
-        return result;
+        // passedMushrooms counts only the mushrooms that stay, so it compares with the count after removal.
+        return (this.placedObstacles.Count > 0 && passedMushrooms >= this.placedObstacles.Count);
     }
 
     public bool isValnerelSlow() {
@@ -85,18 +83,18 @@ internal class TutorialObstacleManager
     /// one would be 300 units on.
     /// </summary>
     public void dropObstacles() {
-        int num = 1;
-        float num2 = 300f;
+        int count = 1;
+        float distance = 300f;
         Camera main = Camera.main;
-        float num3 = main.aspect * main.orthographicSize;
-        float num4 = CSTransform.GetX(main.transform) + num3 + 250f;
-        for (int i = 0; i < num; i++) {
-            float num5 = Random.Range(this.scaleRandomRange.x, this.scaleRandomRange.y);
+        float halfViewWidth = main.aspect * main.orthographicSize;
+        float dropX = CSTransform.GetX(main.transform) + halfViewWidth + 250f;
+        for (int i = 0; i < count; i++) {
+            float scale = Random.Range(this.scaleRandomRange.x, this.scaleRandomRange.y);
             // The y offset scales with size: scale 0.5 gives 75, scale 1 gives 150.
-            GameObject value = this.dropMushroom(num4, 75f * num5 / 0.5f);
-            this.placedObstacles.Add(value);
-            CSTransform.SetScaleXY(value.transform, num5);
-            num4 += num2;
+            GameObject mushroom = this.dropMushroom(dropX, 75f * scale / 0.5f);
+            this.placedObstacles.Add(mushroom);
+            CSTransform.SetScaleXY(mushroom.transform, scale);
+            dropX += distance;
         }
     }
 
@@ -115,14 +113,14 @@ internal class TutorialObstacleManager
     /// collider so it can no longer block Valnerel.
     /// </summary>
     public void prepareCleanup() {
-        int num = 0;
+        int index = 0;
         foreach (GameObject gameObject in this.placedObstacles) {
             TutorialMushroomAddonComponent tutorialMushroomAddonComponent = gameObject.AddComponent<TutorialMushroomAddonComponent>();
             tutorialMushroomAddonComponent.startX = CSTransform.GetX(gameObject.transform);
             tutorialMushroomAddonComponent.startY = CSTransform.GetY(gameObject.transform);
-            tutorialMushroomAddonComponent.startTime = context.time + (float)num * 0.1f;
+            tutorialMushroomAddonComponent.startTime = context.time + index * 0.1f;
             gameObject.GetComponent<Collider2D>().enabled = false;
-            num++;
+            index++;
         }
     }
 
@@ -131,23 +129,23 @@ internal class TutorialObstacleManager
     /// TutorialMushroomAddonComponent. Sinks each one 800 units over 0.7 s.
     /// </summary>
     public bool onUpdateMushroomRemoval(float time) {
-        float num = 1f;
-        int num2 = 0;
+        float lastProgress = 1f;
+        int visited = 0;
         foreach (GameObject gameObject in this.placedObstacles) {
-            TutorialMushroomAddonComponent component = gameObject.GetComponent<TutorialMushroomAddonComponent>();
-            float num3 = Mathf.Clamp01((time - component.startTime) / 0.7f);
-            CSTransform.SetY(gameObject.transform, component.startY - Interpolate2.SineEaseIn(0f, 800f, num3));
-            num2++;
+            TutorialMushroomAddonComponent addon = gameObject.GetComponent<TutorialMushroomAddonComponent>();
+            float progress = Mathf.Clamp01((time - addon.startTime) / 0.7f);
+            CSTransform.SetY(gameObject.transform, addon.startY - Interpolate2.SineEaseIn(0f, 800f, progress));
+            visited++;
             // Only the last mushroom's progress decides completion; it starts latest, so the
             // others are done by then.
-            if (num2 == this.placedObstacles.Count) {
-                num = num3;
+            if (visited == this.placedObstacles.Count) {
+                lastProgress = progress;
             }
         }
-        // With an empty list num stays 1, so removal reports done at once.
-        if (num >= 1f) {
-            foreach (GameObject obj in this.placedObstacles) {
-                Object.Destroy(obj);
+        // With an empty list lastProgress stays 1, so removal reports done at once.
+        if (lastProgress >= 1f) {
+            foreach (GameObject mushroom in this.placedObstacles) {
+                Object.Destroy(mushroom);
             }
             this.placedObstacles.Clear();
             return true;
