@@ -42,18 +42,17 @@ internal class TutorialSectionBonus : TutorialSection
         // 250 units past the right edge.
         if (this.internState == TutorialSectionBonus.InternState.Suspend && time - this.startTime > 1f) {
             Camera main = Camera.main;
-            float num = main.aspect * main.orthographicSize;
-            float num2 = CSTransform.GetX(main.transform) + num + 250f;
-            int num3 = 1;
-            float num4 = 120f;
-            for (int i = 0; i < num3; i++) {
+            float halfViewWidth = main.aspect * main.orthographicSize;
+            float dropX = CSTransform.GetX(main.transform) + halfViewWidth + 250f;
+            int rowCount = 1;
+            float dropY = 120f;
+            for (int i = 0; i < rowCount; i++) {
                 for (int j = 0; j < 4; j++) {
-                    GameObject item = this.dropBonus(num2, num4);
-                    this.placedBonus.Add(item);
-                    num2 += 50f;
+                    this.placedBonus.Add(this.dropBonus(dropX, dropY));
+                    dropX += 50f;
                 }
-                num2 += 250f;
-                num4 += 100f;
+                dropX += 250f;
+                dropY += 100f;
             }
             this.context.tutorialBonusPanel.setVisible(true);
             if (this.context.sfxGuiElementAppear) {
@@ -66,17 +65,17 @@ internal class TutorialSectionBonus : TutorialSection
             this.internState = TutorialSectionBonus.InternState.WaitForUserToCollect;
             UtilEngine.BroadcastAll("OnGlobalBonusCountChange", null);
         } else if (this.internState == TutorialSectionBonus.InternState.WaitForUserToCollect) {
-            Camera main2 = Camera.main;
-            float num5 = main2.aspect * main2.orthographicSize;
-            float shiftX = CSTransform.GetX(main2.transform) - num5;
-            foreach (GameObject gameObject in this.placedBonus) {
-                if (!gameObject) {
+            Camera main = Camera.main;
+            float halfViewWidth = main.aspect * main.orthographicSize;
+            float viewLeftX = CSTransform.GetX(main.transform) - halfViewWidth;
+            foreach (GameObject bonus in this.placedBonus) {
+                if (!bonus) {
                     continue;
                 }
                 // Bonuses left more than 100 units behind the left edge are moved three
                 // half-widths forward, so the player gets another try at them.
-                if (CSTransform.GetX(gameObject.transform) + 100f < shiftX) {
-                    CSTransform.SetX(gameObject.transform, CSTransform.GetX(gameObject.transform) + num5 * 3f);
+                if (CSTransform.GetX(bonus.transform) + 100f < viewLeftX) {
+                    CSTransform.SetX(bonus.transform, CSTransform.GetX(bonus.transform) + halfViewWidth * 3f);
                 }
             }
             // The big bonus panel hides after 1 s on screen.
