@@ -37,9 +37,9 @@ internal class TutorialSectionDone : TutorialSection
     /// </summary>
     public void dropFinishline() {
         Camera main = Camera.main;
-        float num = main.aspect * main.orthographicSize;
-        float num2 = CSTransform.GetX(main.transform) + num + 50f;
-        RaycastHit2D raycastHit2D = Physics2D.Raycast(new Vector2(num2, 1300f), new Vector2(0f, -1f), 2000f, (int)context.groundMask);
+        float halfViewWidth = main.aspect * main.orthographicSize;
+        float finishX = CSTransform.GetX(main.transform) + halfViewWidth + 50f;
+        RaycastHit2D raycastHit2D = Physics2D.Raycast(new Vector2(finishX, 1300f), new Vector2(0f, -1f), 2000f, (int)context.groundMask);
         Vector2 point = raycastHit2D.point;
         CSTransform.SetValues(this.context.finishLine.transform, point.x, point.y + 25f);
     }
