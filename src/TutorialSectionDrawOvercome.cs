@@ -49,12 +49,12 @@ internal class TutorialSectionDrawOvercome : TutorialSection
             return;
         }
         if (this.internState == TutorialSectionDrawOvercome.InternState.WaitForUserToOvercome) {
-            bool flag = this.mushrooms.onUpdateContinuesMushrooms();
-            if (flag) {
+            bool allPassed = this.mushrooms.onUpdateContinuesMushrooms();
+            if (allPassed) {
                 // Index 1 is clamped by setDone to the single mark that init(1) set up.
                 this.context.tutorialRight.setDone(1);
             }
-            if (flag && !this.done) {
+            if (allPassed && !this.done) {
                 this.context.tutorialHandOvercome.setVisible(false);
                 this.context.tutorialText.setVisible(false);
                 this.context.tutorialRight.setVisible(false);
@@ -95,15 +95,13 @@ internal class TutorialSectionDrawOvercome : TutorialSection
             }
         } else {
             if (this.internState == TutorialSectionDrawOvercome.InternState.FinalCleanup) {
-                bool flag2 = this.mushrooms.onUpdateMushroomRemoval(time);
-                if (flag2) {
+                if (this.mushrooms.onUpdateMushroomRemoval(time)) {
                     this.internState = TutorialSectionDrawOvercome.InternState.Done;
                 }
                 return;
             }
             if (this.internState == TutorialSectionDrawOvercome.InternState.CleanupAfterWrong) {
-                bool flag3 = this.mushrooms.onUpdateMushroomRemoval(time);
-                if (flag3) {
+                if (this.mushrooms.onUpdateMushroomRemoval(time)) {
                     this.internState = TutorialSectionDrawOvercome.InternState.WaitForUserToOvercome;
                     this.mushrooms.dropObstacles();
                     return;

@@ -48,8 +48,7 @@ internal class TutorialSectionDrawOvercome2 : TutorialSection
             this.context.tutorialRight.setVisible(true);
             this.context.tutorialRight.init(3);
         } else if (this.internState == TutorialSectionDrawOvercome2.InternState.WaitForUserToOvercome) {
-            bool flag = this.mushrooms.onUpdateContinuesMushrooms(3);
-            if (flag) {
+            if (this.mushrooms.onUpdateContinuesMushrooms(3)) {
                 // passedMushrooms counts from 1, so the mark index is one less.
                 this.context.tutorialRight.setDone(this.mushrooms.passedMushrooms - 1);
                 if (this.mushrooms.passedMushrooms < 3) {
@@ -95,14 +94,13 @@ internal class TutorialSectionDrawOvercome2 : TutorialSection
                 }
             }
         } else if (this.internState == TutorialSectionDrawOvercome2.InternState.CleanupAfterWrong || this.internState == TutorialSectionDrawOvercome2.InternState.FinalCleanup) {
-            bool flag2 = this.mushrooms.onUpdateMushroomRemoval(time);
-            if (flag2) {
+            if (this.mushrooms.onUpdateMushroomRemoval(time)) {
                 this.internState = ((this.internState == TutorialSectionDrawOvercome2.InternState.FinalCleanup) ? TutorialSectionDrawOvercome2.InternState.Done : TutorialSectionDrawOvercome2.InternState.WaitForUserToOvercome);
             }
         } else if (this.internState == TutorialSectionDrawOvercome2.InternState.ShowAwesome) {
-            bool flag3 = this.mushrooms.onUpdateMushroomRemoval(time);
+            bool mushroomsRemoved = this.mushrooms.onUpdateMushroomRemoval(time);
             // Moves on only when the mushrooms are gone and at least 2 s have passed.
-            if (flag3 && time - this.internTime > 2f) {
+            if (mushroomsRemoved && time - this.internTime > 2f) {
                 this.internState = TutorialSectionDrawOvercome2.InternState.Done;
                 this.context.ButtonNextClicked();
                 this.context.tutorialAwesome.setVisible(false);
