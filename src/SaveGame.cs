@@ -69,10 +69,10 @@ public class SaveGame {
 		// GameCore is found by object name and cached. If it is not found, the tester and demo
 		// flags keep their defaults, and the lookup is tried again on the next session.
 		if (gameCore == null) {
-			GameObject obj = GameObject.Find("GameCore");
+			GameObject gameCoreObject = GameObject.Find("GameCore");
 			
-			if (obj != null) {
-				gameCore = obj.GetComponent<GameCore>();
+			if (gameCoreObject != null) {
+				gameCore = gameCoreObject.GetComponent<GameCore>();
 			}
 		}
 		
@@ -149,30 +149,30 @@ public class SaveGame {
 		}
 
 		// old sessions didn't save any version infos, skip them
-		string s1 = splitRelevantVersionPart(GameCore.VERSION);
-		string s2 = splitRelevantVersionPart(s.gameVersion);
+		string currentMajor = splitRelevantVersionPart(GameCore.VERSION);
+		string sessionMajor = splitRelevantVersionPart(s.gameVersion);
 		
-		if (s1 != s2) {
+		if (currentMajor != sessionMajor) {
 			return true;
 		}
 		
 		return false;
 	}
 	
-	private string splitRelevantVersionPart (string x) {
-		if (x == null) {
+	private string splitRelevantVersionPart (string version) {
+		if (version == null) {
 			return null;
 		}
 		
 		try {
 			// split "1.0.0" on each '.' -> only return "1" part
-			string[] result = x.Split('.');
+			string[] parts = version.Split('.');
 			
-			if (result == null || result.Length != 3) {
+			if (parts == null || parts.Length != 3) {
 				return null;
 			}
 			
-			return result[0];
+			return parts[0];
 		} catch (System.Exception) {
 		}
 		
