@@ -232,8 +232,8 @@ public class SaveGame {
 				
 				// The best bonus is chosen by ratio, not by count. For example, 4 of 4 (1.0)
 				// replaces 9 of 10 (0.9). A zero bonusCount counts as ratio 0.
-				float relCollectedBonusNew = (s.bonusCount <= 0) ? 0 : (float)s.collectedBonus / (float)s.bonusCount;
-				float relCollectedBonusOld = (overview.bonusCount <= 0) ? 0 : (float)overview.maxCollectedBonus / (float)overview.bonusCount;
+				float relCollectedBonusNew = (s.bonusCount <= 0) ? 0 : (float)s.collectedBonus / s.bonusCount;
+				float relCollectedBonusOld = (overview.bonusCount <= 0) ? 0 : (float)overview.maxCollectedBonus / overview.bonusCount;
 					
 				if (relCollectedBonusNew > relCollectedBonusOld) {
 					overview.maxCollectedBonus = s.collectedBonus;
@@ -327,7 +327,7 @@ public class SaveGame {
 			
 			// Each group's flag is written after its sixth level. lvlIdx 5 gives 6/6 = 1, which
 			// writes group 0, and lvlIdx 17 gives 3, which writes group 2.
-			var levelGroup = (int)((float)(lvlIdx + 1) / (float)levelGroupSize);
+			var levelGroup = (int)((float)(lvlIdx + 1) / levelGroupSize);
 			if (levelGroup != currentGroup) {
 				worldOverview.levelGroupBonusLevel[currentGroup] = currentGroupIsFinished;
 				currentGroupIsFinished = true;
