@@ -292,10 +292,10 @@ public class SaveGame {
 	public WorldOverview getWorldOverview (string worldName) {
 		WorldOverview worldOverview = new WorldOverview();
 		
-		int levelGroupSize = 6;
-		int numLevels = 18;
+		int levelGroupSize = NUM_LEVELS_PER_GROUP;
+		int numLevels = NUM_LEVELS_PER_WORLD;
 		
-		var numGroups = Mathf.CeilToInt((float) numLevels / (float) levelGroupSize); 
+		var numGroups = Mathf.CeilToInt((float) numLevels / levelGroupSize); 
 		
 		worldOverview.levelOverviews = new LevelOverview[SaveGame.NUM_LEVELS_PER_WORLD];
 		worldOverview.levelGroupBonusLevel = new bool[numGroups];
