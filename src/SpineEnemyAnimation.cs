@@ -60,6 +60,6 @@ public abstract class SpineEnemyAnimation : MonoBehaviour, IEnemyAnimation
 
 	public Vector2 getSpatialSize()
 	{
-		return new Vector2 ((float)this.getSpatialWidth (), (float)this.getSpatialHeight ());
+		return new Vector2 (this.getSpatialWidth (), this.getSpatialHeight ());
 	}
 }
