@@ -69,7 +69,7 @@ public class TakeScreenshotScaled : MonoBehaviour
         return path;
     }
 
-    IEnumerator ScreenshotEncode(int w, int h, String postfix)
+    IEnumerator ScreenshotEncode(int width, int height, String postfix)
     {
         // A leftover render texture ends the coroutine at once, and inProgress is then never
         // reset.
@@ -78,8 +78,6 @@ public class TakeScreenshotScaled : MonoBehaviour
             yield break;
         }
 
-        int width = w;
-        int height = h;
         renderTexture = new RenderTexture(width, height, 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear);
         Camera.main.targetTexture = renderTexture;
 
@@ -87,21 +85,21 @@ public class TakeScreenshotScaled : MonoBehaviour
 
 		Canvas[] allCanvases = GameObject.FindObjectsOfType<Canvas>();
 
-		CameraQuad[] allTextureScroller = GameObject.FindObjectsOfType<CameraQuad>();
-        TextureScroller[] allTextureScroller2 = GameObject.FindObjectsOfType<TextureScroller>();
+		CameraQuad[] allCameraQuads = GameObject.FindObjectsOfType<CameraQuad>();
+        TextureScroller[] allTextureScrollers = GameObject.FindObjectsOfType<TextureScroller>();
 
-        MainCamera mk = GameObject.FindObjectOfType<MainCamera>();
+        MainCamera mainCamera = GameObject.FindObjectOfType<MainCamera>();
         // The camera and the scrolling backgrounds are resized to the target resolution before
         // rendering, and they are reset to the real screen size at the end.
-        mk.ForceScreen(width, height);
-        foreach (var ts in allTextureScroller)
+        mainCamera.ForceScreen(width, height);
+        foreach (var quad in allCameraQuads)
         {
-            ts.forcedUpdate(width, height);
+            quad.forcedUpdate(width, height);
         }
 
-        foreach (var ts in allTextureScroller2)
+        foreach (var scroller in allTextureScrollers)
         {
-            ts.forcedUpdate(width, height);
+            scroller.forcedUpdate(width, height);
         }
 
         // wait for graphics to render
@@ -159,15 +157,15 @@ public class TakeScreenshotScaled : MonoBehaviour
         DestroyObject(renderTexture);
         renderTexture = null;
 
-        mk.DisableForceScreen();
-        foreach(var ts in allTextureScroller)
+        mainCamera.DisableForceScreen();
+        foreach(var quad in allCameraQuads)
         {
-            ts.forcedUpdate(Screen.width, Screen.height);
+            quad.forcedUpdate(Screen.width, Screen.height);
         }
 
-        foreach (var ts in allTextureScroller2)
+        foreach (var scroller in allTextureScrollers)
         {
-            ts.forcedUpdate(Screen.width, Screen.height);
+            scroller.forcedUpdate(Screen.width, Screen.height);
         }
 
         inProgress = false;
