@@ -116,13 +116,13 @@ public class TakeScreenshotScaled : MonoBehaviour
             // reference height: with a reference height of 1080 and a 3840x2160 target it becomes
             // 1920x1080. The grow is split around the pivot.
             if (canvasScale != null && canvasScale.uiScaleMode == CanvasScaler.ScaleMode.ScaleWithScreenSize) {
-                Vector2 cssize = rectTransf.rect.size;
-                Vector2 delta1new = ((new Vector2(width, height)) - cssize);
-                delta1new = new Vector2(width / (float)height * referenceHeight, referenceHeight) - cssize;
-                rectTransf.offsetMin = rectTransf.offsetMin - new Vector2(delta1new.x * rectTransf.pivot.x, delta1new.y * rectTransf.pivot.y);
-                rectTransf.offsetMax = rectTransf.offsetMax + new Vector2(delta1new.x * (1f - rectTransf.pivot.x), delta1new.y * (1f - rectTransf.pivot.y));
+                Vector2 canvasSize = rectTransf.rect.size;
+                Vector2 sizeGrow = ((new Vector2(width, height)) - canvasSize);
+                sizeGrow = new Vector2(width / (float)height * referenceHeight, referenceHeight) - canvasSize;
+                rectTransf.offsetMin = rectTransf.offsetMin - new Vector2(sizeGrow.x * rectTransf.pivot.x, sizeGrow.y * rectTransf.pivot.y);
+                rectTransf.offsetMax = rectTransf.offsetMax + new Vector2(sizeGrow.x * (1f - rectTransf.pivot.x), sizeGrow.y * (1f - rectTransf.pivot.y));
 
-                Debug.Log("DELTA: " + delta1new);
+                Debug.Log("DELTA: " + sizeGrow);
 
                 // The canvas scale is multiplied by target height over screen height, so a 2160
                 // target on a 1080 screen doubles it.
