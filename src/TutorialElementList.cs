@@ -55,8 +55,8 @@ public class TutorialElementList
 
         foreach (TutorialElement elem in elements)
         {
-            bool sectionDoneVisible = elem.update(time);
-            if (sectionDoneVisible)
+            bool slideFinished = elem.update(time);
+            if (slideFinished)
             {
                 this.parent.SendMessage("OnTutorialElementChange", elem, SendMessageOptions.DontRequireReceiver);
             }
@@ -72,8 +72,8 @@ public class TutorialElementList
 
         foreach (TutorialElement elem in elements)
         {
-            bool sectionDoneVisible = elem.update(time);
-            if (sectionDoneVisible)
+            bool slideFinished = elem.update(time);
+            if (slideFinished)
             {
                 this.parent.SendMessage("OnTutorialElementChange", elem, SendMessageOptions.DontRequireReceiver);
             }
