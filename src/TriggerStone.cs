@@ -8,14 +8,14 @@ public class TriggerStone : MonoBehaviour {
         {
 
             GameObject group = GameObject.Find("SimpleKillerGroup");
-            var list = group.GetComponentsInChildren<MushroomSizer>();
-            foreach (var x in list)
+            var sizers = group.GetComponentsInChildren<MushroomSizer>();
+            foreach (var sizer in sizers)
             {
                 // Mushrooms farther along x wait longer, 1500 units per second, e.g. 3000 units
                 // gives 2 s.
-                float distance = Mathf.Abs(this.transform.position.x - x.transform.position.x);
-                x.suspendTime = distance/1500f;
-                x.collisionWithValnerelObject(null);
+                float distance = Mathf.Abs(this.transform.position.x - sizer.transform.position.x);
+                sizer.suspendTime = distance/1500f;
+                sizer.collisionWithValnerelObject(null);
             }
         }
     }
