@@ -199,9 +199,9 @@ public class TutorialControl : MonoBehaviour
         // The skip button runs on unscaled time so it still animates while game time is paused or
         // slowed; the other elements use game time.
         unscaledTime += Time.unscaledDeltaTime;
-        bool sectionDoneVisible = tutorialSkipButton.update(unscaledTime);
+        bool slideFinished = tutorialSkipButton.update(unscaledTime);
 
-        if (sectionDoneVisible)
+        if (slideFinished)
         {
             if (currentSection != null)
             {
@@ -214,9 +214,9 @@ public class TutorialControl : MonoBehaviour
 
         foreach (TutorialElement elem in elementList)
         {
-            sectionDoneVisible = elem.update(time);
+            slideFinished = elem.update(time);
 
-            if (sectionDoneVisible)
+            if (slideFinished)
             {
                 if (currentSection != null)
                 {
