@@ -209,8 +209,7 @@ public class TutorialControl : MonoBehaviour
             }
         }
 
-        float delat = TimeEx.GameDeltaTime;
-        time += delat;
+        time += TimeEx.GameDeltaTime;
 
         foreach (TutorialElement elem in elementList)
         {
