@@ -177,19 +177,19 @@ public class TutorialControl : MonoBehaviour
         yield return new WaitForEndOfFrame();
 
         // disable real controls
-        MagicWand wand = GameObject.FindObjectOfType<MagicWand>();
-        if (wand != null)
+        MagicWand sceneWand = GameObject.FindObjectOfType<MagicWand>();
+        if (sceneWand != null)
         {
             // Wand input goes to this object, so drawing callbacks such as onMagicEnd reach the
             // tutorial instead of the normal game.
-            wand.listener = this.gameObject;
+            sceneWand.listener = this.gameObject;
         }
 
         // disable real witch
-        WitchAi wai = FindObjectOfType<WitchAi>();
-        if (wai)
+        WitchAi realWitch = FindObjectOfType<WitchAi>();
+        if (realWitch)
         {
-            wai.gameObject.SetActive(false);
+            realWitch.gameObject.SetActive(false);
         }
     }
 
