@@ -167,7 +167,7 @@ public class TutorialControl : MonoBehaviour
         {
             // Pitch rises with progress, from 1 up to 1.4 when collected equals numToCollect.
             // numToCollect must not be 0.
-            audioSource.pitch = 1 + ((float)collected / (float)numToCollect) * 0.4f;
+            audioSource.pitch = 1 + ((float)collected / numToCollect) * 0.4f;
         }
     }
 
