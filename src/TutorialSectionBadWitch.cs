@@ -28,7 +28,7 @@ internal class TutorialSectionBadWitch : TutorialSection
             "\n"
         });
         this.context.tutorialText.setVisible(true);
-        this.context.tutorialRight.init(3);
+        this.context.tutorialRight.init(TutorialSectionBadWitch.REQUIRED_STEPS);
     }
 
     public override void onTutorialElementStateChange(TutorialElement element) {
@@ -93,10 +93,10 @@ internal class TutorialSectionBadWitch : TutorialSection
             this.numSuccessProtections++;
             // Blocks 1 and 2 tick progress marks 0 and 1; the third block finishes the step
             // instead.
-            if (this.numSuccessProtections < 3) {
+            if (this.numSuccessProtections < TutorialSectionBadWitch.REQUIRED_STEPS) {
                 this.context.tutorialRight.setDone(this.numSuccessProtections - 1);
                 this.context.playSound(this.context.successStepSound, this.numSuccessProtections, TutorialSectionBadWitch.REQUIRED_STEPS);
-            } else if (this.numSuccessProtections == 3 && !this.done) {
+            } else if (this.numSuccessProtections == TutorialSectionBadWitch.REQUIRED_STEPS && !this.done) {
                 this.context.tutorialText.setVisible(false);
                 if (this.context.successSound) {
                     Object.Instantiate<GameObject>(this.context.successSound);

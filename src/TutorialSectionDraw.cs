@@ -21,7 +21,7 @@ internal class TutorialSectionDraw : TutorialSection
             "\n"
         });
         this.context.tutorialText.setVisible(true);
-        this.context.tutorialRight.init(3);
+        this.context.tutorialRight.init(TutorialSectionDraw.REQUIRED_STEPS);
     }
 
     public override void update(float time) {

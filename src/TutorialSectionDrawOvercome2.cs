@@ -46,16 +46,16 @@ internal class TutorialSectionDrawOvercome2 : TutorialSection
             // Drops three mushrooms 300 units apart.
             this.mushrooms.dropSomeMushrooms(3, 300f);
             this.context.tutorialRight.setVisible(true);
-            this.context.tutorialRight.init(3);
+            this.context.tutorialRight.init(TutorialSectionDrawOvercome2.REQUIRED_STEPS);
         } else if (this.internState == TutorialSectionDrawOvercome2.InternState.WaitForUserToOvercome) {
             if (this.mushrooms.onUpdateContinuesMushrooms(3)) {
                 // passedMushrooms counts from 1, so the mark index is one less.
                 this.context.tutorialRight.setDone(this.mushrooms.passedMushrooms - 1);
-                if (this.mushrooms.passedMushrooms < 3) {
-                    this.context.playSound(this.context.successStepSound, this.mushrooms.passedMushrooms, 3);
+                if (this.mushrooms.passedMushrooms < TutorialSectionDrawOvercome2.REQUIRED_STEPS) {
+                    this.context.playSound(this.context.successStepSound, this.mushrooms.passedMushrooms, TutorialSectionDrawOvercome2.REQUIRED_STEPS);
                 }
             }
-            if (this.mushrooms.passedMushrooms >= 3 && !this.done) {
+            if (this.mushrooms.passedMushrooms >= TutorialSectionDrawOvercome2.REQUIRED_STEPS && !this.done) {
                 this.context.tutorialHandOvercome.setVisible(false);
                 this.context.tutorialText.setVisible(false);
                 this.context.tutorialRight.setVisible(false);
@@ -77,7 +77,7 @@ internal class TutorialSectionDrawOvercome2 : TutorialSection
                 // A failure resets the count and the marks, so the three mushrooms have to be
                 // passed in a single run.
                 this.mushrooms.passedMushrooms = 0;
-                this.context.tutorialRight.init(3);
+                this.context.tutorialRight.init(TutorialSectionDrawOvercome2.REQUIRED_STEPS);
                 this.context.wand.clear();
                 if (this.context.wrongSound) {
                     Object.Instantiate<GameObject>(this.context.wrongSound);
