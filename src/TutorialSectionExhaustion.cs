@@ -33,7 +33,7 @@ class TutorialSectionExhaustion : TutorialSection
 
         if (context.sfxGuiElementAppear)
         {
-            var obj = GameObject.Instantiate(context.sfxGuiElementAppear);
+            GameObject.Instantiate(context.sfxGuiElementAppear);
         }
     }
 

@@ -31,7 +31,7 @@ class TutorialSectionLevel : TutorialSection
 
         if (context.sfxGuiElementAppear)
         {
-            var obj = GameObject.Instantiate(context.sfxGuiElementAppear);
+            GameObject.Instantiate(context.sfxGuiElementAppear);
         }
     }
 

@@ -165,7 +165,7 @@ class TutorialSectionOvertakeWitch : TutorialSection
 
         if (context.wrongSound)
         {
-            var obj = GameObject.Instantiate(context.wrongSound);
+            GameObject.Instantiate(context.wrongSound);
         }
         
         mushrooms.prepareCleanup();
