@@ -96,13 +96,13 @@ class TutorialSectionOvertakeWitch : TutorialSection
         {    
             // Success is decided by the obstacle manager; done keeps the success branch from
             // running more than once.
-            var clean = mushrooms.onUpdateContinuesMushrooms();
+            var allPassed = mushrooms.onUpdateContinuesMushrooms();
            
-            if (clean && !done)
+            if (allPassed && !done)
                 {
                     context.tutorialRight.setDone(1);
 
-                    if (clean)
+                    if (allPassed)
                     {
                         context.tutorialRight.setVisible(false);
                         context.tutorialNoOvertake.setVisible(false);
@@ -131,8 +131,7 @@ class TutorialSectionOvertakeWitch : TutorialSection
         else if (internState == InternState.MushroomsClean)
         {
            // After a failure, waits until the old mushrooms are removed, then drops a new set.
-           var clean = mushrooms.onUpdateMushroomRemoval(time);
-           if (clean)
+           if (mushrooms.onUpdateMushroomRemoval(time))
                {
                     internState = InternState.Mushrooms;
                     mushrooms.dropObstacles();
