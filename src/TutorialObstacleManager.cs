@@ -101,11 +101,11 @@ internal class TutorialObstacleManager
     private GameObject dropMushroom(float x, float yOffset) {
         // Casts straight down from y 1300 over 2000 units to find the ground; with no hit, point
         // is (0,0).
-        RaycastHit2D raycastHit2D = Physics2D.Raycast(new Vector2(x, 1300f), new Vector2(0f, -1f), 2000f, (int)context.groundMask);
-        Vector2 point = raycastHit2D.point;
-        GameObject gameObject = Object.Instantiate<GameObject>(context.mushroomPrefab);
-        CSTransform.SetValues(gameObject.transform, point.x, point.y + yOffset);
-        return gameObject;
+        RaycastHit2D hit = Physics2D.Raycast(new Vector2(x, 1300f), new Vector2(0f, -1f), 2000f, (int)context.groundMask);
+        Vector2 point = hit.point;
+        GameObject mushroom = Object.Instantiate<GameObject>(context.mushroomPrefab);
+        CSTransform.SetValues(mushroom.transform, point.x, point.y + yOffset);
+        return mushroom;
     }
 
     /// <summary>
@@ -114,12 +114,12 @@ internal class TutorialObstacleManager
     /// </summary>
     public void prepareCleanup() {
         int index = 0;
-        foreach (GameObject gameObject in this.placedObstacles) {
-            TutorialMushroomAddonComponent tutorialMushroomAddonComponent = gameObject.AddComponent<TutorialMushroomAddonComponent>();
-            tutorialMushroomAddonComponent.startX = CSTransform.GetX(gameObject.transform);
-            tutorialMushroomAddonComponent.startY = CSTransform.GetY(gameObject.transform);
-            tutorialMushroomAddonComponent.startTime = context.time + index * 0.1f;
-            gameObject.GetComponent<Collider2D>().enabled = false;
+        foreach (GameObject mushroom in this.placedObstacles) {
+            TutorialMushroomAddonComponent addon = mushroom.AddComponent<TutorialMushroomAddonComponent>();
+            addon.startX = CSTransform.GetX(mushroom.transform);
+            addon.startY = CSTransform.GetY(mushroom.transform);
+            addon.startTime = context.time + index * 0.1f;
+            mushroom.GetComponent<Collider2D>().enabled = false;
             index++;
         }
     }
@@ -131,10 +131,10 @@ internal class TutorialObstacleManager
     public bool onUpdateMushroomRemoval(float time) {
         float lastProgress = 1f;
         int visited = 0;
-        foreach (GameObject gameObject in this.placedObstacles) {
-            TutorialMushroomAddonComponent addon = gameObject.GetComponent<TutorialMushroomAddonComponent>();
+        foreach (GameObject mushroom in this.placedObstacles) {
+            TutorialMushroomAddonComponent addon = mushroom.GetComponent<TutorialMushroomAddonComponent>();
             float progress = Mathf.Clamp01((time - addon.startTime) / 0.7f);
-            CSTransform.SetY(gameObject.transform, addon.startY - Interpolate2.SineEaseIn(0f, 800f, progress));
+            CSTransform.SetY(mushroom.transform, addon.startY - Interpolate2.SineEaseIn(0f, 800f, progress));
             visited++;
             // Only the last mushroom's progress decides completion; it starts latest, so the
             // others are done by then.
