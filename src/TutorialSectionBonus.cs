@@ -101,9 +101,9 @@ internal class TutorialSectionBonus : TutorialSection
     }
 
     public GameObject dropBonus(float x, float y) {
-        GameObject gameObject = Object.Instantiate<GameObject>(this.context.bonusPrefab);
-        CSTransform.SetValues(gameObject.transform, x, y);
-        return gameObject;
+        GameObject bonus = Object.Instantiate<GameObject>(this.context.bonusPrefab);
+        CSTransform.SetValues(bonus.transform, x, y);
+        return bonus;
     }
 
     private enum InternState

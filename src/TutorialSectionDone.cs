@@ -39,8 +39,8 @@ internal class TutorialSectionDone : TutorialSection
         Camera main = Camera.main;
         float halfViewWidth = main.aspect * main.orthographicSize;
         float finishX = CSTransform.GetX(main.transform) + halfViewWidth + 50f;
-        RaycastHit2D raycastHit2D = Physics2D.Raycast(new Vector2(finishX, 1300f), new Vector2(0f, -1f), 2000f, (int)context.groundMask);
-        Vector2 point = raycastHit2D.point;
+        RaycastHit2D hit = Physics2D.Raycast(new Vector2(finishX, 1300f), new Vector2(0f, -1f), 2000f, (int)context.groundMask);
+        Vector2 point = hit.point;
         CSTransform.SetValues(this.context.finishLine.transform, point.x, point.y + 25f);
     }
 
