@@ -107,7 +107,7 @@ internal class TutorialMushroomManager
         return avrgPosX <= 0.09f;
     }
 
-    public void dropSomeMushrooms(int num, float distance = 300)
+    public void dropSomeMushrooms(int count, float distance = 300)
     {
         Camera cam = Camera.main;
 
@@ -117,7 +117,7 @@ internal class TutorialMushroomManager
         // they appear out of view.
         float maxX = CSTransform.GetX(cam.transform) + camWidth + 250; // some more for the right cam border
 
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < count; i++)
         {
             GameObject ms = dropMushroom(maxX);
             placedMushrooms.Add(ms);
