@@ -69,10 +69,10 @@ public class SaveGame {
 		// GameCore is found by object name and cached. If it is not found, the tester and demo
 		// flags keep their defaults, and the lookup is tried again on the next session.
 		if (gameCore == null) {
-			GameObject obj = GameObject.Find("GameCore");
+			GameObject gameCoreObject = GameObject.Find("GameCore");
 			
-			if (obj != null) {
-				gameCore = obj.GetComponent<GameCore>();
+			if (gameCoreObject != null) {
+				gameCore = gameCoreObject.GetComponent<GameCore>();
 			}
 		}
 		
@@ -149,30 +149,30 @@ public class SaveGame {
 		}
 
 		// old sessions didn't save any version infos, skip them
-		string s1 = splitRelevantVersionPart(GameCore.VERSION);
-		string s2 = splitRelevantVersionPart(s.gameVersion);
+		string currentMajor = splitRelevantVersionPart(GameCore.VERSION);
+		string sessionMajor = splitRelevantVersionPart(s.gameVersion);
 		
-		if (s1 != s2) {
+		if (currentMajor != sessionMajor) {
 			return true;
 		}
 		
 		return false;
 	}
 	
-	private string splitRelevantVersionPart (string x) {
-		if (x == null) {
+	private string splitRelevantVersionPart (string version) {
+		if (version == null) {
 			return null;
 		}
 		
 		try {
 			// split "1.0.0" on each '.' -> only return "1" part
-			string[] result = x.Split('.');
+			string[] parts = version.Split('.');
 			
-			if (result == null || result.Length != 3) {
+			if (parts == null || parts.Length != 3) {
 				return null;
 			}
 			
-			return result[0];
+			return parts[0];
 		} catch (System.Exception) {
 		}
 		
@@ -232,8 +232,8 @@ public class SaveGame {
 				
 				// The best bonus is chosen by ratio, not by count. For example, 4 of 4 (1.0)
 				// replaces 9 of 10 (0.9). A zero bonusCount counts as ratio 0.
-				float relCollectedBonusNew = (s.bonusCount <= 0) ? 0 : (float)s.collectedBonus / (float)s.bonusCount;
-				float relCollectedBonusOld = (overview.bonusCount <= 0) ? 0 : (float)overview.maxCollectedBonus / (float)overview.bonusCount;
+				float relCollectedBonusNew = (s.bonusCount <= 0) ? 0 : (float)s.collectedBonus / s.bonusCount;
+				float relCollectedBonusOld = (overview.bonusCount <= 0) ? 0 : (float)overview.maxCollectedBonus / overview.bonusCount;
 					
 				if (relCollectedBonusNew > relCollectedBonusOld) {
 					overview.maxCollectedBonus = s.collectedBonus;
@@ -292,10 +292,10 @@ public class SaveGame {
 	public WorldOverview getWorldOverview (string worldName) {
 		WorldOverview worldOverview = new WorldOverview();
 		
-		int levelGroupSize = 6;
-		int numLevels = 18;
+		int levelGroupSize = NUM_LEVELS_PER_GROUP;
+		int numLevels = NUM_LEVELS_PER_WORLD;
 		
-		var numGroups = Mathf.CeilToInt((float) numLevels / (float) levelGroupSize); 
+		var numGroups = Mathf.CeilToInt((float) numLevels / levelGroupSize); 
 		
 		worldOverview.levelOverviews = new LevelOverview[SaveGame.NUM_LEVELS_PER_WORLD];
 		worldOverview.levelGroupBonusLevel = new bool[numGroups];
@@ -327,7 +327,7 @@ public class SaveGame {
 			
 			// Each group's flag is written after its sixth level. lvlIdx 5 gives 6/6 = 1, which
 			// writes group 0, and lvlIdx 17 gives 3, which writes group 2.
-			var levelGroup = (int)((float)(lvlIdx + 1) / (float)levelGroupSize);
+			var levelGroup = (int)((float)(lvlIdx + 1) / levelGroupSize);
 			if (levelGroup != currentGroup) {
 				worldOverview.levelGroupBonusLevel[currentGroup] = currentGroupIsFinished;
 				currentGroupIsFinished = true;

@@ -167,7 +167,7 @@ public class TutorialControl : MonoBehaviour
         {
             // Pitch rises with progress, from 1 up to 1.4 when collected equals numToCollect.
             // numToCollect must not be 0.
-            audioSource.pitch = 1 + ((float)collected / (float)numToCollect) * 0.4f;
+            audioSource.pitch = 1 + ((float)collected / numToCollect) * 0.4f;
         }
     }
 
@@ -177,19 +177,19 @@ public class TutorialControl : MonoBehaviour
         yield return new WaitForEndOfFrame();
 
         // disable real controls
-        MagicWand wand = GameObject.FindObjectOfType<MagicWand>();
-        if (wand != null)
+        MagicWand sceneWand = GameObject.FindObjectOfType<MagicWand>();
+        if (sceneWand != null)
         {
             // Wand input goes to this object, so drawing callbacks such as onMagicEnd reach the
             // tutorial instead of the normal game.
-            wand.listener = this.gameObject;
+            sceneWand.listener = this.gameObject;
         }
 
         // disable real witch
-        WitchAi wai = FindObjectOfType<WitchAi>();
-        if (wai)
+        WitchAi realWitch = FindObjectOfType<WitchAi>();
+        if (realWitch)
         {
-            wai.gameObject.SetActive(false);
+            realWitch.gameObject.SetActive(false);
         }
     }
 
@@ -199,9 +199,9 @@ public class TutorialControl : MonoBehaviour
         // The skip button runs on unscaled time so it still animates while game time is paused or
         // slowed; the other elements use game time.
         unscaledTime += Time.unscaledDeltaTime;
-        bool sectionDoneVisible = tutorialSkipButton.update(unscaledTime);
+        bool slideFinished = tutorialSkipButton.update(unscaledTime);
 
-        if (sectionDoneVisible)
+        if (slideFinished)
         {
             if (currentSection != null)
             {
@@ -209,14 +209,13 @@ public class TutorialControl : MonoBehaviour
             }
         }
 
-        float delat = TimeEx.GameDeltaTime;
-        time += delat;
+        time += TimeEx.GameDeltaTime;
 
         foreach (TutorialElement elem in elementList)
         {
-            sectionDoneVisible = elem.update(time);
+            slideFinished = elem.update(time);
 
-            if (sectionDoneVisible)
+            if (slideFinished)
             {
                 if (currentSection != null)
                 {
