@@ -146,12 +146,12 @@ public class PPhysicBody : MonoBehaviour
 
         // The move is split into two half steps. The second half starts from wherever the first
         // half was accepted.
-        Vector2 scaledMoveX = move;
-        scaledMoveX.Scale(new Vector2(0.5f, 0.5f));
-        if (internMove(currentPosition, ref scaledMoveX, 0))
+        Vector2 firstHalfMove = move;
+        firstHalfMove.Scale(new Vector2(0.5f, 0.5f));
+        if (internMove(currentPosition, ref firstHalfMove, 0))
         { 
-            verifiedMove += scaledMoveX;
-            currentPosition += scaledMoveX;
+            verifiedMove += firstHalfMove;
+            currentPosition += firstHalfMove;
         }
 		
 		// internMove clears the contact flags on each call. These copies let the first half step's
@@ -160,11 +160,11 @@ public class PPhysicBody : MonoBehaviour
 		bool _headBlocked = headBlocked;
 		bool _grounded = grounded;
 
-        Vector2 scaledMoveY = move;
-        scaledMoveY.Scale(new Vector2(0.5f, 0.5f));
-		if (internMove(currentPosition, ref scaledMoveY, 1))
+        Vector2 secondHalfMove = move;
+        secondHalfMove.Scale(new Vector2(0.5f, 0.5f));
+		if (internMove(currentPosition, ref secondHalfMove, 1))
         { 
-            verifiedMove += scaledMoveY;
+            verifiedMove += secondHalfMove;
         }
 		
 		blocked = blocked || _blocked;
