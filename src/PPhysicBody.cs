@@ -156,9 +156,9 @@ public class PPhysicBody : MonoBehaviour
 		
 		// internMove clears the contact flags on each call. These copies let the first half step's
 		// contacts survive the second call.
-		bool _blocked = blocked;
-		bool _headBlocked = headBlocked;
-		bool _grounded = grounded;
+		bool firstHalfBlocked = blocked;
+		bool firstHalfHeadBlocked = headBlocked;
+		bool firstHalfGrounded = grounded;
 
         Vector2 secondHalfMove = move;
         secondHalfMove.Scale(new Vector2(0.5f, 0.5f));
@@ -167,9 +167,9 @@ public class PPhysicBody : MonoBehaviour
             verifiedMove += secondHalfMove;
         }
 		
-		blocked = blocked || _blocked;
-		headBlocked = headBlocked || _headBlocked;
-		grounded = grounded || _grounded;
+		blocked = blocked || firstHalfBlocked;
+		headBlocked = headBlocked || firstHalfHeadBlocked;
+		grounded = grounded || firstHalfGrounded;
 		
         transform.Translate( verifiedMove, Space.World );
 
@@ -376,10 +376,10 @@ public class PPhysicBody : MonoBehaviour
             move.y = 0;
         }
 
-        bool _currentGrounded = grounded;
+        bool groundedThisCall = grounded;
         //remember the ground state, for next calling of this class
         grounded = grounded || wasGrounded; 
-        wasGrounded = _currentGrounded;
+        wasGrounded = groundedThisCall;
         
         if (physics.DebugLog)
         {
