@@ -271,11 +271,11 @@ public class PPhysicBody : MonoBehaviour
            
 	            // The vector from the hit point to the ray's full-length end. It measures how far
 	            // the circle overlaps along this ray.
-	            Vector2 contactPoint = (currentAndIntentedPosition + dirs[i] * rayGrowth) - hit[i].point;
-	            if (contactPoint.x < 0) { minimumTranslation.x = Mathf.Min(contactPoint.x, minimumTranslation.x); }
-	                else if (contactPoint.x > 0) { maximumTranslation.x = Mathf.Max(contactPoint.x, maximumTranslation.x); }
-	            if (contactPoint.y < 0) { minimumTranslation.y = Mathf.Min(contactPoint.y, minimumTranslation.y); }
-	                else if (contactPoint.y > 0) { maximumTranslation.y = Mathf.Max(contactPoint.y, maximumTranslation.y); }
+	            Vector2 overlap = (currentAndIntentedPosition + dirs[i] * rayGrowth) - hit[i].point;
+	            if (overlap.x < 0) { minimumTranslation.x = Mathf.Min(overlap.x, minimumTranslation.x); }
+	                else if (overlap.x > 0) { maximumTranslation.x = Mathf.Max(overlap.x, maximumTranslation.x); }
+	            if (overlap.y < 0) { minimumTranslation.y = Mathf.Min(overlap.y, minimumTranslation.y); }
+	                else if (overlap.y > 0) { maximumTranslation.y = Mathf.Max(overlap.y, maximumTranslation.y); }
                     
 				lastHitCollider[i] = hit[i].collider;
 			}
