@@ -400,8 +400,7 @@ public class PPhysicBody : MonoBehaviour
     private float angle(Vector2 p1, Vector2 p2)
     {
         Vector2 v = p2 - p1;
-        float result = Mathf.Atan2(v.y, v.x);
-        return result;
+        return Mathf.Atan2(v.y, v.x);
     }
 
     private enum HitType {
