@@ -46,14 +46,14 @@ public class MushBump : MonoBehaviour
         if (state == InternState.Bouncing)
         {
             float dur = time - stateTime;
-            float v = Mathf.Clamp01(dur / 0.3f);
+            float progress = Mathf.Clamp01(dur / 0.3f);
             // The bounce does two sine periods at ±8%. The result is halved, so the head's rest
             // scale is 0.5.
-            float dy = 1.0f + Mathf.Sin(v * Mathf.PI * 4.0f) * 0.08f;
+            float dy = 1.0f + Mathf.Sin(progress * Mathf.PI * 4.0f) * 0.08f;
 			float dx = dy;
             head.transform.localScale = new Vector3(dx * 0.5f,dy * 0.5f, head.transform.localScale.z);
 
-            if (v >= 1.0f)
+            if (progress >= 1.0f)
             {
                 SetState(InternState.None);
             }
@@ -70,13 +70,13 @@ public class MushBump : MonoBehaviour
         else if (state == InternState.Stressing)
         {
             float dur = time - stateTime;
-            float v = Mathf.Clamp01(dur / 0.3f);
+            float progress = Mathf.Clamp01(dur / 0.3f);
             // The stress pulse is one sine period at ±12%.
-            float dy = 1.0f + Mathf.Sin(v * Mathf.PI * 2.0f) * 0.12f;
+            float dy = 1.0f + Mathf.Sin(progress * Mathf.PI * 2.0f) * 0.12f;
 			float dx = dy;
             head.transform.localScale = new Vector3(dx * 0.5f,dy * 0.5f, head.transform.localScale.z);
 
-            if (v >= 1.0f)
+            if (progress >= 1.0f)
             {
                 SetState(InternState.None);
             }
