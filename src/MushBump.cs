@@ -128,12 +128,12 @@ public class MushBump : MonoBehaviour
                 {
                     var pb = valnerel.GetComponent<PPhysicBody>();
                     Debug.Assert(pb != null);
-                    Vector2 v0 = pb.getPhysicCenter();
-                    Vector2 target = ((Vector2)base.transform.position) + bounceReferencePoint;
+                    Vector2 bodyCenter = pb.getPhysicCenter();
+                    Vector2 referencePoint = ((Vector2)base.transform.position) + bounceReferencePoint;
                     // The push points from the reference point, taken relative to this object,
                     // toward the physics center of the touching object.
-                    Vector2 dirv = (v0 - target);
-                    dir = Mathf.Atan2(dirv.y, dirv.x);
+                    Vector2 pushDir = (bodyCenter - referencePoint);
+                    dir = Mathf.Atan2(pushDir.y, pushDir.x);
                     phy.push(BOUNCE_FACTOR * bouncePower, new Vector2(Mathf.Cos(dir), Mathf.Sin(dir)));
                 }
                 break;
