@@ -145,18 +145,18 @@ public class MushBump : MonoBehaviour
     public void OnDrawGizmosSelected()
     {
         var head = UtilEngine.findChild(this.gameObject, "head");
-        Vector2 plat;
-        plat = new Vector2();
+        Vector2 center;
+        center = new Vector2();
 
         if ((DirectionMode)directionMode == DirectionMode.ReferencePoint)
         {
             UtilDraw.gizmosDrawCross(this.transform.position + (Vector3)(bounceReferencePoint + new Vector2(0.0f, -1.0f)), Color.black, 10.0f);
             UtilDraw.gizmosDrawCross(this.transform.position + (Vector3)(bounceReferencePoint), Color.red , 10.0f);
-            plat = (Vector2)(this.transform.position) + bounceReferencePoint;
+            center = (Vector2)(this.transform.position) + bounceReferencePoint;
         }
         else if (directionMode == DirectionMode.Auto)
         {
-            plat = UtilEngine.getPositionOnSprite(head, new Vector2(0.5f, 0.5f));
+            center = UtilEngine.getPositionOnSprite(head, new Vector2(0.5f, 0.5f));
         }
 
         // The gizmo line length grows with bounce power, for example 80 at a power of 2.
@@ -170,8 +170,8 @@ public class MushBump : MonoBehaviour
             float f = 0.0f;
             for (int i = 0; i < numIterations; i++)
             {
-                Vector3 p2 = (Vector3)(plat + new Vector2(Mathf.Cos(f) * rad, Mathf.Sin(f) * rad));
-                Gizmos.DrawLine(plat, p2);
+                Vector3 p2 = (Vector3)(center + new Vector2(Mathf.Cos(f) * rad, Mathf.Sin(f) * rad));
+                Gizmos.DrawLine(center, p2);
 
                 f += stepSlice;
             }
