@@ -148,7 +148,7 @@ public class MushBump : MonoBehaviour
         Vector2 center;
         center = new Vector2();
 
-        if ((DirectionMode)directionMode == DirectionMode.ReferencePoint)
+        if (directionMode == DirectionMode.ReferencePoint)
         {
             UtilDraw.gizmosDrawCross(this.transform.position + (Vector3)(bounceReferencePoint + new Vector2(0.0f, -1.0f)), Color.black, 10.0f);
             UtilDraw.gizmosDrawCross(this.transform.position + (Vector3)(bounceReferencePoint), Color.red , 10.0f);
@@ -162,10 +162,10 @@ public class MushBump : MonoBehaviour
         // The gizmo line length grows with bounce power, for example 80 at a power of 2.
         float rad = 20.0f + bouncePower * 30.0f;
         Gizmos.color = Color.red;
-        if ( (DirectionMode)directionMode == DirectionMode.ReferencePoint || directionMode == DirectionMode.Auto)
+        if ( directionMode == DirectionMode.ReferencePoint || directionMode == DirectionMode.Auto)
         {
             int numIterations = 12;
-            float stepSlice = Mathf.PI * 2.0f / (float)numIterations;
+            float stepSlice = Mathf.PI * 2.0f / numIterations;
 
             float f = 0.0f;
             for (int i = 0; i < numIterations; i++)
