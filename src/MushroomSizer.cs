@@ -82,15 +82,15 @@ public class MushroomSizer : MonoBehaviour
     /// Sets the starting trunk height and moves the head onto the trunk top. This is ignored once
     /// resizing has begun.
     /// </summary>
-    public void SetSizeScale(float yy)
+    public void SetSizeScale(float scaleY)
     {
         if (state == ResizeState.Resizing || state == ResizeState.Finished)
         {
             return;
         }
 
-        startYScale = yy;
-        trunk.transform.localScale = new Vector3(trunk.transform.localScale.x, yy, trunk.transform.localScale.z);
+        startYScale = scaleY;
+        trunk.transform.localScale = new Vector3(trunk.transform.localScale.x, scaleY, trunk.transform.localScale.z);
         Vector2 trunkTop = getPositionOnSprite(trunk, new Vector2(0.5f, 1.0f));
         head.transform.position = trunkTop - trunkToHeadDist;
     }
@@ -155,28 +155,28 @@ public class MushroomSizer : MonoBehaviour
 	{
 		// Progress is measured in fixed time, not game-scaled time, so it is not slowed by
 		// TimeEx.gameScale.
-		float dt = Time.fixedTime - transformStart;
-		float v = Mathf.Clamp01(dt/resizeDuration);
+		float elapsed = Time.fixedTime - transformStart;
+		float progress = Mathf.Clamp01(elapsed/resizeDuration);
 
-        float yy = 1.0f;
+        float scaleY = 1.0f;
         if (endSize > startYScale)
         {
             float delta = endSize - startYScale;
             // The eased 0..1 progress moves the scale from startYScale toward endSize in either
             // direction. Elastic easing can overshoot past endSize.
-            yy = startYScale + easeFunctionPtr(0.0f, 1.0f, v, 1.0f) * delta;
+            scaleY = startYScale + easeFunctionPtr(0.0f, 1.0f, progress, 1.0f) * delta;
         } else
         {
             float delta = startYScale - endSize;
-            yy = startYScale - easeFunctionPtr(0.0f, 1.0f, v, 1.0f) * delta;
+            scaleY = startYScale - easeFunctionPtr(0.0f, 1.0f, progress, 1.0f) * delta;
         }
 
-        trunk.transform.localScale = new Vector3(trunk.transform.localScale.x,yy, trunk.transform.localScale.z);
+        trunk.transform.localScale = new Vector3(trunk.transform.localScale.x,scaleY, trunk.transform.localScale.z);
 
         Vector2 trunkTop = getPositionOnSprite(trunk, new Vector2(0.5f, 1.0f));
         head.transform.position = trunkTop - trunkToHeadDist;
         
-        if ( v >= 1.0f )
+        if ( progress >= 1.0f )
         {
             endResizing();
         }
