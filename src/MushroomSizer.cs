@@ -217,16 +217,16 @@ public class MushroomSizer : MonoBehaviour
 	Vector2 getPositionOnSprite( GameObject sprGo, Vector2 refPos ) {
 
 		// static calc
-		Vector2 r = new Vector2(0,0);
+		Vector2 position = new Vector2(0,0);
 		SpriteRenderer spr = (SpriteRenderer)sprGo.GetComponent<SpriteRenderer>();
 		if( spr.sprite.packed == true ) {
-			Vector2 rr = UtilEngine.getPositionOnSpriteLocal( spr, refPos);
-			r = spr.gameObject.transform.localToWorldMatrix.MultiplyPoint((Vector3)rr);
+			Vector2 localPosition = UtilEngine.getPositionOnSpriteLocal( spr, refPos);
+			position = spr.gameObject.transform.localToWorldMatrix.MultiplyPoint((Vector3)localPosition);
 		} else {
-            Vector2 rr = UtilEngine.getPositionOnSpriteLocal(spr, refPos);
-            r = spr.gameObject.transform.localToWorldMatrix.MultiplyPoint((Vector3)rr);
+            Vector2 localPosition = UtilEngine.getPositionOnSpriteLocal(spr, refPos);
+            position = spr.gameObject.transform.localToWorldMatrix.MultiplyPoint((Vector3)localPosition);
         }
-		return r;
+		return position;
         
 	}	
 	#endregion
