@@ -146,7 +146,7 @@ public class MushroomSizer : MonoBehaviour
         // prefab reference is cleared.
         yield return new WaitForSeconds(triggerSoundWait);
         GameObject sfx = Instantiate(triggerSound);
-        AudioSource sfxShot = (AudioSource)sfx.GetComponent<AudioSource>();
+        AudioSource sfxShot = sfx.GetComponent<AudioSource>();
         sfxShot.pitch = triggerSoundPitch;
         triggerSound = null;
     }
@@ -218,7 +218,7 @@ public class MushroomSizer : MonoBehaviour
 
 		// static calc
 		Vector2 position = new Vector2(0,0);
-		SpriteRenderer spr = (SpriteRenderer)sprGo.GetComponent<SpriteRenderer>();
+		SpriteRenderer spr = sprGo.GetComponent<SpriteRenderer>();
 		if( spr.sprite.packed == true ) {
 			Vector2 localPosition = UtilEngine.getPositionOnSpriteLocal( spr, refPos);
 			position = spr.gameObject.transform.localToWorldMatrix.MultiplyPoint((Vector3)localPosition);
