@@ -39,9 +39,9 @@ public class MusicManager : MonoBehaviour {
         set {
             _muteMusic = value;
 
-            GameObject obj = GameObject.Find("BackgroundMusic");
-            if (obj) {
-                AudioSource audioSrc = obj.GetComponent<AudioSource>();
+            GameObject musicObj = GameObject.Find("BackgroundMusic");
+            if (musicObj) {
+                AudioSource audioSrc = musicObj.GetComponent<AudioSource>();
                 if (audioSrc != null) {
                     audioSrc.volume = _muteMusic ? 0 : 1;
                 }
@@ -84,8 +84,8 @@ public class MusicManager : MonoBehaviour {
         GameObject musicObj = GameObject.Find("BackgroundMusic");
 
         if (musicObj == null) {
-            UnityEngine.Object obj = Resources.Load("MusicManagerPref");
-            musicObj = Instantiate(obj) as GameObject;
+            UnityEngine.Object prefab = Resources.Load("MusicManagerPref");
+            musicObj = Instantiate(prefab) as GameObject;
             musicObj.name = "BackgroundMusic";
 
             if (musicObj == null) {
@@ -116,10 +116,10 @@ public class MusicManager : MonoBehaviour {
         AudioClip clip = selectedMusic ? selectedMusic.GetClipForScene() : null;
         
         if (clip == null) {
-            GlobalGameOptions go = GlobalGameOptions.getGlobalGameOptions();
+            GlobalGameOptions options = GlobalGameOptions.getGlobalGameOptions();
 
-            if (go && go.selectedMusic != null)
-                clip = go.selectedMusic.GetClipForScene();
+            if (options && options.selectedMusic != null)
+                clip = options.selectedMusic.GetClipForScene();
         }
         
         if (audioSrc != null && clip != null) {            
