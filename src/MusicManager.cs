@@ -210,10 +210,10 @@ public class MusicManager : MonoBehaviour {
         // Over 2 seconds, pitch eases from 1 toward 0. startUglySound is never cleared, so
         // afterwards volume is forced to 0 every frame.
         if (startUglySound) {
-            float v = Interpolate.EaseInCirc(0, 1, Time.time - startedTime, 2);
-            audioSrc.pitch = 1 - v;
+            float pitchDrop = Interpolate.EaseInCirc(0, 1, Time.time - startedTime, 2);
+            audioSrc.pitch = 1 - pitchDrop;
 
-            if (v >= 1) {
+            if (pitchDrop >= 1) {
                 audioSrc.pitch = 1;
                 audioSrc.volume = 0;
             }
