@@ -13,12 +13,12 @@ public class OverlayGui : MonoBehaviour
     void Start()
     {
         valnerelController = GlobalGameOptions.getGlobalGameOptions().MainCharacter.GetComponent<ValnerelController>();
-        var tmp = transform.Find("lifebar/lifebar_front");
-        if (tmp != null)
-            lifebar_front = tmp.gameObject;
-        tmp = transform.Find("magicbar/magicbar_front");
-        if (tmp != null)
-            magicbar_front = tmp.gameObject;
+        var barTransform = transform.Find("lifebar/lifebar_front");
+        if (barTransform != null)
+            lifebar_front = barTransform.gameObject;
+        barTransform = transform.Find("magicbar/magicbar_front");
+        if (barTransform != null)
+            magicbar_front = barTransform.gameObject;
 
     }
 
