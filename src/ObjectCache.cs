@@ -19,21 +19,21 @@ public class ObjectCache {
 
     public GameObject getObject() {
         if (cache.Count == 0) {
-            GameObject o = (GameObject)GameObject.Instantiate(prefab);
+            GameObject created = (GameObject)GameObject.Instantiate(prefab);
             // A running suffix keeps names of new instances distinct.
-            o.name += "_" + (++globalIndex);
+            created.name += "_" + (++globalIndex);
 
             // Fresh and reused objects both get OnReuseObject, so setup can live in one handler.
-            o.SendMessage("OnReuseObject", this, SendMessageOptions.DontRequireReceiver);
-            return o;
+            created.SendMessage("OnReuseObject", this, SendMessageOptions.DontRequireReceiver);
+            return created;
         }
 
-        GameObject retVal = cache[cache.Count - 1];
+        GameObject reused = cache[cache.Count - 1];
         cache.RemoveAt(cache.Count - 1);
 
-        retVal.SetActive(true);
-        retVal.SendMessage("OnReuseObject", this, SendMessageOptions.DontRequireReceiver);
-        return retVal;
+        reused.SetActive(true);
+        reused.SendMessage("OnReuseObject", this, SendMessageOptions.DontRequireReceiver);
+        return reused;
     }
 
     /// <summary>
