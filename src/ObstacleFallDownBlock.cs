@@ -100,8 +100,7 @@ public class ObstacleFallDownBlock : MonoBehaviour, IXMachineObject
 		}
 		else if(cur == stateMoveUpAfterBounce)
 		{
-			float duration = moveUpTime;
-			float percent = smPlayer.getTimeInStatePercentClamped(duration);
+			float percent = smPlayer.getTimeInStatePercentClamped(moveUpTime);
 			// afterBounceDistance is negative (below start), so Y goes from the stop point back to
 			// startY; stopped 1.5 below, it starts at startY - 1.5.
 			CSTransform.SetY(transform, startY + afterBounceDistance - easeFunctionPtrUp(0.0f, 1.0f, percent, 1.0f) * afterBounceDistance);
