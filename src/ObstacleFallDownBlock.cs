@@ -122,8 +122,8 @@ public class ObstacleFallDownBlock : MonoBehaviour, IXMachineObject
 	
 	public void collisionWithValnerelObject(GameObject valnerel)
 	{
-		ValnerelController nc = valnerel.GetComponent<ValnerelController>();
-		nc.life = 0;
+		ValnerelController valnerelController = valnerel.GetComponent<ValnerelController>();
+		valnerelController.life = 0;
 	}
 	
 	
