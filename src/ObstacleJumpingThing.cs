@@ -75,10 +75,8 @@ public class ObstacleJumpingThing : MonoBehaviour {
 		
 		gravity = UtilMath.IncrementTowards(gravity, -physics.GravityMax, speed, timeDelta);
 		
-		float x = xMovementPerSecond*timeDelta;
-		float y = gravity*timeDelta*60.0f;
-		pos.x += x;
-		pos.y += y;
+		pos.x += xMovementPerSecond*timeDelta;
+		pos.y += gravity*timeDelta*60.0f;
 	}
 		
 	public void onGameTriggerEvent(GameTriggerEvent trigger)
