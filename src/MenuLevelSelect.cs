@@ -218,15 +218,15 @@ public class MenuLevelSelect : MonoBehaviour, ITouchable
                         // For the first page, availability also needs at least one level of the
                         // next page played. With one page the index runs past the level list.
                         if (j == 0) {
-                                bool firstLevelPlayed = false;
-                                var offset = countLevel + levelCount;
+                                bool nextPageLevelPlayed = false;
+                                var nextPageStart = countLevel + levelCount;
                                 for (int i = 0; i < levelCount; ++i)
                                 {
-                                        if (worldInfo.levelOverviews[offset + i].numPlayed > 0)
-                                                firstLevelPlayed = true;                                        
+                                        if (worldInfo.levelOverviews[nextPageStart + i].numPlayed > 0)
+                                                nextPageLevelPlayed = true;                                        
                                 }
 
-                                if (!firstLevelPlayed)
+                                if (!nextPageLevelPlayed)
                                         bonusLevelAvailable = false;
                         }
 
