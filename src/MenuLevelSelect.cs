@@ -70,8 +70,8 @@ public class MenuLevelSelect : MonoBehaviour, ITouchable
 
         GameCore GetCore ()
         {
-                var core = GameObject.Find("GameCore");
-                this.core = core == null ? null : core.GetComponent<GameCore> ();
+                var coreObject = GameObject.Find("GameCore");
+                this.core = coreObject == null ? null : coreObject.GetComponent<GameCore> ();
                 return this.core;
         }
         

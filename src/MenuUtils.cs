@@ -147,9 +147,9 @@ public class SwitchMusic : MonoBehaviour
                 // The order must match the MusicState values, because the sprite is picked by
                 // (int)state.
                 spriteList = new Sprite[] { musicOn, musicOff, musicOnBgm, musicOnSfx };
-                var core = GameObject.Find("GameCore");
-                if (core != null) {
-                        this.core = core.GetComponent<GameCore>();
+                var coreObject = GameObject.Find("GameCore");
+                if (coreObject != null) {
+                        this.core = coreObject.GetComponent<GameCore>();
                         this.musicState = this.core.musicEnabled;
                 }
         }
