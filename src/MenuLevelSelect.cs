@@ -710,15 +710,15 @@ public class MenuLevelSelect : MonoBehaviour, ITouchable
 
                 scrollX += pointerDownOffset.x;
 
-                float d = 110;
-                if (pointerDownOffset.x < -d)
+                float flipDistance = 110;
+                if (pointerDownOffset.x < -flipDistance)
                 {
                         if (referenceGroupIndex < groups.Length-1)
                         {
                                 setReferenceGroupIndex(referenceGroupIndex+1);
                         }
                 }
-                if (pointerDownOffset.x > d)
+                if (pointerDownOffset.x > flipDistance)
                 {
                         if (referenceGroupIndex > 0)
                         {
