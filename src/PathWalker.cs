@@ -110,14 +110,14 @@ public class PathWalker : MonoBehaviour
 	            if (this.scanPath != null) this.scanPath.resetToStart();
 			}
 
-			Vector3 p = new Vector3();
+			Vector3 prewalkPosition = new Vector3();
 
 			for (int i = 0; i < steps; ++i)
 			{
 				IPathWalkFeedback f;
 				// Only the main path's position is kept; end feedback during prewalk is ignored,
 				// so a short path does not reverse here.
-				p = this.path.walkOnPath(this.goingForward, this.preWalk / steps, out f);
+				prewalkPosition = this.path.walkOnPath(this.goingForward, this.preWalk / steps, out f);
 				
 				if (this.scanPath != null)
 				{
@@ -125,7 +125,7 @@ public class PathWalker : MonoBehaviour
 				}
 			}
 
-			this.transform.position = p;
+			this.transform.position = prewalkPosition;
         }
         else
         {
