@@ -21,10 +21,10 @@ public class MenuLevelButtonShake : MonoBehaviour
 		float deltaTime = TimeEx.GameDeltaTime;
 		if(temp_shake_intensity > 0)
 		{
-			Vector3 v = Random.insideUnitSphere * temp_shake_intensity * 3;
+			Vector3 offset = Random.insideUnitSphere * temp_shake_intensity * 3;
 			// The random offset is kept on the x axis only, so the button shakes sideways.
-			v.Scale(new Vector3(1, 0, 0));
-			transform.localPosition = originPosition +  v;
+			offset.Scale(new Vector3(1, 0, 0));
+			transform.localPosition = originPosition +  offset;
 			// Intensity drops by shake_decay per second; with the defaults a shake lasts about a
 			// third of a second.
 			temp_shake_intensity -= shake_decay * deltaTime;	
