@@ -108,21 +108,21 @@ public class PPhysicSimpleBody : MonoBehaviour
 			Vector2 downAssist = new Vector2(scanRadius * dirFactor, -scanRadius);
 			dir = new Vector2(0, -1);
 			Vector2 assistOrigin = pos + downAssist;
-			int foundAssistHitTypeThick = internRaycast(ref assistOrigin, ref dir, assistAbyssDown, ground);
+			int foundAbyssProbeHitType = internRaycast(ref assistOrigin, ref dir, assistAbyssDown, ground);
             if (physics.DebugDraw) {
 				drawColor = Color.green;
 				Debug.DrawLine(pos + downAssist, pos + downAssist + dir * assistAbyssDown, drawColor);
 			}
-			if (foundAssistHitTypeThick == -1) {
+			if (foundAbyssProbeHitType == -1) {
 				outColInfo.abyssDetected = true;
 			}
 			else {
                 if (physics.DebugDraw) {
-					UtilDraw.drawCross(colResult[foundAssistHitTypeThick].point, Color.red, 3);
+					UtilDraw.drawCross(colResult[foundAbyssProbeHitType].point, Color.red, 3);
 				}
 				
 				if (foundGroundHitType >= 0) {
-					outColInfo.groundVector = colResult[foundAssistHitTypeThick].point - outColInfo.groundPoint;
+					outColInfo.groundVector = colResult[foundAbyssProbeHitType].point - outColInfo.groundPoint;
 	                if (physics.DebugDraw) {
 	  					downAssist = new Vector2(0, -scanRadius);
 					  	Debug.DrawLine(pos + downAssist * 2, pos + downAssist * 2+ outColInfo.groundVector, Color.white);
