@@ -86,10 +86,10 @@ public class MenuLevelSelect : MonoBehaviour, ITouchable
                 this.referenceGroupIndex = overrideIndex;
 
                 float space = 20;
-                int numPerGroup = 6;
+                int numPerGroup = SaveGame.NUM_LEVELS_PER_GROUP;
 
                 // level groups
-                groups = createLevelGroups(numPerGroup, 18, rectTransform, space);
+                groups = createLevelGroups(numPerGroup, SaveGame.NUM_LEVELS_PER_WORLD, rectTransform, space);
 
                 // move indicator panel on top of menu
                 menu.panelStatisticLegend.transform.SetAsLastSibling();
