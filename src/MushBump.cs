@@ -106,7 +106,7 @@ public class MushBump : MonoBehaviour
         PPhysicController phy = valnerel.GetComponent<PPhysicController>();
         if (phy == null)
             return;
-        float dir = 0.0f;
+        float pushAngle = 0.0f;
         switch (directionMode)
         {
             case DirectionMode.Auto:
@@ -115,14 +115,14 @@ public class MushBump : MonoBehaviour
                 phy.push(BOUNCE_FACTOR * bouncePower);
                 break;
             case DirectionMode.Fixed:
-                dir = fixedDirection * Mathf.Deg2Rad;
-                phy.push(BOUNCE_FACTOR * bouncePower, new Vector2(Mathf.Cos(dir), Mathf.Sin(dir)));
+                pushAngle = fixedDirection * Mathf.Deg2Rad;
+                phy.push(BOUNCE_FACTOR * bouncePower, new Vector2(Mathf.Cos(pushAngle), Mathf.Sin(pushAngle)));
                 break;
             case DirectionMode.FixedAligned:
                 // FixedAligned adds the object's z rotation to the fixed angle, so the bounce
                 // turns with the mushroom.
-                dir = fixedDirection * Mathf.Deg2Rad + base.transform.eulerAngles.z * Mathf.Deg2Rad;
-                phy.push(BOUNCE_FACTOR * bouncePower, new Vector2(Mathf.Cos(dir), Mathf.Sin(dir)));
+                pushAngle = fixedDirection * Mathf.Deg2Rad + base.transform.eulerAngles.z * Mathf.Deg2Rad;
+                phy.push(BOUNCE_FACTOR * bouncePower, new Vector2(Mathf.Cos(pushAngle), Mathf.Sin(pushAngle)));
                 break;
             case DirectionMode.ReferencePoint:
                 {
@@ -133,8 +133,8 @@ public class MushBump : MonoBehaviour
                     // The push points from the reference point, taken relative to this object,
                     // toward the physics center of the touching object.
                     Vector2 pushDir = (bodyCenter - referencePoint);
-                    dir = Mathf.Atan2(pushDir.y, pushDir.x);
-                    phy.push(BOUNCE_FACTOR * bouncePower, new Vector2(Mathf.Cos(dir), Mathf.Sin(dir)));
+                    pushAngle = Mathf.Atan2(pushDir.y, pushDir.x);
+                    phy.push(BOUNCE_FACTOR * bouncePower, new Vector2(Mathf.Cos(pushAngle), Mathf.Sin(pushAngle)));
                 }
                 break;
         }
@@ -178,12 +178,12 @@ public class MushBump : MonoBehaviour
         }
         else
         {
-            float dir = fixedDirection * Mathf.Deg2Rad;
+            float pushAngle = fixedDirection * Mathf.Deg2Rad;
             if (directionMode == DirectionMode.FixedAligned)
             {
-                dir += base.transform.eulerAngles.z * Mathf.Deg2Rad;
+                pushAngle += base.transform.eulerAngles.z * Mathf.Deg2Rad;
             }
-            Vector3 p2 = head.transform.position + new Vector3(Mathf.Cos(dir) * rad, Mathf.Sin(dir) * rad, 0);
+            Vector3 p2 = head.transform.position + new Vector3(Mathf.Cos(pushAngle) * rad, Mathf.Sin(pushAngle) * rad, 0);
 
             Gizmos.DrawLine(head.transform.position, p2);
         }
