@@ -411,19 +411,19 @@ public class PPhysicBody : MonoBehaviour
     /// The ray can report at most two hits because internHit has length 2. A solid collider is
     /// preferred over a trigger when both are hit.
     /// </summary>
-    private HitType checkRay(Vector2 p, Vector2 d, ref RaycastHit2D outHit, float rayLen)
+    private HitType checkRay(Vector2 origin, Vector2 direction, ref RaycastHit2D outHit, float rayLen)
     {
-        int foundHits = Physics2D.RaycastNonAlloc(p, d, internHit, rayLen, ignoreMagicPath ? collisionMaskWithoutMagicWay : collisionMask);
+        int foundHits = Physics2D.RaycastNonAlloc(origin, direction, internHit, rayLen, ignoreMagicPath ? collisionMaskWithoutMagicWay : collisionMask);
         if (foundHits == 1) {
             
             if (physics.DebugDraw) {
                 if (internHit[0].collider.isTrigger)
                 {
-                    Debug.DrawRay(p, new Vector3(d.x, d.y, 0) * rayLen, Color.gray);
+                    Debug.DrawRay(origin, new Vector3(direction.x, direction.y, 0) * rayLen, Color.gray);
                 }
                 else
                 {
-                    Debug.DrawRay(p, new Vector3(d.x, d.y, 0) * rayLen, Color.red);
+                    Debug.DrawRay(origin, new Vector3(direction.x, direction.y, 0) * rayLen, Color.red);
                 }
                 UtilDraw.drawCross( internHit[0].point, Color.white, 3);
             }
@@ -438,11 +438,11 @@ public class PPhysicBody : MonoBehaviour
                 if (physics.DebugDraw) {
                     if (internHit[i].collider.isTrigger)
                     {
-                        Debug.DrawRay(p, new Vector3(d.x, d.y, 0) * rayLen, Color.gray);
+                        Debug.DrawRay(origin, new Vector3(direction.x, direction.y, 0) * rayLen, Color.gray);
                     }
                     else
                     {
-                        Debug.DrawRay(p, new Vector3(d.x, d.y, 0) * rayLen, Color.red);
+                        Debug.DrawRay(origin, new Vector3(direction.x, direction.y, 0) * rayLen, Color.red);
                     }
                     UtilDraw.drawCross(internHit[i].point, Color.white, 3);
                 }
@@ -470,7 +470,7 @@ public class PPhysicBody : MonoBehaviour
         else {
             if (physics.DebugDraw)
             {
-                Debug.DrawRay(p, new Vector3(d.x, d.y, 0) * rayLen, Color.green);
+                Debug.DrawRay(origin, new Vector3(direction.x, direction.y, 0) * rayLen, Color.green);
             }
         }
         return HitType.None;
