@@ -70,8 +70,8 @@ public class MenuLevelSelect : MonoBehaviour, ITouchable
 
         GameCore GetCore ()
         {
-                var core = GameObject.Find("GameCore");
-                this.core = core == null ? null : core.GetComponent<GameCore> ();
+                var coreObject = GameObject.Find("GameCore");
+                this.core = coreObject == null ? null : coreObject.GetComponent<GameCore> ();
                 return this.core;
         }
         
@@ -86,10 +86,10 @@ public class MenuLevelSelect : MonoBehaviour, ITouchable
                 this.referenceGroupIndex = overrideIndex;
 
                 float space = 20;
-                int numPerGroup = 6;
+                int numPerGroup = SaveGame.NUM_LEVELS_PER_GROUP;
 
                 // level groups
-                groups = createLevelGroups(numPerGroup, 18, rectTransform, space);
+                groups = createLevelGroups(numPerGroup, SaveGame.NUM_LEVELS_PER_WORLD, rectTransform, space);
 
                 // move indicator panel on top of menu
                 menu.panelStatisticLegend.transform.SetAsLastSibling();
@@ -218,15 +218,15 @@ public class MenuLevelSelect : MonoBehaviour, ITouchable
                         // For the first page, availability also needs at least one level of the
                         // next page played. With one page the index runs past the level list.
                         if (j == 0) {
-                                bool firstLevelPlayed = false;
-                                var offset = countLevel + levelCount;
+                                bool nextPageLevelPlayed = false;
+                                var nextPageStart = countLevel + levelCount;
                                 for (int i = 0; i < levelCount; ++i)
                                 {
-                                        if (worldInfo.levelOverviews[offset + i].numPlayed > 0)
-                                                firstLevelPlayed = true;                                        
+                                        if (worldInfo.levelOverviews[nextPageStart + i].numPlayed > 0)
+                                                nextPageLevelPlayed = true;                                        
                                 }
 
-                                if (!firstLevelPlayed)
+                                if (!nextPageLevelPlayed)
                                         bonusLevelAvailable = false;
                         }
 
@@ -710,15 +710,15 @@ public class MenuLevelSelect : MonoBehaviour, ITouchable
 
                 scrollX += pointerDownOffset.x;
 
-                float d = 110;
-                if (pointerDownOffset.x < -d)
+                float flipDistance = 110;
+                if (pointerDownOffset.x < -flipDistance)
                 {
                         if (referenceGroupIndex < groups.Length-1)
                         {
                                 setReferenceGroupIndex(referenceGroupIndex+1);
                         }
                 }
-                if (pointerDownOffset.x > d)
+                if (pointerDownOffset.x > flipDistance)
                 {
                         if (referenceGroupIndex > 0)
                         {

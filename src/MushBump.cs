@@ -46,14 +46,14 @@ public class MushBump : MonoBehaviour
         if (state == InternState.Bouncing)
         {
             float dur = time - stateTime;
-            float v = Mathf.Clamp01(dur / 0.3f);
+            float progress = Mathf.Clamp01(dur / 0.3f);
             // The bounce does two sine periods at ±8%. The result is halved, so the head's rest
             // scale is 0.5.
-            float dy = 1.0f + Mathf.Sin(v * Mathf.PI * 4.0f) * 0.08f;
+            float dy = 1.0f + Mathf.Sin(progress * Mathf.PI * 4.0f) * 0.08f;
 			float dx = dy;
             head.transform.localScale = new Vector3(dx * 0.5f,dy * 0.5f, head.transform.localScale.z);
 
-            if (v >= 1.0f)
+            if (progress >= 1.0f)
             {
                 SetState(InternState.None);
             }
@@ -70,13 +70,13 @@ public class MushBump : MonoBehaviour
         else if (state == InternState.Stressing)
         {
             float dur = time - stateTime;
-            float v = Mathf.Clamp01(dur / 0.3f);
+            float progress = Mathf.Clamp01(dur / 0.3f);
             // The stress pulse is one sine period at ±12%.
-            float dy = 1.0f + Mathf.Sin(v * Mathf.PI * 2.0f) * 0.12f;
+            float dy = 1.0f + Mathf.Sin(progress * Mathf.PI * 2.0f) * 0.12f;
 			float dx = dy;
             head.transform.localScale = new Vector3(dx * 0.5f,dy * 0.5f, head.transform.localScale.z);
 
-            if (v >= 1.0f)
+            if (progress >= 1.0f)
             {
                 SetState(InternState.None);
             }
@@ -106,7 +106,7 @@ public class MushBump : MonoBehaviour
         PPhysicController phy = valnerel.GetComponent<PPhysicController>();
         if (phy == null)
             return;
-        float dir = 0.0f;
+        float pushAngle = 0.0f;
         switch (directionMode)
         {
             case DirectionMode.Auto:
@@ -115,26 +115,26 @@ public class MushBump : MonoBehaviour
                 phy.push(BOUNCE_FACTOR * bouncePower);
                 break;
             case DirectionMode.Fixed:
-                dir = fixedDirection * Mathf.Deg2Rad;
-                phy.push(BOUNCE_FACTOR * bouncePower, new Vector2(Mathf.Cos(dir), Mathf.Sin(dir)));
+                pushAngle = fixedDirection * Mathf.Deg2Rad;
+                phy.push(BOUNCE_FACTOR * bouncePower, new Vector2(Mathf.Cos(pushAngle), Mathf.Sin(pushAngle)));
                 break;
             case DirectionMode.FixedAligned:
                 // FixedAligned adds the object's z rotation to the fixed angle, so the bounce
                 // turns with the mushroom.
-                dir = fixedDirection * Mathf.Deg2Rad + base.transform.eulerAngles.z * Mathf.Deg2Rad;
-                phy.push(BOUNCE_FACTOR * bouncePower, new Vector2(Mathf.Cos(dir), Mathf.Sin(dir)));
+                pushAngle = fixedDirection * Mathf.Deg2Rad + base.transform.eulerAngles.z * Mathf.Deg2Rad;
+                phy.push(BOUNCE_FACTOR * bouncePower, new Vector2(Mathf.Cos(pushAngle), Mathf.Sin(pushAngle)));
                 break;
             case DirectionMode.ReferencePoint:
                 {
                     var pb = valnerel.GetComponent<PPhysicBody>();
                     Debug.Assert(pb != null);
-                    Vector2 v0 = pb.getPhysicCenter();
-                    Vector2 target = ((Vector2)base.transform.position) + bounceReferencePoint;
+                    Vector2 bodyCenter = pb.getPhysicCenter();
+                    Vector2 referencePoint = ((Vector2)base.transform.position) + bounceReferencePoint;
                     // The push points from the reference point, taken relative to this object,
                     // toward the physics center of the touching object.
-                    Vector2 dirv = (v0 - target);
-                    dir = Mathf.Atan2(dirv.y, dirv.x);
-                    phy.push(BOUNCE_FACTOR * bouncePower, new Vector2(Mathf.Cos(dir), Mathf.Sin(dir)));
+                    Vector2 pushDir = (bodyCenter - referencePoint);
+                    pushAngle = Mathf.Atan2(pushDir.y, pushDir.x);
+                    phy.push(BOUNCE_FACTOR * bouncePower, new Vector2(Mathf.Cos(pushAngle), Mathf.Sin(pushAngle)));
                 }
                 break;
         }
@@ -145,45 +145,45 @@ public class MushBump : MonoBehaviour
     public void OnDrawGizmosSelected()
     {
         var head = UtilEngine.findChild(this.gameObject, "head");
-        Vector2 plat;
-        plat = new Vector2();
+        Vector2 center;
+        center = new Vector2();
 
-        if ((DirectionMode)directionMode == DirectionMode.ReferencePoint)
+        if (directionMode == DirectionMode.ReferencePoint)
         {
             UtilDraw.gizmosDrawCross(this.transform.position + (Vector3)(bounceReferencePoint + new Vector2(0.0f, -1.0f)), Color.black, 10.0f);
             UtilDraw.gizmosDrawCross(this.transform.position + (Vector3)(bounceReferencePoint), Color.red , 10.0f);
-            plat = (Vector2)(this.transform.position) + bounceReferencePoint;
+            center = (Vector2)(this.transform.position) + bounceReferencePoint;
         }
         else if (directionMode == DirectionMode.Auto)
         {
-            plat = UtilEngine.getPositionOnSprite(head, new Vector2(0.5f, 0.5f));
+            center = UtilEngine.getPositionOnSprite(head, new Vector2(0.5f, 0.5f));
         }
 
         // The gizmo line length grows with bounce power, for example 80 at a power of 2.
         float rad = 20.0f + bouncePower * 30.0f;
         Gizmos.color = Color.red;
-        if ( (DirectionMode)directionMode == DirectionMode.ReferencePoint || directionMode == DirectionMode.Auto)
+        if ( directionMode == DirectionMode.ReferencePoint || directionMode == DirectionMode.Auto)
         {
             int numIterations = 12;
-            float stepSlice = Mathf.PI * 2.0f / (float)numIterations;
+            float stepSlice = Mathf.PI * 2.0f / numIterations;
 
             float f = 0.0f;
             for (int i = 0; i < numIterations; i++)
             {
-                Vector3 p2 = (Vector3)(plat + new Vector2(Mathf.Cos(f) * rad, Mathf.Sin(f) * rad));
-                Gizmos.DrawLine(plat, p2);
+                Vector3 p2 = (Vector3)(center + new Vector2(Mathf.Cos(f) * rad, Mathf.Sin(f) * rad));
+                Gizmos.DrawLine(center, p2);
 
                 f += stepSlice;
             }
         }
         else
         {
-            float dir = fixedDirection * Mathf.Deg2Rad;
+            float pushAngle = fixedDirection * Mathf.Deg2Rad;
             if (directionMode == DirectionMode.FixedAligned)
             {
-                dir += base.transform.eulerAngles.z * Mathf.Deg2Rad;
+                pushAngle += base.transform.eulerAngles.z * Mathf.Deg2Rad;
             }
-            Vector3 p2 = head.transform.position + new Vector3(Mathf.Cos(dir) * rad, Mathf.Sin(dir) * rad, 0);
+            Vector3 p2 = head.transform.position + new Vector3(Mathf.Cos(pushAngle) * rad, Mathf.Sin(pushAngle) * rad, 0);
 
             Gizmos.DrawLine(head.transform.position, p2);
         }

@@ -146,30 +146,30 @@ public class PPhysicBody : MonoBehaviour
 
         // The move is split into two half steps. The second half starts from wherever the first
         // half was accepted.
-        Vector2 scaledMoveX = move;
-        scaledMoveX.Scale(new Vector2(0.5f, 0.5f));
-        if (internMove(currentPosition, ref scaledMoveX, 0))
+        Vector2 firstHalfMove = move;
+        firstHalfMove.Scale(new Vector2(0.5f, 0.5f));
+        if (internMove(currentPosition, ref firstHalfMove, 0))
         { 
-            verifiedMove += scaledMoveX;
-            currentPosition += scaledMoveX;
+            verifiedMove += firstHalfMove;
+            currentPosition += firstHalfMove;
         }
 		
 		// internMove clears the contact flags on each call. These copies let the first half step's
 		// contacts survive the second call.
-		bool _blocked = blocked;
-		bool _headBlocked = headBlocked;
-		bool _grounded = grounded;
+		bool firstHalfBlocked = blocked;
+		bool firstHalfHeadBlocked = headBlocked;
+		bool firstHalfGrounded = grounded;
 
-        Vector2 scaledMoveY = move;
-        scaledMoveY.Scale(new Vector2(0.5f, 0.5f));
-		if (internMove(currentPosition, ref scaledMoveY, 1))
+        Vector2 secondHalfMove = move;
+        secondHalfMove.Scale(new Vector2(0.5f, 0.5f));
+		if (internMove(currentPosition, ref secondHalfMove, 1))
         { 
-            verifiedMove += scaledMoveY;
+            verifiedMove += secondHalfMove;
         }
 		
-		blocked = blocked || _blocked;
-		headBlocked = headBlocked || _headBlocked;
-		grounded = grounded || _grounded;
+		blocked = blocked || firstHalfBlocked;
+		headBlocked = headBlocked || firstHalfHeadBlocked;
+		grounded = grounded || firstHalfGrounded;
 		
         transform.Translate( verifiedMove, Space.World );
 
@@ -271,11 +271,11 @@ public class PPhysicBody : MonoBehaviour
            
 	            // The vector from the hit point to the ray's full-length end. It measures how far
 	            // the circle overlaps along this ray.
-	            Vector2 contactPoint = (currentAndIntentedPosition + dirs[i] * rayGrowth) - hit[i].point;
-	            if (contactPoint.x < 0) { minimumTranslation.x = Mathf.Min(contactPoint.x, minimumTranslation.x); }
-	                else if (contactPoint.x > 0) { maximumTranslation.x = Mathf.Max(contactPoint.x, maximumTranslation.x); }
-	            if (contactPoint.y < 0) { minimumTranslation.y = Mathf.Min(contactPoint.y, minimumTranslation.y); }
-	                else if (contactPoint.y > 0) { maximumTranslation.y = Mathf.Max(contactPoint.y, maximumTranslation.y); }
+	            Vector2 overlap = (currentAndIntentedPosition + dirs[i] * rayGrowth) - hit[i].point;
+	            if (overlap.x < 0) { minimumTranslation.x = Mathf.Min(overlap.x, minimumTranslation.x); }
+	                else if (overlap.x > 0) { maximumTranslation.x = Mathf.Max(overlap.x, maximumTranslation.x); }
+	            if (overlap.y < 0) { minimumTranslation.y = Mathf.Min(overlap.y, minimumTranslation.y); }
+	                else if (overlap.y > 0) { maximumTranslation.y = Mathf.Max(overlap.y, maximumTranslation.y); }
                     
 				lastHitCollider[i] = hit[i].collider;
 			}
@@ -376,10 +376,10 @@ public class PPhysicBody : MonoBehaviour
             move.y = 0;
         }
 
-        bool _currentGrounded = grounded;
+        bool groundedThisCall = grounded;
         //remember the ground state, for next calling of this class
         grounded = grounded || wasGrounded; 
-        wasGrounded = _currentGrounded;
+        wasGrounded = groundedThisCall;
         
         if (physics.DebugLog)
         {
@@ -400,8 +400,7 @@ public class PPhysicBody : MonoBehaviour
     private float angle(Vector2 p1, Vector2 p2)
     {
         Vector2 v = p2 - p1;
-        float result = Mathf.Atan2(v.y, v.x);
-        return result;
+        return Mathf.Atan2(v.y, v.x);
     }
 
     private enum HitType {
@@ -412,19 +411,19 @@ public class PPhysicBody : MonoBehaviour
     /// The ray can report at most two hits because internHit has length 2. A solid collider is
     /// preferred over a trigger when both are hit.
     /// </summary>
-    private HitType checkRay(Vector2 p, Vector2 d, ref RaycastHit2D outHit, float rayLen)
+    private HitType checkRay(Vector2 origin, Vector2 direction, ref RaycastHit2D outHit, float rayLen)
     {
-        int foundHits = Physics2D.RaycastNonAlloc(p, d, internHit, rayLen, ignoreMagicPath ? collisionMaskWithoutMagicWay : collisionMask);
+        int foundHits = Physics2D.RaycastNonAlloc(origin, direction, internHit, rayLen, ignoreMagicPath ? collisionMaskWithoutMagicWay : collisionMask);
         if (foundHits == 1) {
             
             if (physics.DebugDraw) {
                 if (internHit[0].collider.isTrigger)
                 {
-                    Debug.DrawRay(p, new Vector3(d.x, d.y, 0) * rayLen, Color.gray);
+                    Debug.DrawRay(origin, new Vector3(direction.x, direction.y, 0) * rayLen, Color.gray);
                 }
                 else
                 {
-                    Debug.DrawRay(p, new Vector3(d.x, d.y, 0) * rayLen, Color.red);
+                    Debug.DrawRay(origin, new Vector3(direction.x, direction.y, 0) * rayLen, Color.red);
                 }
                 UtilDraw.drawCross( internHit[0].point, Color.white, 3);
             }
@@ -439,11 +438,11 @@ public class PPhysicBody : MonoBehaviour
                 if (physics.DebugDraw) {
                     if (internHit[i].collider.isTrigger)
                     {
-                        Debug.DrawRay(p, new Vector3(d.x, d.y, 0) * rayLen, Color.gray);
+                        Debug.DrawRay(origin, new Vector3(direction.x, direction.y, 0) * rayLen, Color.gray);
                     }
                     else
                     {
-                        Debug.DrawRay(p, new Vector3(d.x, d.y, 0) * rayLen, Color.red);
+                        Debug.DrawRay(origin, new Vector3(direction.x, direction.y, 0) * rayLen, Color.red);
                     }
                     UtilDraw.drawCross(internHit[i].point, Color.white, 3);
                 }
@@ -471,7 +470,7 @@ public class PPhysicBody : MonoBehaviour
         else {
             if (physics.DebugDraw)
             {
-                Debug.DrawRay(p, new Vector3(d.x, d.y, 0) * rayLen, Color.green);
+                Debug.DrawRay(origin, new Vector3(direction.x, direction.y, 0) * rayLen, Color.green);
             }
         }
         return HitType.None;
