@@ -242,8 +242,8 @@ public class MainCamera : MonoBehaviour
         float lastX = transform.position.x;
         transform.position = new Vector2(x, y);
 
-        float height = GetComponent<Camera>().orthographicSize;
-        float width = GetComponent<Camera>().aspect * height;
+        float halfHeight = GetComponent<Camera>().orthographicSize;
+        float halfWidth = GetComponent<Camera>().aspect * halfHeight;
 		
         if (doNotFollow)
         {
@@ -269,26 +269,26 @@ public class MainCamera : MonoBehaviour
 		}
 		
         // Looks ahead by a share of the half-width, so the hero sits left of the screen center.
-        float targetX = followPosition.x + (width - extraWithOnIPadExtraWide) * (doOverwriteDistanceFactor ? overwriteDistanceFactor : options.options.CameraDistanceFactor);
+        float targetX = followPosition.x + (halfWidth - extraWithOnIPadExtraWide) * (doOverwriteDistanceFactor ? overwriteDistanceFactor : options.options.CameraDistanceFactor);
 		float targetY = followPosition.y;
         float dampedX = UtilMath.SmoothValue(transform.position.x, targetX, (overwriteFollowSmoothness>0)?overwriteFollowSmoothness:options.options.CameraFollowSmoothness);
 		float dampedY;
 		if (FixedHeight)
 		{
-			dampedY = bottomLine + height;
+			dampedY = bottomLine + halfHeight;
 		}
 		else
 		{
 			dampedY = UtilMath.SmoothValue (transform.position.y, targetY, (overwriteFollowSmoothness>0)?overwriteFollowSmoothness:options.options.CameraFollowSmoothness);
-			if (dampedY - height < bottomLine)
+			if (dampedY - halfHeight < bottomLine)
 			{
-				dampedY = height + bottomLine;
+				dampedY = halfHeight + bottomLine;
 			}
 		}
 
-        if (dampedX - width < 0 && blockLeftBorder)
+        if (dampedX - halfWidth < 0 && blockLeftBorder)
         {
-            dampedX = width;
+            dampedX = halfWidth;
         }
 
         x = dampedX;
@@ -303,9 +303,9 @@ public class MainCamera : MonoBehaviour
 
     Rect getCameraWorldRect()
     {
-        float height = GetComponent<Camera>().orthographicSize;
-        float width = GetComponent<Camera>().aspect * height;
-        return new Rect(transform.position.x - width, transform.position.y - height, width * 2f, height * 2f);
+        float halfHeight = GetComponent<Camera>().orthographicSize;
+        float halfWidth = GetComponent<Camera>().aspect * halfHeight;
+        return new Rect(transform.position.x - halfWidth, transform.position.y - halfHeight, halfWidth * 2f, halfHeight * 2f);
     }
 
 
