@@ -41,7 +41,7 @@ public class MainCamera : MonoBehaviour
 
         options = GlobalGameOptions.getGlobalGameOptions();
 
-		applyAspect((int)Screen.width, (int)Screen.height);
+		applyAspect(Screen.width, Screen.height);
 
 		if (options.PerformanceOptionDisableFog)
 		{
@@ -218,7 +218,7 @@ public class MainCamera : MonoBehaviour
     public void DisableForceScreen()
     {
         overwriteScreenRatio = false;
-        applyAspect((int)Screen.width, (int)Screen.height);
+        applyAspect(Screen.width, Screen.height);
     }
 
 
@@ -231,7 +231,7 @@ public class MainCamera : MonoBehaviour
         // DisableForceScreen.
         if (Screen.width * Screen.height != lastRoughAspect && !overwriteScreenRatio)
         {
-            applyAspect((int)Screen.width, (int)Screen.height);
+            applyAspect(Screen.width, Screen.height);
         }
 
         if (followObject == null)
