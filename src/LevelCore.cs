@@ -282,7 +282,7 @@ public class LevelCore : MonoBehaviour
 	/// </summary>
 	private bool IsRunAwesome()
 	{
-		LevelSession ls = currentSession;
+		LevelSession session = currentSession;
 		
 		//how deep did we start from (retries)
 		int numRetries = -1;
@@ -294,14 +294,14 @@ public class LevelCore : MonoBehaviour
 		
 		for(int i=0; i<100; i++) //safety iterations
 		{
-			if (ls==null || ls.activeMetaData==null || ls.activeMetaData.lastLevelSession==null)
+			if (session==null || session.activeMetaData==null || session.activeMetaData.lastLevelSession==null)
 			{
 				break;
 			}
-			if (ls.activeMetaData.lastLevelSession.levelName==currentSession.levelName)
+			if (session.activeMetaData.lastLevelSession.levelName==currentSession.levelName)
 			{
 				sameLevelRetries=0;
-				if (!ls.activeMetaData.lastLevelSession.hasFinishedLevel())
+				if (!session.activeMetaData.lastLevelSession.hasFinishedLevel())
 				{
 					numRetriesWithoutPerformance++;
 				}
@@ -315,7 +315,7 @@ public class LevelCore : MonoBehaviour
 					break;
 				}
 			}
-			ls = ls.activeMetaData.lastLevelSession;
+			session = session.activeMetaData.lastLevelSession;
 		}
 		
 		if (numRetriesWithoutPerformance>10 && !levelSessionOverview.levelFinished)
@@ -370,9 +370,9 @@ public class LevelCore : MonoBehaviour
 	public bool improvingLevelProgress()
 	{
 		// Uses the hero's live x position, so the check works while the session is still running.
-		float currentSessionFinishPercent = GlobalGameOptions.getGlobalGameOptions().MainCharacter.transform.GetX();
+		float heroX = GlobalGameOptions.getGlobalGameOptions().MainCharacter.transform.GetX();
 		if (!levelSessionOverview.levelFinished 
-		    && levelSessionOverview.getFinishPercent() < currentSession.getLevelFinishPercent(currentSessionFinishPercent))
+		    && levelSessionOverview.getFinishPercent() < currentSession.getLevelFinishPercent(heroX))
 		{
 			return true;
 		}
