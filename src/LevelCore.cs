@@ -109,7 +109,7 @@ public class LevelCore : MonoBehaviour
 		WorldOverview worldOverview = core.saveGame.getWorldOverview("Stage_1");
 		// Levels come in blocks of 6 and are numbered from 1: levels 1–6 give group 0, level 7
 		// gives group 1.
-		int levelGroup = (core.lastPlayedLevel-1)/6;
+		int levelGroup = (core.lastPlayedLevel-1)/SaveGame.NUM_LEVELS_PER_GROUP;
 		// Saved before play, so onLevelFinished can tell whether this run unlocked the group's
 		// bonus level.
 		wasBonusLevelAvailableBefore = worldOverview.levelGroupBonusLevel[levelGroup];
@@ -233,7 +233,7 @@ public class LevelCore : MonoBehaviour
 				if (!wasBonusLevelAvailableBefore)
 				{
 					// level groups are sorted in blocks of 6
-					int levelGroup = (core.lastPlayedLevel-1)/6;
+					int levelGroup = (core.lastPlayedLevel-1)/SaveGame.NUM_LEVELS_PER_GROUP;
 					if (worldOverview.levelGroupBonusLevel[levelGroup])
 					{
 						achievedBonusLevel = true;
@@ -253,7 +253,7 @@ public class LevelCore : MonoBehaviour
 			{
 				AwesomeEvent = true;
 			}
-			else if (core.lastPlayedLevel==18)
+			else if (core.lastPlayedLevel==SaveGame.NUM_LEVELS_PER_WORLD)
 			{
 				AwesomeEvent = true;
 			}
