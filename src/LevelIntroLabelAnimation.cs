@@ -19,7 +19,7 @@ internal class LevelIntroLabelAnimation : TutorialElement
 
     private bool inited;
 
-    private List<LevelIntroLabelLetterAnimation> currentLetter = new List<LevelIntroLabelLetterAnimation>();
+    private List<LevelIntroLabelLetterAnimation> letterAnimations = new List<LevelIntroLabelLetterAnimation>();
 
     private float partPerLetterIn;
     private float partPerLetterOut;
@@ -59,7 +59,7 @@ internal class LevelIntroLabelAnimation : TutorialElement
 
         if (inited)
         {
-            int numLetters = currentLetter.Count;
+            int numLetters = letterAnimations.Count;
             float animationPartPerLetter = partPerLetterIn;
             // Each letter animates over partPerLetterIn of the whole range, and the remainder
             // staggers the start times, e.g. 0.4 gives 0.6 spread over the letters.
@@ -68,15 +68,15 @@ internal class LevelIntroLabelAnimation : TutorialElement
             // starts at 0.6 and ends exactly at t = 1.
             float restDelayLetter = restTime / Mathf.Max(1, numLetters - 1);
 
-            int letter = 0;
-            foreach (LevelIntroLabelLetterAnimation letterAnimation in currentLetter)
+            int letterIndex = 0;
+            foreach (LevelIntroLabelLetterAnimation letterAnimation in letterAnimations)
             {
-                float flyInStart = restDelayLetter * letter;
+                float flyInStart = restDelayLetter * letterIndex;
                 // This maps global t into the letter's own 0..1 window, clamped so letters that
                 // have not started stay at 0 and finished ones stay at 1.
-                float tmpT = Mathf.Clamp(t - flyInStart, 0f, animationPartPerLetter) / animationPartPerLetter;
-                letterAnimation.UpdateFlyIn(tmpT);
-                letter++;
+                float letterT = Mathf.Clamp(t - flyInStart, 0f, animationPartPerLetter) / animationPartPerLetter;
+                letterAnimation.UpdateFlyIn(letterT);
+                letterIndex++;
             }
         }
     }
@@ -91,7 +91,7 @@ internal class LevelIntroLabelAnimation : TutorialElement
         float factorY = 1f / GameObject.Find("Canvas").transform.localScale.y;
         CSTransform.SetScaleXY(letterContainer.transform, factorX, factorY);
 
-        currentLetter.Clear();
+        letterAnimations.Clear();
 
         float startDelay = 0f;
         int i = 0;
@@ -103,7 +103,7 @@ internal class LevelIntroLabelAnimation : TutorialElement
             letter.spriteRenderer.color = new Color(1f, 1f, 1f, 0f);
 
             letterAnim.index = i++;
-            currentLetter.Add(letterAnim);
+            letterAnimations.Add(letterAnim);
             letterAnim.flyInDuration = Random.Range(0.6f, 0.7f);
 
             letterAnim.waitDuration = startDelay;
@@ -128,18 +128,18 @@ internal class LevelIntroLabelAnimation : TutorialElement
     {
         if (inited)
         {
-            int numLetters = currentLetter.Count;
+            int numLetters = letterAnimations.Count;
             float animationPartPerLetter = partPerLetterOut;
             float restTime = 1.0f - animationPartPerLetter; // the rest we distribute between the letters
             float restDelayLetter = restTime / Mathf.Max(1, numLetters - 1);
 
-            int letter = 0;
-            foreach (LevelIntroLabelLetterAnimation letterAnimation in currentLetter)
+            int letterIndex = 0;
+            foreach (LevelIntroLabelLetterAnimation letterAnimation in letterAnimations)
             {
-                float flyInStart = restDelayLetter * letter;
-                float tmpT = Mathf.Clamp(t - flyInStart, 0f, animationPartPerLetter) / animationPartPerLetter;
-                letterAnimation.UpdateFlyOut(tmpT);
-                letter++;
+                float flyInStart = restDelayLetter * letterIndex;
+                float letterT = Mathf.Clamp(t - flyInStart, 0f, animationPartPerLetter) / animationPartPerLetter;
+                letterAnimation.UpdateFlyOut(letterT);
+                letterIndex++;
             }
         }
     }
@@ -191,10 +191,10 @@ public class LevelIntroLabelLetterAnimation : MonoBehaviour
         letter.spriteRenderer.color = new Color(1f, 1f, 1f, t);
 
         // Sine ease-out makes the position settle gently while the alpha rises linearly with t.
-        float t2 = Interpolate2.SineEaseOut(0f, 1f, t);
+        float easedT = Interpolate2.SineEaseOut(0f, 1f, t);
         Vector2 internOffset = new Vector2();
 
-        Vector2 newPosition = hiddenPosition * (1 - t2) + t2 * letter.originalPosition + internOffset;
+        Vector2 newPosition = hiddenPosition * (1 - easedT) + easedT * letter.originalPosition + internOffset;
 
         internOffset = InternOffset(t);
         transform.localPosition = newPosition + internOffset;
