@@ -39,10 +39,10 @@ public class LevelIntroOverlay : MonoBehaviour, ITouchable
 		if (renderToTexture == null) {
 			// Renders at half the main camera's width with matching aspect, e.g. 1920 wide at 16:9
 			// gives 960x540.
-			int screenWidth = (int)(Camera.main.pixelWidth*0.5f);
-			int screenHeight = (int)((float)screenWidth*(1f/Camera.main.aspect));
+			int textureWidth = (int)(Camera.main.pixelWidth*0.5f);
+			int textureHeight = (int)((float)textureWidth*(1f/Camera.main.aspect));
 			// A temporary texture must be handed back; removeOverlayEffect releases it.
-			renderToTexture = RenderTexture.GetTemporary(screenWidth, screenHeight, 0);
+			renderToTexture = RenderTexture.GetTemporary(textureWidth, textureHeight, 0);
 		}
 		overlayCamera.targetTexture = renderToTexture;
 		overlayRenderer.material.SetTexture("_MainTex", renderToTexture);
@@ -58,16 +58,16 @@ public class LevelIntroOverlay : MonoBehaviour, ITouchable
 			introLabel = go;
 			levelLabel = go.GetComponent<Text>();
 			
-			GameCore c = GlobalGameOptions.getGlobalGameOptions().levelCore.getCore();
-			if (c != null)
+			GameCore core = GlobalGameOptions.getGlobalGameOptions().levelCore.getCore();
+			if (core != null)
 			{
-				if (c.lastPlayedLevelWasBonusLevel)
+				if (core.lastPlayedLevelWasBonusLevel)
 				{
-					levelLabel.text = ValnerelI18N.instance.getTranslatedFormat(ValnerelI18N.Keys.ingame_bonusstage, c.lastPlayedBonusLevel);
+					levelLabel.text = ValnerelI18N.instance.getTranslatedFormat(ValnerelI18N.Keys.ingame_bonusstage, core.lastPlayedBonusLevel);
 				}
 				else
 				{
-					levelLabel.text = ValnerelI18N.instance.getTranslatedFormat(ValnerelI18N.Keys.ingame_stage_nmb, c.lastPlayedLevel);
+					levelLabel.text = ValnerelI18N.instance.getTranslatedFormat(ValnerelI18N.Keys.ingame_stage_nmb, core.lastPlayedLevel);
 				}
 			} else {
 				levelLabel.text = Application.loadedLevelName;
@@ -195,14 +195,14 @@ class LevelOverlayElement : TutorialElement
 	{
 		// Width eases in over the first half of the slide and height over all of it, reaching 2.5
 		// and 2.0.
-		float x = Mathf.Clamp01(t*2.0f);
-		float y = t;
+		float widthT = Mathf.Clamp01(t*2.0f);
+		float heightT = t;
 		Transform pt = go.transform;
-		CSTransform.SetScaleXY(pt, Interpolate.EaseInExpo(0, 1, x, 1) * 2.5f, Interpolate.EaseInExpo(0, 1, y, 1) * 2.0f);
+		CSTransform.SetScaleXY(pt, Interpolate.EaseInExpo(0, 1, widthT, 1) * 2.5f, Interpolate.EaseInExpo(0, 1, heightT, 1) * 2.0f);
 		
 		// Game time resumes before the zoom finishes so the level is already running as the
 		// overlay completes.
-		if (y > 0.75f)
+		if (heightT > 0.75f)
 		{
 			TimeEx.gameScale = 1;
 			soonDone = true;
