@@ -40,7 +40,7 @@ public class LevelIntroOverlay : MonoBehaviour, ITouchable
 			// Renders at half the main camera's width with matching aspect, e.g. 1920 wide at 16:9
 			// gives 960x540.
 			int textureWidth = (int)(Camera.main.pixelWidth*0.5f);
-			int textureHeight = (int)((float)textureWidth*(1f/Camera.main.aspect));
+			int textureHeight = (int)(textureWidth*(1f/Camera.main.aspect));
 			// A temporary texture must be handed back; removeOverlayEffect releases it.
 			renderToTexture = RenderTexture.GetTemporary(textureWidth, textureHeight, 0);
 		}
@@ -197,8 +197,7 @@ class LevelOverlayElement : TutorialElement
 		// and 2.0.
 		float widthT = Mathf.Clamp01(t*2.0f);
 		float heightT = t;
-		Transform pt = go.transform;
-		CSTransform.SetScaleXY(pt, Interpolate.EaseInExpo(0, 1, widthT, 1) * 2.5f, Interpolate.EaseInExpo(0, 1, heightT, 1) * 2.0f);
+		CSTransform.SetScaleXY(go.transform, Interpolate.EaseInExpo(0, 1, widthT, 1) * 2.5f, Interpolate.EaseInExpo(0, 1, heightT, 1) * 2.0f);
 		
 		// Game time resumes before the zoom finishes so the level is already running as the
 		// overlay completes.
