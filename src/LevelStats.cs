@@ -65,8 +65,8 @@ public class LevelStats : MonoBehaviour
 		if (lastUpdateTime >= 0)
 		{
 	        numSamples++;
-	        float diff = t - lastUpdateTime;
-	        currentFps = Mathf.RoundToInt(1f/diff);
+	        float frameDuration = t - lastUpdateTime;
+	        currentFps = Mathf.RoundToInt(1f/frameDuration);
 	        
 	        // A weight of 1/n gives the plain mean: after 60 and 30 fps the average is 45.
 	        float weight = 1f/(float)numSamples;
