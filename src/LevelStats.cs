@@ -69,7 +69,7 @@ public class LevelStats : MonoBehaviour
 	        currentFps = Mathf.RoundToInt(1f/frameDuration);
 	        
 	        // A weight of 1/n gives the plain mean: after 60 and 30 fps the average is 45.
-	        float weight = 1f/(float)numSamples;
+	        float weight = 1f/numSamples;
 	        if (avrgFPS<0)
 	        {
 	        	// first run
