@@ -10,10 +10,10 @@ public struct LinePoint
     public float size;
     public float len;
 
-    public LinePoint(Vector2 pos, float s, float len)
+    public LinePoint(Vector2 pos, float size, float len)
     {
         this.pos = pos;
-        this.size = s;
+        this.size = size;
         this.len = len;
     }
 }
