@@ -94,11 +94,11 @@ public class MagicLine : MonoBehaviour
     void Update()
     {
         var dt = TimeEx.GameDeltaTime;
-        var gg = GlobalGameOptions.getGlobalGameOptions();
+        var globalOptions = GlobalGameOptions.getGlobalGameOptions();
 
         // Moving the transform alone would shift the mesh twice, so the path is told the same x
         // and re-offsets its points to match.
-        transform.SetX(transform.position.x + dt * gg.options.MagicFlowSpeed);
+        transform.SetX(transform.position.x + dt * globalOptions.options.MagicFlowSpeed);
         if (magicLine != null)
         {
             magicLine.setOverallOffsetX(transform.GetX());
@@ -137,11 +137,11 @@ public class MagicLine : MonoBehaviour
     }
 
 
-    private void DropParticlesAroundZone(ParticleSystem[] ps, List<LinePoint> lp)
+    private void DropParticlesAroundZone(ParticleSystem[] ps, List<LinePoint> removedPoints)
     {
         for (int i = 0; i < ps.Length; i++)
         {
-            DropParticlesAroundZone(ps[i], lp);
+            DropParticlesAroundZone(ps[i], removedPoints);
         }
     }
 
@@ -150,7 +150,7 @@ public class MagicLine : MonoBehaviour
     /// (20 units) of a removed point gets 0.95 seconds of life and a random velocity pointing down
     /// and left.
     /// </summary>
-    private void DropParticlesAroundZone(ParticleSystem ps, List<LinePoint> lp)
+    private void DropParticlesAroundZone(ParticleSystem ps, List<LinePoint> removedPoints)
     {
         // The buffer is grown to twice the current count so that small increases do not reallocate
         // every call.
@@ -160,7 +160,7 @@ public class MagicLine : MonoBehaviour
         }
 
         var tmpParticleCounter = ps.GetParticles(tmpParticleBuffer);
-        float minDist = 400;
+        float minSqrDist = 400;
         for (int p = 0; p < tmpParticleCounter; p++)
         {
             if (tmpParticleBuffer[p].remainingLifetime < 1)
@@ -169,12 +169,12 @@ public class MagicLine : MonoBehaviour
             float particleSqrDist = tmpParticleBuffer[p].position.x * tmpParticleBuffer[p].position.x +
                                     tmpParticleBuffer[p].position.y * tmpParticleBuffer[p].position.y;
 
-            for (int i = lp.Count - 1; i >= 0; i--)
+            for (int i = removedPoints.Count - 1; i >= 0; i--)
             {
                 var diff = new Vector2(tmpParticleBuffer[p].position.x, tmpParticleBuffer[p].position.y) -
-                           new Vector2(lp[i].pos.x, lp[i].pos.y);
-                var lpSqrMag = diff.x * diff.x + diff.y * diff.y;
-                if (lpSqrMag < minDist)
+                           new Vector2(removedPoints[i].pos.x, removedPoints[i].pos.y);
+                var sqrDist = diff.x * diff.x + diff.y * diff.y;
+                if (sqrDist < minSqrDist)
                 {
                     tmpParticleBuffer[p].remainingLifetime = 0.95f;
                     tmpParticleBuffer[p].velocity = new Vector3(-Random.Range(50, 200), -Random.Range(50, 200), 0);
