@@ -131,7 +131,7 @@ public class MagicLine : MonoBehaviour
         }
         else if (v < 0)
         {
-            var dt = magicLine.reduceLengthsFromEnd(-v);
+            magicLine.reduceLengthsFromEnd(-v);
             updateLine();
         }
     }
@@ -165,9 +165,6 @@ public class MagicLine : MonoBehaviour
         {
             if (tmpParticleBuffer[p].remainingLifetime < 1)
                 continue;
-
-            float particleSqrDist = tmpParticleBuffer[p].position.x * tmpParticleBuffer[p].position.x +
-                                    tmpParticleBuffer[p].position.y * tmpParticleBuffer[p].position.y;
 
             for (int i = removedPoints.Count - 1; i >= 0; i--)
             {
@@ -208,8 +205,6 @@ public class MagicLine : MonoBehaviour
     /// </summary>
     private void updateLine()
     {
-        var maxLen = this.maxLen;
-
         if (magicLine == null)
             return;
 
