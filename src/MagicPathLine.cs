@@ -12,7 +12,7 @@ public class MagicPathLine
     /// This holds the squared minimum section length, so it can be compared with sqrMagnitude
     /// directly.
     /// </summary>
-    private float minLenForSectionSqrt;
+    private float minLenForSectionSquared;
     private float maxLenForSection;
 
     private float allLength = 0;
@@ -29,7 +29,7 @@ public class MagicPathLine
 
     public MagicPathLine(float minSectionLen, float maxSectionLen)
     {
-        minLenForSectionSqrt = minSectionLen * minSectionLen;
+        minLenForSectionSquared = minSectionLen * minSectionLen;
         maxLenForSection = maxSectionLen;
     }
 
@@ -134,17 +134,17 @@ public class MagicPathLine
             var diffMagOfLastPoint = lenDivAvoidDistance - numPoints;
 
             var normalizedAvoidanceDelta = avoidDelta.normalized;
-            var pCounter = avoidanceLastPos;
+            var samplePos = avoidanceLastPos;
 
-            UtilDraw.drawCross(calculateAvoidance(ref pCounter, avoidanceAreaCenter, avoidanceRadius, avoidancePower), Color.yellow, 3, 0);
-            var p = calculateAvoidance(ref pCounter, avoidanceAreaCenter, avoidanceRadius, avoidancePower);
+            UtilDraw.drawCross(calculateAvoidance(ref samplePos, avoidanceAreaCenter, avoidanceRadius, avoidancePower), Color.yellow, 3, 0);
+            var p = calculateAvoidance(ref samplePos, avoidanceAreaCenter, avoidanceRadius, avoidancePower);
 
             appendPoint(p, size);
             for (int i = 0; i < numPoints; i++)
             {
-                pCounter = pCounter + normalizedAvoidanceDelta * drawPointDistance;
+                samplePos = samplePos + normalizedAvoidanceDelta * drawPointDistance;
 
-                p = calculateAvoidance(ref pCounter, avoidanceAreaCenter, avoidanceRadius, avoidancePower);
+                p = calculateAvoidance(ref samplePos, avoidanceAreaCenter, avoidanceRadius, avoidancePower);
                 UtilDraw.drawCross(p, Color.yellow, 1f);
                 appendPoint(p, size);
             }
@@ -216,7 +216,7 @@ public class MagicPathLine
                     lastP = lastP + lastDirection * maxLenForSection;
                     internAppendPoint(ref lastP, lastSize, maxLenForSection);
                 }
-                else if (sqrMag < minLenForSectionSqrt)
+                else if (sqrMag < minLenForSectionSquared)
                 {
                     if (linePoints.Count > 1)
                     {
@@ -237,7 +237,7 @@ public class MagicPathLine
                             linePoints[linePoints.Count - 1] = lastLp;
 
                         }
-                        else if (len * len >= minLenForSectionSqrt)
+                        else if (len * len >= minLenForSectionSquared)
                         {
                             internAppendPoint(ref newP, curSize, len);
                         }
@@ -269,7 +269,7 @@ public class MagicPathLine
             var lastP = this.linePoints[linePoints.Count - 1].pos;
             // The second point must be at least the minimum section length away; its len is the
             // length of this first segment.
-            if ((newP - lastP).sqrMagnitude < minLenForSectionSqrt)
+            if ((newP - lastP).sqrMagnitude < minLenForSectionSquared)
             {
                 return;
             }
@@ -305,7 +305,7 @@ public class MagicPathLine
             return removed;
         }
 
-        float dt = 0;
+        float removedLength = 0;
         while (linePoints.Count > 1 && reducement >= linePoints[1].len)
         {
             var firstP = linePoints[1];
@@ -317,7 +317,7 @@ public class MagicPathLine
 
             reducement -= firstP.len;
             allLength -= firstP.len;
-            dt += firstP.len;
+            removedLength += firstP.len;
             // The new first point opens the line, so its len, which is the segment leading into
             // it, is reset to zero.
             firstP.len = 0;
@@ -333,7 +333,7 @@ public class MagicPathLine
                 }
             }
             clear();
-            return dt;
+            return removedLength;
         }
 
         // A remainder shorter than the next segment moves point 0 toward point 1, so the first
@@ -346,12 +346,12 @@ public class MagicPathLine
             first.pos = second.pos + (first.pos - second.pos).normalized * second.len;
 
             allLength -= reducement;
-            dt += reducement;
+            removedLength += reducement;
             linePoints[0] = first;
             linePoints[1] = second;
         }
 
-        return dt;
+        return removedLength;
     }
 
     /// <summary>
@@ -369,7 +369,7 @@ public class MagicPathLine
             clear();
             return removed;
         }
-        float dt = 0;
+        float removedLength = 0;
 
         while (linePoints.Count > 1 && reducement >= linePoints[linePoints.Count - 1].len)
         {
@@ -378,12 +378,12 @@ public class MagicPathLine
 
             reducement -= lastP.len;
             allLength -= lastP.len;
-            dt += lastP.len;
+            removedLength += lastP.len;
         }
         if (linePoints.Count <= 1)
         {
             clear();
-            return dt;
+            return removedLength;
         }
 
         if (reducement > 0)
@@ -394,12 +394,12 @@ public class MagicPathLine
             lastP.pos = lastLastP.pos + (lastP.pos - lastLastP.pos).normalized * lastP.len;
 
             allLength -= reducement;
-            dt += reducement;
+            removedLength += reducement;
             linePoints[linePoints.Count - 2] = lastLastP;
             linePoints[linePoints.Count - 1] = lastP;
         }
 
-        return dt;
+        return removedLength;
     }
 
 
