@@ -74,11 +74,8 @@ public class MagicPathLine
         }
 
         var diffMag = Mathf.Sqrt(diffMagSq);
-        var pProcessed = pos;
         // At the exact centre diff.normalized is zero, so such a point is not moved.
-        pProcessed = pos + diff.normalized * avoidancePower * (1 - Mathf.Clamp01(diffMag / avoidanceRadius));
-
-        return pProcessed;
+        return pos + diff.normalized * avoidancePower * (1 - Mathf.Clamp01(diffMag / avoidanceRadius));
     }
 
     public void setOverallOffsetX(float v)
@@ -229,7 +226,6 @@ public class MagicPathLine
                         // section length.
                         if (dot > 0.95f && len + lastLp.len < maxLenForSection)
                         {
-                            var twoStepsBeforeLastLp = linePoints[linePoints.Count - 2];
                             lastLp.pos = newP;
                             lastLp.len = lastLp.len + len;
                             lastLp.size = curSize;
@@ -461,7 +457,6 @@ public class MagicPathLine
                 var diffNorm = (P - PBefore);
 
                 var normalDir = new Vector2(-diffNorm.y, diffNorm.x).normalized;
-                var fraction = (float)i / linePoints.Count;
 
                 var dotProduct = Vector2.Dot(avgNorm, normalDir);
 
@@ -567,7 +562,6 @@ public class MagicPathLine
                 var diffNorm = (P - PBefore);
 
                 var normalDir = new Vector2(-diffNorm.y, diffNorm.x).normalized;
-                var fraction = (float)i / linePoints.Count;
 
                 var dotProduct = Vector2.Dot(avgNorm, normalDir);
                 var epsilon = 0.01f;
