@@ -82,17 +82,17 @@ public class MagicWand : MonoBehaviour, ITouchable {
                 //all previous lines must be removed
                 toRemove.Add(i);
             } else {
-                float current = magicLines[i].getLength();
+                float lineLength = magicLines[i].getLength();
 
                 // An older line shorter than 20 is freed outright but its length still counts
                 // against the budget.
-                if (current < 20 && i < magicLines.Count - 1) {
+                if (lineLength < 20 && i < magicLines.Count - 1) {
                     toRemove.Add(i);
-                    remainingLength -= current;
+                    remainingLength -= lineLength;
                     continue;
                 }
 
-                remainingLength -= current;
+                remainingLength -= lineLength;
 
                 // The line that crosses the budget is shortened by the overshoot; the older branch
                 // passes the absolute value while the newest passes the negative remainder as is.
@@ -122,16 +122,16 @@ public class MagicWand : MonoBehaviour, ITouchable {
         ensureMagicLineLength();
 
         if (magicLines.Count > 0) {
-            MagicLine ln = magicLines[magicLines.Count - 1];
-            List<LinePoint> lp = ln.getInternPath().getSwipeList();
+            MagicLine newestLine = magicLines[magicLines.Count - 1];
+            List<LinePoint> newestLinePoints = newestLine.getInternPath().getSwipeList();
 
             // Only points added since the last frame are copied; the counter is reset whenever a
             // new line starts.
-            if (lp.Count > numRecentMagicTransfered) {
-                for (int i = numRecentMagicTransfered; i < lp.Count; i++) {
-                    recentMagicLinePoints.Add((lp[i].pos));
+            if (newestLinePoints.Count > numRecentMagicTransfered) {
+                for (int i = numRecentMagicTransfered; i < newestLinePoints.Count; i++) {
+                    recentMagicLinePoints.Add((newestLinePoints[i].pos));
                 }
-                numRecentMagicTransfered = lp.Count;
+                numRecentMagicTransfered = newestLinePoints.Count;
             }
         }
 
