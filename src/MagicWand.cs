@@ -55,7 +55,7 @@ public class MagicWand : MonoBehaviour, ITouchable {
     }
 
     private void CalculateMagicPathCount() {
-        Finishline lvlEnd = (Finishline)FindObjectOfType<Finishline>();
+        Finishline lvlEnd = FindObjectOfType<Finishline>();
         if (lvlEnd == null) return;
 
         // Both X values are truncated to int before subtracting, so the distance is whole units.
@@ -274,7 +274,7 @@ public class MagicWand : MonoBehaviour, ITouchable {
                 if (gameOptions.options.LimitMagicPaths) { //show magic bar
                     // The bar shows paths left as a percentage; e.g. 3 of 10 used gives 100 - 30 =
                     // 70.
-                    valnerelController.magic = 100 - Mathf.FloorToInt(((float)numMagicLines / (float)Mathf.Max(numMaxMagicLines, 1)) * 100f);
+                    valnerelController.magic = 100 - Mathf.FloorToInt(((float)numMagicLines / Mathf.Max(numMaxMagicLines, 1)) * 100f);
                 }
 
                 this.drawStart = true;
