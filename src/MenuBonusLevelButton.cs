@@ -104,11 +104,9 @@ public class MenuBonusLevelButton : MonoBehaviour
             // 0; strength 10 gives at most ±5 at the start.
             float shakePhase = (time - stateTime) * shakeSpeed;
             float progress = Mathf.Clamp01((time - stateTime) / this.shakeDuration);
-            float p2 = progress;
             RectTransform rt = (RectTransform)star.transform;
-            Vector2 op = rt.anchoredPosition;
-            rt.anchoredPosition = new Vector2(Mathf.Sin(shakePhase) * shakeStrength * 0.5f * ( 1.0f - p2), rt.anchoredPosition.y);
-            // On the last shake tick (1 - p2) is 0, so the star is back at x 0 before rotating
+            rt.anchoredPosition = new Vector2(Mathf.Sin(shakePhase) * shakeStrength * 0.5f * ( 1.0f - progress), rt.anchoredPosition.y);
+            // On the last shake tick (1 - progress) is 0, so the star is back at x 0 before rotating
             // again.
             if (progress >= 1) {
                 SetState(InternState.Rotate);
