@@ -15,16 +15,16 @@ class CameraBounds
     //debug cam matrix
     public string name;
     public int ratioWidth, ratioHeight;
-    public CameraBounds(float y1, float y2, float y3, float z1, float z2, string name, int rw, int rh, float x2) {
-        this.yAxisMin = y1;
-        this.yAxisMax = y2;
-        this.yBottomBorder = y3;
-        this.zAxisMin = z1;
-        this.zAxisMax = z2;
-        this.xRange = x2 * 2;
+    public CameraBounds(float yAxisMin, float yAxisMax, float yBottomBorder, float zAxisMin, float zAxisMax, string name, int ratioWidth, int ratioHeight, float xHalfRange) {
+        this.yAxisMin = yAxisMin;
+        this.yAxisMax = yAxisMax;
+        this.yBottomBorder = yBottomBorder;
+        this.zAxisMin = zAxisMin;
+        this.zAxisMax = zAxisMax;
+        this.xRange = xHalfRange * 2;
         this.name = name;
-        this.ratioWidth = rw;
-        this.ratioHeight = rh;
+        this.ratioWidth = ratioWidth;
+        this.ratioHeight = ratioHeight;
     }
 
     //should not be used for lookup
@@ -148,9 +148,9 @@ public class MenuCamera3D : MonoBehaviour
     #endregion
 
     #region utility
-    void addNewBound(int ratioWidth, int ratioHeight, float y1, float y2, float z1, float z2, float x2, float yBottomBorder) {
+    void addNewBound(int ratioWidth, int ratioHeight, float yAxisMin, float yAxisMax, float zAxisMin, float zAxisMax, float xHalfRange, float yBottomBorder) {
         string name = ratioWidth + ":" + ratioHeight;
-        predefinedBounds.Add(new CameraBounds(y1, y2, yBottomBorder, z1, z2, name, ratioWidth, ratioHeight, x2));
+        predefinedBounds.Add(new CameraBounds(yAxisMin, yAxisMax, yBottomBorder, zAxisMin, zAxisMax, name, ratioWidth, ratioHeight, xHalfRange));
     }
     #endregion
 }
