@@ -29,9 +29,9 @@ class CameraBounds
 
     //should not be used for lookup
     public bool matchesResolution(int widthPixel, int heightPixel) {
-        double res = ((double)widthPixel / (double)heightPixel);
-        double r2 = (double)ratioWidth / (double)ratioHeight;
-        return Math.Abs(res - r2) < 0.001f;
+        double screenRatio = ((double)widthPixel / (double)heightPixel);
+        double presetRatio = (double)ratioWidth / (double)ratioHeight;
+        return Math.Abs(screenRatio - presetRatio) < 0.001f;
     }
 
     /// <summary>
@@ -39,9 +39,9 @@ class CameraBounds
     /// against 16:9 gives 0.
     /// </summary>
     public double getSimilarityValue(int widthPixel, int heightPixel) {
-        double res = ((double)widthPixel / (double)heightPixel);
-        double r2 = (double)ratioWidth / (double)ratioHeight;
-        return Math.Abs(res - r2);
+        double screenRatio = ((double)widthPixel / (double)heightPixel);
+        double presetRatio = (double)ratioWidth / (double)ratioHeight;
+        return Math.Abs(screenRatio - presetRatio);
     }
 }
 
@@ -113,21 +113,21 @@ public class MenuCamera3D : MonoBehaviour
     #region calc
     CameraBounds determineMatchingCameraBounds()
     {
-        CameraBounds r = null;
+        CameraBounds best = null;
         // Starting at 10 means only presets whose aspect differs by less than 10 can match;
-        // otherwise r stays null.
+        // otherwise best stays null.
         double smallestSimilarity = 10.0f;
-        foreach (CameraBounds b in predefinedBounds)
+        foreach (CameraBounds bounds in predefinedBounds)
         {
-            double currentValue = b.getSimilarityValue(Screen.width, Screen.height);
+            double currentValue = bounds.getSimilarityValue(Screen.width, Screen.height);
             
             if (currentValue < smallestSimilarity)
             {
-                r = b;
+                best = bounds;
                 smallestSimilarity = currentValue;
             }
         }
-        return r;
+        return best;
     }
 
     void recalculateCameraPosition() {
