@@ -29,8 +29,8 @@ class CameraBounds
 
     //should not be used for lookup
     public bool matchesResolution(int widthPixel, int heightPixel) {
-        double screenRatio = ((double)widthPixel / (double)heightPixel);
-        double presetRatio = (double)ratioWidth / (double)ratioHeight;
+        double screenRatio = ((double)widthPixel / heightPixel);
+        double presetRatio = (double)ratioWidth / ratioHeight;
         return Math.Abs(screenRatio - presetRatio) < 0.001f;
     }
 
@@ -39,8 +39,8 @@ class CameraBounds
     /// against 16:9 gives 0.
     /// </summary>
     public double getSimilarityValue(int widthPixel, int heightPixel) {
-        double screenRatio = ((double)widthPixel / (double)heightPixel);
-        double presetRatio = (double)ratioWidth / (double)ratioHeight;
+        double screenRatio = ((double)widthPixel / heightPixel);
+        double presetRatio = (double)ratioWidth / ratioHeight;
         return Math.Abs(screenRatio - presetRatio);
     }
 }
