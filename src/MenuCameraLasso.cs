@@ -78,23 +78,23 @@ public class MenuCameraLasso : MonoBehaviour, ITouchable
         }
         pointerDown = true;
         Vector2 current = (Vector2)Input.mousePosition;
-        Vector2 R = current - this.start;
-        float xM = Mathf.Abs(R.x);
-        float yM = Mathf.Abs(R.y);
+        Vector2 drag = current - this.start;
+        float absDragX = Mathf.Abs(drag.x);
+        float absDragY = Mathf.Abs(drag.y);
         const float maxOffset = 1.0f;
 
-        if (xM > 0)
+        if (absDragX > 0)
         {
             // Horizontal drag eases out across one screen width, while vertical drag stays linear
             // in screen height. Dragging right or up gives a negative offset.
-            float mapped = Interpolate.EaseOutSine(0, maxOffset, (float)xM/(float)Screen.width, 1);
-            float value = lastInput.offsetDownPosition.x + mapped * Mathf.Sign(-R.x);
+            float mappedX = Interpolate.EaseOutSine(0, maxOffset, (float)absDragX/(float)Screen.width, 1);
+            float value = lastInput.offsetDownPosition.x + mappedX * Mathf.Sign(-drag.x);
             this.offset.x = value;
         }
-        if (yM > 0)
+        if (absDragY > 0)
         {
-            float Y = (float)yM / (float)Screen.height;
-            float value = lastInput.offsetDownPosition.y + Y * Mathf.Sign(-R.y);
+            float mappedY = (float)absDragY / (float)Screen.height;
+            float value = lastInput.offsetDownPosition.y + mappedY * Mathf.Sign(-drag.y);
             this.offset.y = value;
         }
     }
