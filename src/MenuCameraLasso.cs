@@ -88,14 +88,12 @@ public class MenuCameraLasso : MonoBehaviour, ITouchable
             // Horizontal drag eases out across one screen width, while vertical drag stays linear
             // in screen height. Dragging right or up gives a negative offset.
             float mappedX = Interpolate.EaseOutSine(0, maxOffset, absDragX/Screen.width, 1);
-            float value = lastInput.offsetDownPosition.x + mappedX * Mathf.Sign(-drag.x);
-            this.offset.x = value;
+            this.offset.x = lastInput.offsetDownPosition.x + mappedX * Mathf.Sign(-drag.x);
         }
         if (absDragY > 0)
         {
             float mappedY = absDragY / Screen.height;
-            float value = lastInput.offsetDownPosition.y + mappedY * Mathf.Sign(-drag.y);
-            this.offset.y = value;
+            this.offset.y = lastInput.offsetDownPosition.y + mappedY * Mathf.Sign(-drag.y);
         }
     }
 
