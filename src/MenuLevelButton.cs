@@ -48,13 +48,13 @@ public class MenuLevelButton : MonoBehaviour
 		compactContainer.GetComponent<Button>().onClick.AddListener(() => {
 			onClick ();
 		});
-		Text num = UtilEngine.searchChild(compactContainer, "Number").GetComponent<Text>();
+		Text numberText = UtilEngine.searchChild(compactContainer, "Number").GetComponent<Text>();
 		// Levels are shown counted from one, so index 0 reads "1".
-		num.text = string.Empty + (levelIndex + 1);
+		numberText.text = string.Empty + (levelIndex + 1);
 
 		if (!canPlay()) {
 			GameObject imgLock = UtilEngine.searchChildSetActive(compactContainer, "Lock", true);
-			num.color = new Color(0, 0, 0);
+			numberText.color = new Color(0, 0, 0);
 		} else {
 			if (!level.levelFinished) {
 				GameObject imgPercent = UtilEngine.searchChildSetActive(compactContainer, "Percent", true);
@@ -68,25 +68,25 @@ public class MenuLevelButton : MonoBehaviour
 			} else {
 				// A level with bonusCount of 0 divides to NaN or infinity; infinity is clamped to
 				// 1, while NaN passes both checks.
-				double bonusPercent = (double) level.maxCollectedBonus / level.bonusCount;
-				if (bonusPercent < 0 /* unknown */) bonusPercent = 0;
-				if (bonusPercent > 1) bonusPercent = 1;
+				double bonusShare = (double) level.maxCollectedBonus / level.bonusCount;
+				if (bonusShare < 0 /* unknown */) bonusShare = 0;
+				if (bonusShare > 1) bonusShare = 1;
 				// Each star covers one third of the bonus range, split into two halves of one
 				// sixth each.
-				double one = 1d / 6d; // http://www.wolframalpha.com/input/?i=%2B0.0000%2B0.3333%2B0.6666%2B1.0000
+				double sixth = 1d / 6d; // http://www.wolframalpha.com/input/?i=%2B0.0000%2B0.3333%2B0.6666%2B1.0000
 				// Example: 5 of 12 bonus (0.417) gives star 1 full (at least 2/6), star 2 half (at
 				// least 3/6 fails, so 0), star 3 empty; the result is 1, 0, 0.
-				double bonusStarf1 = (bonusPercent >= one * 2) ? 1 : (bonusPercent >= one * 1) ? 0.5d : 0;
-				double bonusStarf2 = (bonusPercent >= one * 4) ? 1 : (bonusPercent >= one * 3) ? 0.5d : 0;
-				double bonusStarf3 = (bonusPercent >= 1) ? 1 : (bonusPercent >= one * 5 /* 1 - one */) ? 0.5d : 0;
+				double star1Fill = (bonusShare >= sixth * 2) ? 1 : (bonusShare >= sixth * 1) ? 0.5d : 0;
+				double star2Fill = (bonusShare >= sixth * 4) ? 1 : (bonusShare >= sixth * 3) ? 0.5d : 0;
+				double star3Fill = (bonusShare >= 1) ? 1 : (bonusShare >= sixth * 5 /* 1 - sixth */) ? 0.5d : 0;
 
 				GameObject imgStar1 = UtilEngine.searchChildSetActive(compactContainer, "Star1", true);
 				GameObject imgStar2 = UtilEngine.searchChildSetActive(compactContainer, "Star2", true);
 				GameObject imgStar3 = UtilEngine.searchChildSetActive(compactContainer, "Star3", true);
 
-				updateStarProgress(imgStar1, (float)bonusStarf1);
-				updateStarProgress(imgStar2, (float)bonusStarf2);
-				updateStarProgress(imgStar3, (float)bonusStarf3);
+				updateStarProgress(imgStar1, (float)star1Fill);
+				updateStarProgress(imgStar2, (float)star2Fill);
+				updateStarProgress(imgStar3, (float)star3Fill);
 			}
 		}
 
@@ -104,8 +104,8 @@ public class MenuLevelButton : MonoBehaviour
 		longContainer.GetComponent<Button>().onClick.AddListener(() => {
 			onClick ();
 		});
-		Text num = UtilEngine.searchChild(longContainer, "Number").GetComponent<Text>();
-		num.text = string.Empty + (levelIndex + 1);
+		Text numberText = UtilEngine.searchChild(longContainer, "Number").GetComponent<Text>();
+		numberText.text = string.Empty + (levelIndex + 1);
 		Text percent = UtilEngine.searchChild(UtilEngine.searchChild(longContainer, "percent"), "value").GetComponent<Text>();
 		Text bonus = UtilEngine.searchChild(UtilEngine.searchChild(longContainer, "bonus"), "value").GetComponent<Text>();
 		Text deaths = UtilEngine.searchChild(UtilEngine.searchChild(longContainer, "deaths"), "value").GetComponent<Text>();
@@ -123,7 +123,7 @@ public class MenuLevelButton : MonoBehaviour
 		}
 
 		if(!canPlay()) {
-			num.color = new Color(0, 0, 0);
+			numberText.color = new Color(0, 0, 0);
 		}
 
 		// Unplayed levels hide all statistic rows and show only the number.
