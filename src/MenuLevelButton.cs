@@ -53,7 +53,7 @@ public class MenuLevelButton : MonoBehaviour
 		numberText.text = string.Empty + (levelIndex + 1);
 
 		if (!canPlay()) {
-			GameObject imgLock = UtilEngine.searchChildSetActive(compactContainer, "Lock", true);
+			UtilEngine.searchChildSetActive(compactContainer, "Lock", true);
 			numberText.color = new Color(0, 0, 0);
 		} else {
 			if (!level.levelFinished) {
