@@ -262,9 +262,9 @@ public class MenuControl : MonoBehaviour
 
         // The label fades from a fully transparent copy of its own colour to the colour set in the
         // editor.
-        Color lvsStart = this.textLevelSelectLabel.color;
-        lvsStart.a = 0f;
-        this.elementLevelSelectLabel = this.elements.add(new TutorialFadeFromToElement(this.textLevelSelectLabel.gameObject, 0.5f, lvsStart, this.textLevelSelectLabel.color));
+        Color labelStartColor = this.textLevelSelectLabel.color;
+        labelStartColor.a = 0f;
+        this.elementLevelSelectLabel = this.elements.add(new TutorialFadeFromToElement(this.textLevelSelectLabel.gameObject, 0.5f, labelStartColor, this.textLevelSelectLabel.color));
 
         this.elementSelectLanguagePanel = this.elements.add(new TutorialScaleX(this.panelSelectLanguage, 0.5f));
         this.elementSelectLanguagePanel.deactivateWhenHidden = true;
@@ -541,7 +541,7 @@ public class MenuControl : MonoBehaviour
         {            
             // Each language is copied into a local variable inside the loop, so every button's
             // listener keeps its own language key.
-            string item = supportedLanguages[i];
+            string langKey = supportedLanguages[i];
             GameObject go = GameObject.Instantiate(selectLanguageButtonPrefab);
             go.transform.SetParent(content.transform, false);
 
@@ -549,7 +549,7 @@ public class MenuControl : MonoBehaviour
 
             go.GetComponentInChildren<Button>().onClick.AddListener(() =>
             {
-                onClickLangButton(item);
+                onClickLangButton(langKey);
             });
         }
     }
@@ -612,8 +612,8 @@ public class MenuControl : MonoBehaviour
             this.updateReferencePoint();
             // The rate-us prompt fires when STARTED is at least 100 and a multiple of 50, for
             // example at 100, 150 and 200.
-            int total = PlayerPrefs.GetInt("STARTED", 0);
-            if (total >= 100 && (total%50)==0)
+            int startCount = PlayerPrefs.GetInt("STARTED", 0);
+            if (startCount >= 100 && (startCount%50)==0)
             {
                 RateUsLogic.instance.OnAwesomeEvent();
             }
