@@ -817,8 +817,8 @@ public class MenuControl : MonoBehaviour
         else if (this.state == InternState.ShowAboutTeamValnerel)
         {
             // The credits scroll 100 units per time unit. After 3 units they are at y = 300.
-            float diff = (this.time - this.stateTime) * 100;
-            this.aboutTeamValnerel.anchoredPosition = new Vector2(0f, diff);
+            float creditsScrollY = (this.time - this.stateTime) * 100;
+            this.aboutTeamValnerel.anchoredPosition = new Vector2(0f, creditsScrollY);
 
         }
 
@@ -848,8 +848,8 @@ public class MenuControl : MonoBehaviour
             // to 1000, keeping their current scroll height.
             this.setCameraX(0.25f + Interpolate.EaseInOutQuad(0f, 1f, complete, 1f) * 0.25f);
             this.setCameraY(Interpolate.EaseInOutQuad(0f, 1f, complete, 1f) * this.cameraReferencePoint.y);
-            float diff = Interpolate.EaseInOutQuad(0f, 1f, complete, 1f) * 1000.0f;
-            this.aboutTeamValnerel.anchoredPosition = new Vector2(-diff, this.aboutTeamValnerel.anchoredPosition.y);
+            float creditsSlideX = Interpolate.EaseInOutQuad(0f, 1f, complete, 1f) * 1000.0f;
+            this.aboutTeamValnerel.anchoredPosition = new Vector2(-creditsSlideX, this.aboutTeamValnerel.anchoredPosition.y);
             if (complete >= 1f)
             {
                 this.setState(InternState.ShowWelcomeMenu);
