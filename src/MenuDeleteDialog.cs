@@ -28,8 +28,8 @@ public class MenuDeleteDialog : MonoBehaviour {
 			downSeconds += TimeEx.FixedGameDeltaTime;
 			
 			//show progress
-			float fillPercent = Mathf.Clamp01(downSeconds / holdSeconds);
-			buttonYes.GetComponent<Image>().fillAmount = fillPercent;
+			float fillAmount = Mathf.Clamp01(downSeconds / holdSeconds);
+			buttonYes.GetComponent<Image>().fillAmount = fillAmount;
 
 			//trigger?
 			if(downSeconds > holdSeconds) {
