@@ -205,8 +205,7 @@ public class LevelIntroLabelLetterAnimation : MonoBehaviour
         letter.spriteRenderer.color = new Color(1f, 1f, 1f, 1.0f - t);
 
         // Fly-out moves linearly back down toward the hidden position while fading.
-        float t2 = t;
-        Vector2 newPosition = hiddenPosition * t2 + (1 - t2) * letter.originalPosition;
+        Vector2 newPosition = hiddenPosition * t + (1 - t) * letter.originalPosition;
 
         transform.localPosition = newPosition;
     }
