@@ -18,8 +18,7 @@ public class MenuCameraLasso : MonoBehaviour, ITouchable
 
     public void Start()
     {
-        var td = TouchDetection.getTouchDetection();
-        td.addListener(this);
+        TouchDetection.getTouchDetection().addListener(this);
         this.menu = this.GetComponent<MenuControl>();
         this.camera = this.GetComponent<MenuCamera3D>();
 
