@@ -55,7 +55,7 @@ public class MagicWand : MonoBehaviour, ITouchable {
     }
 
     private void CalculateMagicPathCount() {
-        Finishline lvlEnd = (Finishline)FindObjectOfType<Finishline>();
+        Finishline lvlEnd = FindObjectOfType<Finishline>();
         if (lvlEnd == null) return;
 
         // Both X values are truncated to int before subtracting, so the distance is whole units.
@@ -82,17 +82,17 @@ public class MagicWand : MonoBehaviour, ITouchable {
                 //all previous lines must be removed
                 toRemove.Add(i);
             } else {
-                float current = magicLines[i].getLength();
+                float lineLength = magicLines[i].getLength();
 
                 // An older line shorter than 20 is freed outright but its length still counts
                 // against the budget.
-                if (current < 20 && i < magicLines.Count - 1) {
+                if (lineLength < 20 && i < magicLines.Count - 1) {
                     toRemove.Add(i);
-                    remainingLength -= current;
+                    remainingLength -= lineLength;
                     continue;
                 }
 
-                remainingLength -= current;
+                remainingLength -= lineLength;
 
                 // The line that crosses the budget is shortened by the overshoot; the older branch
                 // passes the absolute value while the newest passes the negative remainder as is.
@@ -122,16 +122,16 @@ public class MagicWand : MonoBehaviour, ITouchable {
         ensureMagicLineLength();
 
         if (magicLines.Count > 0) {
-            MagicLine ln = magicLines[magicLines.Count - 1];
-            List<LinePoint> lp = ln.getInternPath().getSwipeList();
+            MagicLine newestLine = magicLines[magicLines.Count - 1];
+            List<LinePoint> newestLinePoints = newestLine.getInternPath().getSwipeList();
 
             // Only points added since the last frame are copied; the counter is reset whenever a
             // new line starts.
-            if (lp.Count > numRecentMagicTransfered) {
-                for (int i = numRecentMagicTransfered; i < lp.Count; i++) {
-                    recentMagicLinePoints.Add((lp[i].pos));
+            if (newestLinePoints.Count > numRecentMagicTransfered) {
+                for (int i = numRecentMagicTransfered; i < newestLinePoints.Count; i++) {
+                    recentMagicLinePoints.Add((newestLinePoints[i].pos));
                 }
-                numRecentMagicTransfered = lp.Count;
+                numRecentMagicTransfered = newestLinePoints.Count;
             }
         }
 
@@ -274,7 +274,7 @@ public class MagicWand : MonoBehaviour, ITouchable {
                 if (gameOptions.options.LimitMagicPaths) { //show magic bar
                     // The bar shows paths left as a percentage; e.g. 3 of 10 used gives 100 - 30 =
                     // 70.
-                    valnerelController.magic = 100 - Mathf.FloorToInt(((float)numMagicLines / (float)Mathf.Max(numMaxMagicLines, 1)) * 100f);
+                    valnerelController.magic = 100 - Mathf.FloorToInt(((float)numMagicLines / Mathf.Max(numMaxMagicLines, 1)) * 100f);
                 }
 
                 this.drawStart = true;

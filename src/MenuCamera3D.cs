@@ -15,23 +15,23 @@ class CameraBounds
     //debug cam matrix
     public string name;
     public int ratioWidth, ratioHeight;
-    public CameraBounds(float y1, float y2, float y3, float z1, float z2, string name, int rw, int rh, float x2) {
-        this.yAxisMin = y1;
-        this.yAxisMax = y2;
-        this.yBottomBorder = y3;
-        this.zAxisMin = z1;
-        this.zAxisMax = z2;
-        this.xRange = x2 * 2;
+    public CameraBounds(float yAxisMin, float yAxisMax, float yBottomBorder, float zAxisMin, float zAxisMax, string name, int ratioWidth, int ratioHeight, float xHalfRange) {
+        this.yAxisMin = yAxisMin;
+        this.yAxisMax = yAxisMax;
+        this.yBottomBorder = yBottomBorder;
+        this.zAxisMin = zAxisMin;
+        this.zAxisMax = zAxisMax;
+        this.xRange = xHalfRange * 2;
         this.name = name;
-        this.ratioWidth = rw;
-        this.ratioHeight = rh;
+        this.ratioWidth = ratioWidth;
+        this.ratioHeight = ratioHeight;
     }
 
     //should not be used for lookup
     public bool matchesResolution(int widthPixel, int heightPixel) {
-        double res = ((double)widthPixel / (double)heightPixel);
-        double r2 = (double)ratioWidth / (double)ratioHeight;
-        return Math.Abs(res - r2) < 0.001f;
+        double screenRatio = ((double)widthPixel / heightPixel);
+        double presetRatio = (double)ratioWidth / ratioHeight;
+        return Math.Abs(screenRatio - presetRatio) < 0.001f;
     }
 
     /// <summary>
@@ -39,9 +39,9 @@ class CameraBounds
     /// against 16:9 gives 0.
     /// </summary>
     public double getSimilarityValue(int widthPixel, int heightPixel) {
-        double res = ((double)widthPixel / (double)heightPixel);
-        double r2 = (double)ratioWidth / (double)ratioHeight;
-        return Math.Abs(res - r2);
+        double screenRatio = ((double)widthPixel / heightPixel);
+        double presetRatio = (double)ratioWidth / ratioHeight;
+        return Math.Abs(screenRatio - presetRatio);
     }
 }
 
@@ -113,21 +113,21 @@ public class MenuCamera3D : MonoBehaviour
     #region calc
     CameraBounds determineMatchingCameraBounds()
     {
-        CameraBounds r = null;
+        CameraBounds best = null;
         // Starting at 10 means only presets whose aspect differs by less than 10 can match;
-        // otherwise r stays null.
+        // otherwise best stays null.
         double smallestSimilarity = 10.0f;
-        foreach (CameraBounds b in predefinedBounds)
+        foreach (CameraBounds bounds in predefinedBounds)
         {
-            double currentValue = b.getSimilarityValue(Screen.width, Screen.height);
+            double currentValue = bounds.getSimilarityValue(Screen.width, Screen.height);
             
             if (currentValue < smallestSimilarity)
             {
-                r = b;
+                best = bounds;
                 smallestSimilarity = currentValue;
             }
         }
-        return r;
+        return best;
     }
 
     void recalculateCameraPosition() {
@@ -148,9 +148,9 @@ public class MenuCamera3D : MonoBehaviour
     #endregion
 
     #region utility
-    void addNewBound(int ratioWidth, int ratioHeight, float y1, float y2, float z1, float z2, float x2, float yBottomBorder) {
+    void addNewBound(int ratioWidth, int ratioHeight, float yAxisMin, float yAxisMax, float zAxisMin, float zAxisMax, float xHalfRange, float yBottomBorder) {
         string name = ratioWidth + ":" + ratioHeight;
-        predefinedBounds.Add(new CameraBounds(y1, y2, yBottomBorder, z1, z2, name, ratioWidth, ratioHeight, x2));
+        predefinedBounds.Add(new CameraBounds(yAxisMin, yAxisMax, yBottomBorder, zAxisMin, zAxisMax, name, ratioWidth, ratioHeight, xHalfRange));
     }
     #endregion
 }

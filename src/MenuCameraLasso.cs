@@ -18,8 +18,7 @@ public class MenuCameraLasso : MonoBehaviour, ITouchable
 
     public void Start()
     {
-        var td = TouchDetection.getTouchDetection();
-        td.addListener(this);
+        TouchDetection.getTouchDetection().addListener(this);
         this.menu = this.GetComponent<MenuControl>();
         this.camera = this.GetComponent<MenuCamera3D>();
 
@@ -78,24 +77,22 @@ public class MenuCameraLasso : MonoBehaviour, ITouchable
         }
         pointerDown = true;
         Vector2 current = (Vector2)Input.mousePosition;
-        Vector2 R = current - this.start;
-        float xM = Mathf.Abs(R.x);
-        float yM = Mathf.Abs(R.y);
+        Vector2 drag = current - this.start;
+        float absDragX = Mathf.Abs(drag.x);
+        float absDragY = Mathf.Abs(drag.y);
         const float maxOffset = 1.0f;
 
-        if (xM > 0)
+        if (absDragX > 0)
         {
             // Horizontal drag eases out across one screen width, while vertical drag stays linear
             // in screen height. Dragging right or up gives a negative offset.
-            float mapped = Interpolate.EaseOutSine(0, maxOffset, (float)xM/(float)Screen.width, 1);
-            float value = lastInput.offsetDownPosition.x + mapped * Mathf.Sign(-R.x);
-            this.offset.x = value;
+            float mappedX = Interpolate.EaseOutSine(0, maxOffset, absDragX/Screen.width, 1);
+            this.offset.x = lastInput.offsetDownPosition.x + mappedX * Mathf.Sign(-drag.x);
         }
-        if (yM > 0)
+        if (absDragY > 0)
         {
-            float Y = (float)yM / (float)Screen.height;
-            float value = lastInput.offsetDownPosition.y + Y * Mathf.Sign(-R.y);
-            this.offset.y = value;
+            float mappedY = absDragY / Screen.height;
+            this.offset.y = lastInput.offsetDownPosition.y + mappedY * Mathf.Sign(-drag.y);
         }
     }
 
