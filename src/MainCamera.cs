@@ -262,14 +262,14 @@ public class MainCamera : MonoBehaviour
 			followPosition.y = followObject.transform.position.y;
         }
 
-		float extraWithOnIPadExtraWide = 0;
+		float extraWidthOnIPhoneExtraWide = 0;
 		if (IsIPhoneExtraWide)
 		{
-			extraWithOnIPadExtraWide = 400f;
+			extraWidthOnIPhoneExtraWide = 400f;
 		}
 		
         // Looks ahead by a share of the half-width, so the hero sits left of the screen center.
-        float targetX = followPosition.x + (halfWidth - extraWithOnIPadExtraWide) * (doOverwriteDistanceFactor ? overwriteDistanceFactor : options.options.CameraDistanceFactor);
+        float targetX = followPosition.x + (halfWidth - extraWidthOnIPhoneExtraWide) * (doOverwriteDistanceFactor ? overwriteDistanceFactor : options.options.CameraDistanceFactor);
 		float targetY = followPosition.y;
         float dampedX = UtilMath.SmoothValue(transform.position.x, targetX, (overwriteFollowSmoothness>0)?overwriteFollowSmoothness:options.options.CameraFollowSmoothness);
 		float dampedY;
