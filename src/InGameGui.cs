@@ -345,8 +345,8 @@ public class InGameGui : MonoBehaviour
       elementProgressBar.sliderValue = levelFinishPercentValue / 100;
     }
 
-    float currentValnerelPowerup = valnerelController.getPowerUpProgressAvrg();
-    if (lastValnerelPowerup != valnerelController.getPowerUpProgressAvrg())
+    float currentValnerelPowerup = valnerelController.getLowestPowerUpProgress();
+    if (lastValnerelPowerup != valnerelController.getLowestPowerUpProgress())
     {
       updatePowerupBar(currentValnerelPowerup, valnerelController.getActivePowerUp());
       lastValnerelPowerup = currentValnerelPowerup;

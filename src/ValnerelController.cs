@@ -102,7 +102,7 @@ public class ValnerelController : MonoBehaviour, IPPhysicNotifyer, IPowerUpVisit
 		set { _magic = Mathf.Clamp(value, 0, 100); }
 	}
 	//-----------------------------------
-	public float getPowerUpProgressAvrg()
+	public float getLowestPowerUpProgress()
 	{
 		float lowestProgress = 1.0f;
 		for(int i=0 ; i<activeEffects.Count ; i++) {
