@@ -116,7 +116,6 @@ public class InGameGuiScreenFinishedGame : MonoBehaviour
 		}
 		else if (state == InternState.Show)
 		{
-			float progress = Mathf.Clamp01((time - stateTime) / 1f);
 			const float __SCROLL_SPEED = 55;
 			SetScrollY(GetScrollY() + Time.unscaledDeltaTime * __SCROLL_SPEED);
 		}

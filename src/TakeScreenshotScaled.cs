@@ -81,8 +81,6 @@ public class TakeScreenshotScaled : MonoBehaviour
         renderTexture = new RenderTexture(width, height, 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear);
         Camera.main.targetTexture = renderTexture;
 
-        var cc = GameObject.FindObjectOfType<Canvas>();
-
 		Canvas[] allCanvases = GameObject.FindObjectsOfType<Canvas>();
 
 		CameraQuad[] allCameraQuads = GameObject.FindObjectsOfType<CameraQuad>();

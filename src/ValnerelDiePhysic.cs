@@ -89,9 +89,7 @@ public class ValnerelDiePhysic : MonoBehaviour
 		float currentGravity = jumpPower;
 		Vector2 pos = transform.position;
 		float startY = transform.position.y;
-		float dir = Mathf.Sign(currentGravity);
 		
-		float oldY = pos.y;
 		for(int i=0 ; i<500 ; i++) {
 			for(int k=0 ; k<10; k++) {
 				perform(TimeEx.FixedGameDeltaTime, ref pos, ref currentGravity);
@@ -102,7 +100,6 @@ public class ValnerelDiePhysic : MonoBehaviour
 			CSTransform.SetValues(transform, pos.x, pos.y);
 
 			UtilDraw.gizmosDrawSpriteTextureBounds(gameObject, color);
-			oldY = pos.y;
 		}
 		savedTrafo.restore(gameObject);
 	}

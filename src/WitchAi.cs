@@ -657,8 +657,6 @@ public class WitchAi : MonoBehaviour {
 		}
 		
 		// height smooth has been done by the camera.
-		float flyHeight = getFlyHeight();
-		
 		smoothPosition.x = smoothPosition.x + speed;
 		
 		// rewritten collision
@@ -687,8 +685,6 @@ public class WitchAi : MonoBehaviour {
 		
 		scan.deltaY = 0.0f;
 		
-		GameObject pathObj = null;
-		
 		bool hit = false;
 
 		scan.intrusionFactor = 0.0f; // play it safe
@@ -710,7 +706,6 @@ public class WitchAi : MonoBehaviour {
 				scan.deltaY = scanToAdd;
 				scan.refHitPoint = rayHit.point.y;
 				
-				pathObj = rayHit.transform.gameObject;
 				hit = true;
 			}
 			
@@ -851,7 +846,6 @@ public class WitchAi : MonoBehaviour {
 	float getFlyHeight()
 	{
 		Camera cam = Camera.main;
-		MainCamera mcam = Camera.main.GetComponent<MainCamera>();
 
 		// fly height is a factor of the cam y
 		float camPosY = CSTransform.GetY(cam.transform);
