@@ -95,12 +95,12 @@ public class BackgroundAttacker : MonoBehaviour, IXMachineObject {
 
 			Camera cam = Camera.main;
 			// Half the visible width for an orthographic camera.
-			float camHalfWidth = cam.aspect*cam.orthographicSize;
+			float halfViewWidth = cam.aspect*cam.orthographicSize;
 			
 
 			// Gap between the figure's right side and the camera's right edge; once it drops below
 			// toForegroundDistance the approach turns into the foreground move.
-			float distanceToCamera = CSTransform.GetX(cam.transform)+camHalfWidth-CSTransform.GetX(transform)-figureWidth*0.5f;
+			float distanceToCamera = CSTransform.GetX(cam.transform)+halfViewWidth-CSTransform.GetX(transform)-figureWidth*0.5f;
 			
 			
 			
@@ -164,9 +164,9 @@ public class BackgroundAttacker : MonoBehaviour, IXMachineObject {
 		}
 		else if(newState == stateApproachFromBackground) {
 			Camera cam = Camera.main;
-			float camHalfWidth = cam.aspect*cam.orthographicSize;
+			float halfViewWidth = cam.aspect*cam.orthographicSize;
 			// Starts just outside the left edge of the camera.
-			CSTransform.SetX(transform, CSTransform.GetX(cam.transform)-camHalfWidth-figureWidth*0.5f);
+			CSTransform.SetX(transform, CSTransform.GetX(cam.transform)-halfViewWidth-figureWidth*0.5f);
 			setMixColor(backgroundColor);
 			setSortingLayer("Background1", 0);
 			CSTransform.SetScaleXY(transform, scaleBackground);

@@ -61,9 +61,9 @@ internal class TutorialMushroomManager
 
         Camera cam = Camera.main;
 
-        float camWidth = cam.aspect * cam.orthographicSize;
+        float halfViewWidth = cam.aspect * cam.orthographicSize;
 
-        float minX = CSTransform.GetX(cam.transform) - camWidth;
+        float minX = CSTransform.GetX(cam.transform) - halfViewWidth;
 
         foreach (GameObject item in this.placedMushrooms)
         {
@@ -111,11 +111,11 @@ internal class TutorialMushroomManager
     {
         Camera cam = Camera.main;
 
-        float camWidth = cam.aspect * cam.orthographicSize;
+        float halfViewWidth = cam.aspect * cam.orthographicSize;
 
         // Mushrooms spawn 250 units past the right camera edge, then one every distance units, so
         // they appear out of view.
-        float maxX = CSTransform.GetX(cam.transform) + camWidth + 250; // some more for the right cam border
+        float maxX = CSTransform.GetX(cam.transform) + halfViewWidth + 250; // some more for the right cam border
 
         for (int i = 0; i < count; i++)
         {
@@ -146,20 +146,20 @@ internal class TutorialMushroomManager
 
     public void prepareCleanup()
     {
-        int sepMushRoom = 0;
-        foreach (GameObject ms in this.placedMushrooms)
+        int index = 0;
+        foreach (GameObject mushroom in this.placedMushrooms)
         {
-            TutorialMushroomAddonComponent tm = ms.AddComponent<TutorialMushroomAddonComponent>();
+            TutorialMushroomAddonComponent addon = mushroom.AddComponent<TutorialMushroomAddonComponent>();
 
-            tm.startX = CSTransform.GetX(ms.transform);
-            tm.startY = CSTransform.GetY(ms.transform);
+            addon.startX = CSTransform.GetX(mushroom.transform);
+            addon.startY = CSTransform.GetY(mushroom.transform);
             // Start times are staggered by 0.1 s per mushroom, so they leave one after another.
-            tm.startTime = context.time + sepMushRoom * 0.1f;
+            addon.startTime = context.time + index * 0.1f;
 
             // Colliders are disabled so the departing mushrooms no longer interact.
-            ms.GetComponent<Collider2D>().enabled = false;
+            mushroom.GetComponent<Collider2D>().enabled = false;
 
-            sepMushRoom++;
+            index++;
         }
     }
 
